@@ -1,0 +1,15 @@
+using MalbersAnimations.Scriptables;
+using UnityEngine;
+
+public class GiftsBoard : MonoBehaviour
+{
+    void Start()
+    {
+        
+    }
+
+    void Update()
+    {
+        
+    }
+}
