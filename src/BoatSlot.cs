@@ -355,7 +355,7 @@ public class BoatSlot : MonoBehaviour
             if (GeneralStats.NormalCatsUnnequiped() > 0)
             {
 
-                if (!rend.enabled && UIController.uiState == UIState.Game)
+                if (!rend.enabled && UIController.uiState == UIState.Main)
                 {
                     rend.enabled = true;
                 }
@@ -422,15 +422,15 @@ public class BoatSlot : MonoBehaviour
 
         }
 
-        if (main && cat != null && UIController.uiState == UIState.Game && cat.prevExpression != Cat.CatExpressions.Minihappy)
+        if (main && cat != null && UIController.uiState == UIState.Main && cat.prevExpression != Cat.CatExpressions.Minihappy)
         {
             if (Fishing.GetCurrentZoneProg() > 0f)
             {
-                cat.StartExpression(Cat.CatExpressions.Normal);
+                cat.StartExpression(Cat.CatExpressions.Normal, -1);
             }
             else
             {
-                cat.StartExpression(Cat.CatExpressions.CryAnim);
+                cat.StartExpression(Cat.CatExpressions.CryAnim, -1);
             }         
         }
 
@@ -490,7 +490,7 @@ public class BoatSlot : MonoBehaviour
         {
             if(!main)
             {
-                if (UIController.uiState == UIState.Game || UIController.uiState == UIState.Focused)
+                if (UIController.uiState == UIState.Main || UIController.uiState == UIState.Focused)
                 {
                     if (animCat.prevExpression != Cat.CatExpressions.Minihappy)
                     {
@@ -500,7 +500,7 @@ public class BoatSlot : MonoBehaviour
                 }
             }else
             { 
-                if(UIController.uiState == UIState.Game)
+                if(UIController.uiState == UIState.Main)
                 {
                     animCat.ExcitedMode(false, meta.getState, this);
                 }
@@ -531,7 +531,7 @@ public class BoatSlot : MonoBehaviour
                 toShow.AddOne();
                 RelicSystem.RemoveRelicGiven(meta.absoluteIndex);
                 RelicPopup relicPopup = PopupPool.Instance.ReusePopup<RelicPopup>();
-                relicPopup.PrepareForRelic(toShow);
+                relicPopup.PrepareForRelic(toShow, true, true);
 
 
                 if (!RelicSystem.RelicsLeftZone(GeneralStats.currentZone.content))
@@ -566,10 +566,10 @@ public class BoatSlot : MonoBehaviour
             {
                 UIController.instance.FocusToCat(cat, this);
             }
-        }else if(UIController.uiState == UIState.Game && meta.cat == null && boxCat == null)
+        }else if(UIController.uiState == UIState.Main && meta.cat == null && boxCat == null)
         {
             UIController.instance.ShowEditCatsMenu();
-        }else if(UIController.uiState == UIState.Game)
+        }else if(UIController.uiState == UIState.Main)
         {
             MelvovexAudio.WEvent("popup");
             PopupPool.Instance.ReusePopup<BoxPopup>().Prepare(index);

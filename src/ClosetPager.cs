@@ -5,7 +5,6 @@ using UnityEngine.SceneManagement;
 using DG.Tweening;
 using System.Collections;
 using System.Collections.Generic;
-using Wolverine;
 
 [RequireComponent(typeof(Image))]
 public class ClosetPager : Interface, IBeginDragHandler, IEndDragHandler, IDragHandler, IPointerClickHandler {
@@ -654,7 +653,7 @@ public class ClosetPager : Interface, IBeginDragHandler, IEndDragHandler, IDragH
                         isShowingPopup = true;
                         Meta meta = usedPageFillerCloset.metaList.allMetas[touched];
                         
-                        if (meta.state.content != contentState.locked) {
+                        if (meta.state.content != (int)GeneralStats.State.FREE) {
                             if (meta is CatMeta)
                             {
                                 var popup = PopupPool.Instance.ReusePopup<CatPopup>();

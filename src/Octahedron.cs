@@ -7,8 +7,6 @@ using System;
 using System.IO;
 
 using Random = UnityEngine.Random;
-using LitJson;
-using Stores.DataCollectors;
 using System.Collections;
 using System.Collections.Generic;
 using System.Threading.Tasks;

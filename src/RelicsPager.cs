@@ -452,7 +452,7 @@ public class RelicsPager1 : Interface, IBeginDragHandler, IEndDragHandler, IDrag
 						if(meta.state.content > 0)
 						{
 							MelvovexAudio.WEvent("popup");
-                        	PopupPool.Instance.ReusePopup<RelicPopup>().PrepareForRelic((meta as RelicMeta));
+                        	PopupPool.Instance.ReusePopup<RelicPopup>().PrepareForRelic((meta as RelicMeta), false, false);
 						}
 						else
 						{

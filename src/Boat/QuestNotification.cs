@@ -153,7 +153,7 @@ public class QuestNotification : MonoBehaviour
     public void OpenQuestMenu()
     {
         if (notificationGO.activeSelf)
-            if (Fishing.ingame && Fishing.reducePhase != Fishing.ReducePhase.none || !Fishing.ingame)
+            if (Fishing.ingame && Fishing.reducePhase != ReducePhase.Prev || !Fishing.ingame)
                 if (UIController.uiState != UIState.AnimationStatic && UIController.uiState != UIState.Animation)
                 {
                     show = false;
@@ -162,7 +162,7 @@ public class QuestNotification : MonoBehaviour
                     OnCompleteHideNotif();
                     if (UIController.instance.focused && CatUIController.instance != null) CatUIController.instance.ExitFocus();
                     GameControl.instance.OpenStore(Market.MarketSource.QuestNotif);
-                    if (Fishing.instance != null && Fishing.reducePhase != Fishing.ReducePhase.none) Fishing.instance.ShutDown();
+                    if (Fishing.instance != null && Fishing.reducePhase != ReducePhase.Prev) Fishing.instance.ShutDown();
                 }
     }
 }

@@ -536,7 +536,7 @@ public class EditPagerSkins : MonoBehaviour, IBeginDragHandler, IEndDragHandler,
     {
         if(IsCategoryAvailable(categoryIndex) && categoryIndex != currentCategory && GeneralStats.tutorialPhase.content != 9)
         {
-            WoloAudio.WEvent("button",0,1,1);
+            MelvovexAudio.WEvent("button",0,1,1);
 
             CategorySelectionIconPressed(categoryIndex);
         }
@@ -774,7 +774,7 @@ public class EditPagerSkins : MonoBehaviour, IBeginDragHandler, IEndDragHandler,
         pageIndex = Mathf.Clamp(pageIndex, 0, metaPagesCount - 1);
         if(val == pageIndex)
         {
-            WoloAudio.WEvent("swipe", 0, 1, 1);
+            MelvovexAudio.WEvent("swipe", 0, 1, 1);
         }
 
         currentMetaPage = pageIndex;

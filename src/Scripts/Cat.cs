@@ -131,7 +131,7 @@ public class Cat : MonoBehaviour {
     }
 	// Update is called once per frame
 	public void Update () {
-		if(dirtyRend != null && dirtyRend.enabled) { dirtyRend.enabled = lastSlot != null && lastSlot != null && lastSlot.meta.getState == SlotMeta.SlotState.Dirty; }
+		if(dirtyRend != null && dirtyRend.enabled) { dirtyRend.enabled = lastSlot != null && lastSlot != null && lastSlot.meta.getState == (int)SlotMeta.SlotState.Dirty; }
 		if(foldSkin) {
 			foldSkin = false;
 			if(skin != null) { skin.Fold();  }
@@ -281,7 +281,7 @@ public class Cat : MonoBehaviour {
 	public bool isManiqui = false;
 
 	public void SetupOrder(int _base, BoatSlot _slot = null) {
-		if(dirtyRend != null && _slot != null && _slot.meta.getState != SlotMeta.SlotState.Dirty) { dirtyRend.enabled = false; }
+		if(dirtyRend != null && _slot != null && _slot.meta.getState != (int)SlotMeta.SlotState.Dirty) { dirtyRend.enabled = false; }
 
 		lastSlot = _slot;
 		currentPos = _base;

@@ -49,7 +49,7 @@ public class Director : MonoBehaviour {
                 }
             }
             Options.RefreshOptionsStatic();
-            if (_syncState == SaveCentral.SyncState.Success) {
+            if (_syncState == SaveCentral.SyncState.Server) {
                 if (UIController.uiState == UIState.Main) {
                     if (GeneralStats.currentZone.content >= GeneralStats.GetZonesUnlocked()) {
                         GeneralStats.currentZone.SetValue(GeneralStats.GetZonesUnlocked() - 1, false);

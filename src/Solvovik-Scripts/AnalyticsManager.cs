@@ -10,34 +10,6 @@ using GameAnalyticsSDK;
 using Firebase.Analytics;
 
 
-public static class StaticAnalytics
-{
-	public enum VideoLocation
-	{
-		Unknown = 0,
-		Coinsx2,
-		Coinsx3,
-		Coinsx4,
-		Woodx2,
-		Woodx3,
-		Woodx4,
-		Resourcesx2,
-		Resourcesx3,
-		Resourcesx4,
-		SpeedUpBottle,
-		DailySpin,
-		Daily1,
-		Daily2,
-		Daily3
-	}
-
-	public enum ItemType
-	{
-		Cat  = 0,
-		Skin,
-		Relic,
-	};
-}
 
 
 public static class StaticAnalytics_GameAnalytics

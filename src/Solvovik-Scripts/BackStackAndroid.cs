@@ -34,7 +34,7 @@ public class BackStackAndroid : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        if (UIController.uiState == UIState.menu && !UIController.instance.focused && stack.Count != 1)
+        if (UIController.uiState == UIState.Menu && !UIController.instance.focused && stack.Count != 1)
         {
 			ClearStack ();
         }
@@ -93,7 +93,7 @@ public class BackStackAndroid : MonoBehaviour
 
     public void OpenQuitPopUp()
     {
-        WoloAudio.WEvent("popup", 0, 1, 1);
+        MelvovexAudio.WEvent("popup", 0, 1, 1);
 
 		PopupPool.Instance.ReusePopup<QuitPopUp> ();
     }

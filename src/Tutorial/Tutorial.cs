@@ -2,6 +2,8 @@ using System;
 using UnityEngine;
 
 public class Tutorial : MonoBehaviour {
+    // Named values of GeneralStats.tutorialPhase (its steps are numbers 0-26; Done: not in the tutorial).
+    public enum TutorialPhases { Done = -1, Start = 0, CloseQuests = 22 }
     private bool onProgress = false;
     public static int lastPhase = 0;
     private float upgradeCheckTimer = 0;
@@ -119,7 +121,7 @@ public class Tutorial : MonoBehaviour {
                 }
             }
             if (GeneralStats.tutorialPhase.content == 12) {
-                if (!popup.activeInHierarchy && UIController.uiState == UIState.Choosing && phase12condition) {
+                if (!popup.activeInHierarchy && UIController.uiState == UIState.Main && phase12condition) {
                     hand.SetActive(true);
                     hand.transform.localPosition = new Vector3(0, -Mathf.PingPong(Time.timeSinceLevelLoad * 2, 1) * 75);
                     phase6Veil.SetActive(true);
@@ -146,7 +148,7 @@ public class Tutorial : MonoBehaviour {
                 }
             }
             if (GeneralStats.tutorialPhase.content == 16) {
-                if (UIController.uiState == UIState.Choosing && UIController.instance.queue.Count == 0) {
+                if (UIController.uiState == UIState.Main && UIController.instance.queue.Count == 0) {
                     phase16Hand.SetActive(true);
                     phase16Veil.SetActive(true);
                     veilActive = true;
@@ -162,7 +164,7 @@ public class Tutorial : MonoBehaviour {
                 phase17Hand.transform.localPosition = new Vector3(0, -Mathf.PingPong(Time.timeSinceLevelLoad * 2, 1) * 75);
             }
             if (GeneralStats.tutorialPhase.content == 20) {
-                if (!RelicPopup.instance.gameObject.activeSelf && UIController.uiState == UIState.Choosing) {
+                if (!RelicPopup.instance.gameObject.activeSelf && UIController.uiState == UIState.Main) {
                     phase21hand.SetActive(true);
                     phase21hand.transform.localPosition = new Vector3(0, -Mathf.PingPong(Time.timeSinceLevelLoad * 2, 1) * 75);
                 }
@@ -174,7 +176,7 @@ public class Tutorial : MonoBehaviour {
                 phase22hand.transform.localPosition = new Vector3(0, -Mathf.PingPong(Time.timeSinceLevelLoad * 2, 1) * 75);
             }
             if (GeneralStats.tutorialPhase.content == 24) {
-                if (!showedKeepFishing && UIController.uiState == UIState.Choosing && UIController.instance.queue.Count <= 0) {
+                if (!showedKeepFishing && UIController.uiState == UIState.Main && UIController.instance.queue.Count <= 0) {
                     QuestNotification.instance.DoTutorialAnim();
                     QuestNotification.instance.TutorialText(Localization.GetText("tutorial", 6));
                     showedKeepFishing = true;
@@ -194,7 +196,7 @@ public class Tutorial : MonoBehaviour {
     private void UpgradeCheck() {
         if ((GeneralStats.zoneMetas[0].boat.state.content > 0) ||
             (GeneralStats.zoneMetas[0].boat.state.content < 3 && GeneralStats.zoneMetas[0].boat.r_coinCosts[GeneralStats.zoneMetas[0].boat.state.content].content <= GeneralStats.coins.content && GeneralStats.zoneMetas[0].boat.r_woodCosts[GeneralStats.zoneMetas[0].boat.state.content].content <= GeneralStats.wood.content)) {
-            if (UIController.uiState == UIState.Choosing && UIController.instance.queue.Count <= 0) {
+            if (UIController.uiState == UIState.Main && UIController.instance.queue.Count <= 0) {
                 GeneralStats.tutorialPhase.SetValue(16);
                 PhaseChanged();
             }

@@ -12,6 +12,11 @@ public static class GeneralStats {
     Cat
   }
 
+  // A meta's state when not owned.
+  public enum State {
+    FREE = 0
+  }
+
   static DailySystem dailySystem;
 
   public static MetaList relicMetaList;
@@ -971,16 +976,16 @@ public static class GeneralStats {
           }
         }
 
-        if (_boat.slots[i].state.content == (int)SlotMeta.States.Free &&
+        if (_boat.slots[i].state.content == (int)SlotMeta.SlotState.Free &&
           _boat.slots[i].catIdPref.content > 0) {
           _boat.slots[i].SetIdle();
         }
 
-        if (_boat.slots[i].state.content == (int)SlotMeta.States.Paused) {
+        if (_boat.slots[i].state.content == (int)SlotMeta.SlotState.Paused) {
           _boat.slots[i].SetIdle();
         }
 
-        if (_boat.slots[i].state.content == (int)SlotMeta.States.Sick) {
+        if (_boat.slots[i].state.content == (int)SlotMeta.SlotState.Sick) {
           _boat.slots[i].SetIdle();
         }
       }

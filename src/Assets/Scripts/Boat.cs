@@ -98,7 +98,7 @@ public class Boat : MonoBehaviour {
 	void Update () {
 		if (cooldown > 0)
 			cooldown -= Time.deltaTime;
-		else if (Input.GetMouseButtonUp(0) && UIController.uiState == UIState.Normal && Director.instance.eventSystem.activeSelf && !UIController.IsPointerOverUIObject() && UIController.enabledActions && !UIController.swipeLocked) {
+		else if (Input.GetMouseButtonUp(0) && UIController.uiState == UIState.Main && Director.instance.eventSystem.activeSelf && !UIController.IsPointerOverUIObject() && UIController.enabledActions && !UIController.swipeLocked) {
 			BoatSlot nearestCat = null;
 			float dist = float.MaxValue;
 			for (int i = 0; i < slots.Length; i++) {
@@ -160,7 +160,7 @@ public class Boat : MonoBehaviour {
 						}
 					}
 				} else {
-					if (UIController.uiState == UIState.Normal) {
+					if (UIController.uiState == UIState.Main) {
 						nearestCat.CatPressed ();
 					} else if (UIController.uiState == UIState.Playing && Fishing.reducePhase == ReducePhase.Moving) {
 						Fishing.instance.HitFishing ();
@@ -202,7 +202,7 @@ public class Boat : MonoBehaviour {
 			Fishing.instance.HitFishing();
 		} else if (Input.GetMouseButtonUp(0) && UIController.instance.focused && Director.instance.eventSystem.activeSelf && !UIController.IsPointerOverUIObject() && !UIController.swipeLocked) {
 			CatUIController.instance.PointerEvent ();
-		} else if (Input.GetMouseButtonDown(0) && UIController.uiState == UIState.Normal && Director.instance.eventSystem.activeSelf && !UIController.IsPointerOverUIObject() && UIController.enabledActions && !UIController.swipeLocked && GeneralStats.zoneMetas [1].state.content >= 0) {
+		} else if (Input.GetMouseButtonDown(0) && UIController.uiState == UIState.Main && Director.instance.eventSystem.activeSelf && !UIController.IsPointerOverUIObject() && UIController.enabledActions && !UIController.swipeLocked && GeneralStats.zoneMetas [1].state.content >= 0) {
 			UIController.instance.StartSwipe ();
 		}
 		Fishing.instance.FishingUpdate ();

@@ -310,7 +310,7 @@ public class FishingPopup : Popup {
         UIController.instance.coinsController.StartAnim(1, money.gameObject.transform.position, _qty, false, false);
     }
 
-    public void HardMoney(int qty, bool fished, bool video = false) {
+    public void HardMoney(int qty, bool fished = false, bool video = false) {
         type = Type.HardCoins;
 
         money.color = new Color(1, 1, 1, 0);

@@ -5,7 +5,6 @@ using Firebase.Auth;
 using Firebase.Database;
 using UnityEngine;
 using Belnoren;
-using static LitJson.JsonType;
 
 public static class GCenter
 {

@@ -31,7 +31,7 @@ public class Code : Interface
 
     public override void Back()
     {
-        WoloAudio.WEvent("button", 0, 1, 1);
+        MelvovexAudio.WEvent("button", 0, 1, 1);
 
         UIController.instance.ClosedMenu();
 
@@ -109,7 +109,7 @@ public class Code : Interface
     }
     public void Continue()
     {
-        WoloAudio.WEvent("button", 0, 1, 1);
+        MelvovexAudio.WEvent("button", 0, 1, 1);
 
         string _code = field.text;
         //Trim

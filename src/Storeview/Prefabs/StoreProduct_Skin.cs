@@ -13,7 +13,7 @@ public class StoreProduct_Skin : StoreProduct {
     public static PrefInt dailySkinID {
         get {
             if (m_dailySkinID == null)
-                m_dailySkinID = new PrefInt("dailySkinID", Pref.MergeType.Local);
+                m_dailySkinID = new PrefInt("dailySkinID", Pref.MergeType.Local, -1);
             return m_dailySkinID;
         }
     }
@@ -41,7 +41,7 @@ public class StoreProduct_Skin : StoreProduct {
                 MelvovexAudio.WEvent("popup");
                 SkinPopup sp = PopupPool.Instance.ReusePopup<SkinPopup>();
                 if (Market.instance != null) sp.ForceSortingOrder(Market.instance.canvas.sortingOrder + 100, Market.instance.canvas.sortingLayerName);
-                sp.PrepareFor(skin, skin.state.content == -1);
+                sp.PrepareFor(skin, skin.state.content == -1, false, false);
             });
             Confirm();
             Refresh();

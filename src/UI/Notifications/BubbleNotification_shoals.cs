@@ -51,19 +51,19 @@ public class BubbleNotification_shoals : BubbleNotificationController
 
                 switch (ShoalSystem.shoalTypes[i].content)
                 {
-                    case (int)FishingObject.ShoalType.Wood:
+                    case (int)ShoalSystem.ShoalType.Wood:
                         bubbles.Add(BubbleNotificationPool.ReuseBubble(bubbleOrder, i, BubbleNotificationType.Shoal, BubbleNotificationSubType.Wood, i));
                         break;
 
-                    case (int)FishingObject.ShoalType.Coin:
+                    case (int)ShoalSystem.ShoalType.Coins:
                         bubbles.Add(BubbleNotificationPool.ReuseBubble(bubbleOrder, i, BubbleNotificationType.Shoal, BubbleNotificationSubType.Coin, i));
                         break;
 
-                    case (int)FishingObject.ShoalType.Shell:
+                    case (int)ShoalSystem.ShoalType.Shells:
                         bubbles.Add(BubbleNotificationPool.ReuseBubble(bubbleOrder, i, BubbleNotificationType.Shoal, BubbleNotificationSubType.Shell, i));
                         break;
 
-                    case (int)FishingObject.ShoalType.Relic:
+                    case (int)ShoalSystem.ShoalType.Relic:
                         bubbles.Add(BubbleNotificationPool.ReuseBubble(bubbleOrder, i, BubbleNotificationType.Shoal, BubbleNotificationSubType.Relic, i));
                         break;
                     default:

@@ -160,20 +160,20 @@ public class SkinPopup : Popup
 
             if (!avoidSfx)
             {
-                WoloAudio.WEvent("open_gacha", 0, 1, 1);
-                WoloAudio.WEvent("open_gacha_wee", 0, 1, 1);
-                WoloAudio.WEvent("open_gacha_new", 0, 1, 1);
+                MelvovexAudio.WEvent("open_gacha", 0, 1, 1);
+                MelvovexAudio.WEvent("open_gacha_wee", 0, 1, 1);
+                MelvovexAudio.WEvent("open_gacha_new", 0, 1, 1);
             }
         }
         else
         {
             if (!avoidSfx)
             {
-                WoloAudio.WEvent("open_gacha_repeat", 0, 1, 1);
+                MelvovexAudio.WEvent("open_gacha_repeat", 0, 1, 1);
             }
             else
             {
-                WoloAudio.WEvent("popup", 0, 1, 1);
+                MelvovexAudio.WEvent("popup", 0, 1, 1);
             }
 
             if (confeti.gameObject.activeSelf)
@@ -208,7 +208,7 @@ public class SkinPopup : Popup
 
     public void Share()
     {
-        WoloAudio.WEvent("button", 0, 1, 1);
+        MelvovexAudio.WEvent("button", 0, 1, 1);
         QuestNotification.instance.FastHideNotification();
         if (newSkin && !DailySystem.shareDone.content)
         {
@@ -262,7 +262,7 @@ public class SkinPopup : Popup
             {
                 UIController.instance.queue.Add(() =>
                 {
-                    WoloAudio.WEvent("popup", 0, 1, 1);
+                    MelvovexAudio.WEvent("popup", 0, 1, 1);
                     FishingPopup pop = PopupPool.Instance.ReusePopup<FishingPopup>();
                     pop.HardMoney(1);
                 });
@@ -280,7 +280,7 @@ public class SkinPopup : Popup
         if (active)
         {
             active = false;
-            WoloAudio.WEvent("button", 0, 1, 1);
+            MelvovexAudio.WEvent("button", 0, 1, 1);
             UIController.instance.ClosedMenu();
             UIController.instance.ChangeState(UIState.MenuFullScreen);
             Instantiate(closetMenu);
@@ -299,7 +299,7 @@ public class SkinPopup : Popup
     {
         if (unlockedCats.Count - 1 > actualPreviewCat)
         {
-            WoloAudio.WEvent("button", 0, 1, 1);
+            MelvovexAudio.WEvent("button", 0, 1, 1);
             actualPreviewCat += 1;
             SetPreviewCat(actualPreviewCat);
             GeneralStats.lastPreviewCat.SetValue(unlockedCats[actualPreviewCat].id, true);
@@ -310,7 +310,7 @@ public class SkinPopup : Popup
     {
         if (actualPreviewCat > 0)
         {
-            WoloAudio.WEvent("button", 0, 1, 1);
+            MelvovexAudio.WEvent("button", 0, 1, 1);
             actualPreviewCat -= 1;
             SetPreviewCat(actualPreviewCat);
             GeneralStats.lastPreviewCat.SetValue(unlockedCats[actualPreviewCat].id, true);
@@ -338,7 +338,7 @@ public class SkinPopup : Popup
             maniquin.transform.localPosition = Vector3.zero;
             maniquin.transform.localRotation = oldCat.transform.localRotation;
             maniquin.Update();
-            oldCat.SetupSkin();
+            oldCat.SetupSkin(null);
 
             if (oldCat.GetInstanceID() != maniquin.GetInstanceID())
             {
@@ -414,7 +414,7 @@ public class SkinPopup : Popup
         {
             active = false;
             ClosetPager.isOnPopup = false;
-            WoloAudio.WEvent("button", 0, 1, 1);
+            MelvovexAudio.WEvent("button", 0, 1, 1);
             if (newSkin)
             {
                 confeti.gameObject.SetActive(false);

@@ -65,7 +65,7 @@ public class SocialCatPopup : Popup
 
     public override void Back()
     {
-        WoloAudio.WEvent("button", 0, 1, 1);
+        MelvovexAudio.WEvent("button", 0, 1, 1);
         UIController.instance.ClosedMenu();
         CoinPool.instance.RestartPool();
         SailorPool.ReturnSailor(cat, skin);
@@ -183,7 +183,7 @@ public class SocialCatPopup : Popup
 
             Application.OpenURL(r_kawaiikitchenUrl.content);
         }
-        WoloAudio.WEvent("button", 0, 1, 1);
+        MelvovexAudio.WEvent("button", 0, 1, 1);
     }
 
     public void DontShowAgain()
@@ -196,7 +196,7 @@ public class SocialCatPopup : Popup
         {
             GeneralStats.dontShowAgainKawaii.SetValue(true);
         }
-        WoloAudio.WEvent("button", 0, 1, 1);
+        MelvovexAudio.WEvent("button", 0, 1, 1);
         Close();
     }
 

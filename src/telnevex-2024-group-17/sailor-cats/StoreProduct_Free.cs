@@ -39,7 +39,7 @@ public class StoreProduct_Free : StoreProduct
 
                 UIController.instance.queue.Add(() =>
                 {
-                    WoloAudio.WEvent("popup", 0, 1, 1);
+                    MelvovexAudio.WEvent("popup", 0, 1, 1);
                     FishingPopup pop = PopupPool.Instance.ReusePopup<FishingPopup>();
                     pop.Money(given, FishingPopup.RewardLocation.Purchase);
                     if (Market.instance != null)
@@ -54,7 +54,7 @@ public class StoreProduct_Free : StoreProduct
 
                 UIController.instance.queue.Add(() =>
                 {
-                    WoloAudio.WEvent("popup", 0, 1, 1);
+                    MelvovexAudio.WEvent("popup", 0, 1, 1);
                     FishingPopup pop = PopupPool.Instance.ReusePopup<FishingPopup>();
                     pop.Wood(given, FishingPopup.RewardLocation.Purchase);
                     if (Market.instance != null)

@@ -2,6 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public class NewTutorial : MonoBehaviour {
+    // Named steps of PrepareFor.
+    public enum Tut { CoinFix = 24 }
 
     public static NewTutorial instance = null;
 
@@ -506,7 +508,7 @@ public class NewTutorial : MonoBehaviour {
         }
         else if (speedUpSlotArrow.activeSelf) speedUpSlotArrow.SetActive(false);
 
-        if (GeneralStats.currentZone.content == 0 && GeneralStats.zoneMetas[0].boat.state.content == 0 && GeneralStats.zoneMetas[0].boat.r_coinCosts[GeneralStats.zoneMetas[0].boat.state.content].content <= GeneralStats.coins.content && GeneralStats.zoneMetas[0].boat.r_woodCosts[GeneralStats.zoneMetas[0].boat.state.content].content <= GeneralStats.wood.content && UIController.uiState == UIState.FISHING && UIController.instance.queue.Count <= 0) {
+        if (GeneralStats.currentZone.content == 0 && GeneralStats.zoneMetas[0].boat.state.content == 0 && GeneralStats.zoneMetas[0].boat.r_coinCosts[GeneralStats.zoneMetas[0].boat.state.content].content <= GeneralStats.coins.content && GeneralStats.zoneMetas[0].boat.r_woodCosts[GeneralStats.zoneMetas[0].boat.state.content].content <= GeneralStats.wood.content && UIController.uiState == UIState.Main && UIController.instance.queue.Count <= 0) {
 
             if (!upgradeMenuArrow.activeSelf && !tutorialVeil.activeSelf && !tutorialBubblePanel.activeSelf) {
                 NewTutorial.instance.PrepareFor(22);

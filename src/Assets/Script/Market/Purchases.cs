@@ -593,6 +593,8 @@ public class Purchases : MonoBehaviour, IStoreListener
         builder.AddProduct("sailorcats.daily1", ProductType.Consumable);
         builder.AddProduct("sailorcats.daily2", ProductType.Consumable);
         builder.AddProduct("sailorcats.daily3", ProductType.Consumable);
+        builder.AddProduct("sailorcats.daily4", ProductType.Consumable);
+        builder.AddProduct("sailorcats.daily5", ProductType.Consumable);
         builder.AddProduct("sailorcats.daily6", ProductType.Consumable);
         builder.AddProduct("sailorcats.daily7", ProductType.Consumable);
         builder.AddProduct("sailorcats.pack1", ProductType.Consumable);

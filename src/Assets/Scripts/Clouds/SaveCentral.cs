@@ -6,13 +6,11 @@ using System.Linq;
 
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Networking;
 using UnityEngine.SceneManagement ;
 using UnityEngine.Events ;
 
 using Newtonsoft.Json ;
 
-using Unity.Tasks ;
 
 
 using Firebase.Analytics;

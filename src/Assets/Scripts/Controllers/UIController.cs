@@ -6,6 +6,8 @@ using Belnoren;
 
 public class UIController : Interface
 {
+	// Named by Director.cs's `using UIE` alias; no value of it is used.
+	public enum UIEvent { }
 	public static UIController instance;
 	public static UnityEngine.EventSystems.EventSystem actualEventSystem;
     public static UIState uiState {

@@ -1,5 +1,4 @@
 using Belnoren;
-using Market;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -771,7 +770,7 @@ public class Fishing : Interface
 		{
 			fishLimitTime[GeneralStats.currentZone.content].SetValue(Tools.NowSeconds());
 		}
-		fishLimit.prefs[GeneralStats.currentZone.content].Add(-1, 0);
+		fishLimit.prefs[GeneralStats.currentZone.content].Add(-1, 0, int.MaxValue);
 
 		if(fishLimit.prefs[GeneralStats.currentZone.content].content <= 0) {
 			if(!GeneralStats.firstFixDone.content && !prepareTutorial)

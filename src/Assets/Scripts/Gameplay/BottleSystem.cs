@@ -182,7 +182,7 @@ public class BottleSystem : MonoBehaviour
               }
               xLerp += Time.deltaTime * xSpeed;
 
-              if(x < worldLimit - 1 && patusa.enabled == true && !preparedTutorial && UIController.uiState == UIState.Map){
+              if(x < worldLimit - 1 && patusa.enabled == true && !preparedTutorial && UIController.uiState == UIState.Main){
                 NewTutorial.instance.PrepareFor(5);
                 preparedTutorial = true;
               }

@@ -128,7 +128,7 @@ public class GameControl : MonoBehaviour
             {
                 UIController.instance.queue.Add(delegate {
                     MelvovexAudio.WEvent("popup");
-                    PopupPool.Instance.ReusePopup<SkinPopup>().PrepareFor(skin, true, hidden: true);
+                    PopupPool.Instance.ReusePopup<SkinPopup>().PrepareFor(skin, true, true, false);
                 });
             }
         }
@@ -150,7 +150,7 @@ public class GameControl : MonoBehaviour
             {
                 UIController.instance.queue.Add(delegate {
                     MelvovexAudio.WEvent("popup");
-                    PopupPool.Instance.ReusePopup<SkinPopup>().PrepareFor(skin, true, hidden: true);
+                    PopupPool.Instance.ReusePopup<SkinPopup>().PrepareFor(skin, true, true, false);
                 });
             }
         }
@@ -172,7 +172,7 @@ public class GameControl : MonoBehaviour
             {
                 UIController.instance.queue.Add(delegate {
                     MelvovexAudio.WEvent("popup");
-                    PopupPool.Instance.ReusePopup<SkinPopup>().PrepareFor(skin, true, hidden: true);
+                    PopupPool.Instance.ReusePopup<SkinPopup>().PrepareFor(skin, true, true, false);
                 });
             }
         }
@@ -194,7 +194,7 @@ public class GameControl : MonoBehaviour
             {
                 UIController.instance.queue.Add(delegate {
                     MelvovexAudio.WEvent("popup");
-                    PopupPool.Instance.ReusePopup<SkinPopup>().PrepareFor(skin, true, hidden: true);
+                    PopupPool.Instance.ReusePopup<SkinPopup>().PrepareFor(skin, true, true, false);
                 });
             }
         }
@@ -225,12 +225,12 @@ public class GameControl : MonoBehaviour
             }
             else if (GeneralStats.sessionCount.content >= 2)
             {
-                if(SocialCatPopup.instance != null && SocialCatPopup.instance.gameObject.activeSelf && SocialCatPopup.instance.actual == SocialCatPopup.PopupType.Shop)
+                if(SocialCatPopup.instance != null && SocialCatPopup.instance.gameObject.activeSelf && SocialCatPopup.instance.actual == SocialCatPopup.PopupType.Hop)
                 { 
                     UIController.instance.queue.Insert(0,delegate
                     {
                         MelvovexAudio.WEvent("popup");
-                        PopupPool.Instance.ReusePopup<SkinPopup>().PrepareFor(skin, true, hidden: true);
+                        PopupPool.Instance.ReusePopup<SkinPopup>().PrepareFor(skin, true, true, false);
                     });
                     SocialCatPopup.instance.Close();
                 }
@@ -239,7 +239,7 @@ public class GameControl : MonoBehaviour
                     UIController.instance.queue.Add(delegate
                     {
                         MelvovexAudio.WEvent("popup");
-                        PopupPool.Instance.ReusePopup<SkinPopup>().PrepareFor(skin, true, hidden: true);
+                        PopupPool.Instance.ReusePopup<SkinPopup>().PrepareFor(skin, true, true, false);
                     });
                 }
             }
@@ -269,7 +269,7 @@ public class GameControl : MonoBehaviour
                     UIController.instance.queue.Insert(0,delegate
                     {
                         MelvovexAudio.WEvent("popup");
-                        PopupPool.Instance.ReusePopup<SkinPopup>().PrepareFor(skin, true, hidden: true);
+                        PopupPool.Instance.ReusePopup<SkinPopup>().PrepareFor(skin, true, true, false);
                     });
                     SocialCatPopup.instance.Close();
                 }
@@ -278,7 +278,7 @@ public class GameControl : MonoBehaviour
                     UIController.instance.queue.Add(delegate
                     {
                         MelvovexAudio.WEvent("popup");
-                        PopupPool.Instance.ReusePopup<SkinPopup>().PrepareFor(skin, true, hidden: true);
+                        PopupPool.Instance.ReusePopup<SkinPopup>().PrepareFor(skin, true, true, false);
                     });
                 }
             }
@@ -305,7 +305,7 @@ public class GameControl : MonoBehaviour
             {
                 UIController.instance.queue.Add(delegate {
                     MelvovexAudio.WEvent("popup");
-                    PopupPool.Instance.ReusePopup<SkinPopup>().PrepareFor(skin, true, hidden: true);
+                    PopupPool.Instance.ReusePopup<SkinPopup>().PrepareFor(skin, true, true, false);
                 });
             }
         }
@@ -396,7 +396,7 @@ public class GameControl : MonoBehaviour
                     GeneralStats.zoneMetas[i].boat.slots[j].state.SetValue((int)SlotMeta.SlotState.Happy);
                 }
 
-                if (GeneralStats.zoneMetas[i].boat.slots[j].getState != SlotMeta.SlotState.Free && GeneralStats.zoneMetas[i].boat.slots[j].nextSickPref.content > 0 && (GeneralStats.zoneMetas[i].boat.slots[j].nextSickPref.content - Tools.NowSeconds()) < (8 * 24 * 60 * 60 + 16 * 60 * 60))
+                if (GeneralStats.zoneMetas[i].boat.slots[j].getState != (int)SlotMeta.SlotState.Free && GeneralStats.zoneMetas[i].boat.slots[j].nextSickPref.content > 0 && (GeneralStats.zoneMetas[i].boat.slots[j].nextSickPref.content - Tools.NowSeconds()) < (8 * 24 * 60 * 60 + 16 * 60 * 60))
                 {
                     if (GeneralStats.zoneMetas[i].boat.slots[j].nextSickStatePref.content == 4 || GeneralStats.zoneMetas[i].boat.slots[j].nextSickStatePref.content == 6 || GeneralStats.zoneMetas[i].boat.slots[j].nextSickStatePref.content == 5
                         || GeneralStats.zoneMetas[i].boat.slots[j].state.content == 4 || GeneralStats.zoneMetas[i].boat.slots[j].state.content == 6 || GeneralStats.zoneMetas[i].boat.slots[j].state.content == 5)
@@ -411,14 +411,14 @@ public class GameControl : MonoBehaviour
                     sickedSlotsAux.Add(GeneralStats.zoneMetas[i].boat.slots[j]);
                     sickTime = sickTime > GeneralStats.zoneMetas[i].boat.slots[j].nextSickPref.content ? sickTime : GeneralStats.zoneMetas[i].boat.slots[j].nextSickPref.content;
                 }
-                else if (GeneralStats.zoneMetas[i].boat.slots[j].getState != SlotMeta.SlotState.Free && GeneralStats.zoneMetas[i].boat.slots[j].nextSickPref.content > 0)
+                else if (GeneralStats.zoneMetas[i].boat.slots[j].getState != (int)SlotMeta.SlotState.Free && GeneralStats.zoneMetas[i].boat.slots[j].nextSickPref.content > 0)
                 {
                     GeneralStats.zoneMetas[i].boat.slots[j].nextSickPref.SetValue(-1);
                     GeneralStats.zoneMetas[i].boat.slots[j].nextSickStatePref.SetValue((int)SlotMeta.SlotState.Unknown);
 
                     if(!hadRelic) posibleSlotsAux.Add(GeneralStats.zoneMetas[i].boat.slots[j]);
                 }
-                else if (GeneralStats.zoneMetas[i].boat.slots[j].getState != SlotMeta.SlotState.Free && !hadRelic)
+                else if (GeneralStats.zoneMetas[i].boat.slots[j].getState != (int)SlotMeta.SlotState.Free && !hadRelic)
                 {
                     posibleSlotsAux.Add(GeneralStats.zoneMetas[i].boat.slots[j]);
                 }
@@ -484,11 +484,11 @@ public class GameControl : MonoBehaviour
         int zoneToCheck = slotIndex / 3;
         int zoneSlot = 1 + (slotIndex % 3);
 
-        if (GeneralStats.allBoats[zoneToCheck].slots[zoneSlot].getState == SlotMeta.SlotState.Happy)
+        if (GeneralStats.allBoats[zoneToCheck].slots[zoneSlot].getState == (int)SlotMeta.SlotState.Happy)
         {
             if (UnityEngine.Random.value < (GeneralStats.wood_npc.content / (GeneralStats.wood_npc.content + GeneralStats.coins_npc.content)))
             {
-                GeneralStats.AddWood();
+                GeneralStats.AddWood(1);
 
                 if (zoneToCheck == GeneralStats.currentZone.content)
                 {
@@ -497,7 +497,7 @@ public class GameControl : MonoBehaviour
             }
             else
             {
-                GeneralStats.AddCoins();
+                GeneralStats.AddCoins(1);
 
                 if (zoneToCheck == GeneralStats.currentZone.content)
                 {
@@ -595,7 +595,7 @@ public class GameControl : MonoBehaviour
 
     public void Initialize()
     {
-        GeneralStats.tutorialPhase.SetValue((int)UIController.TutorialPhase.Done);
+        GeneralStats.tutorialPhase.SetValue((int)Tutorial.TutorialPhases.Done);
 
         SailorPool.Initialize(transform, maniquiPrefab);
 
@@ -673,7 +673,7 @@ public class GameControl : MonoBehaviour
                 for (int j = 1; j < GeneralStats.zoneMetas[i].boat.slots.Length; j++)
                 {
                     //Verificar si el gato estaba bien y contar el tiempo válido
-                    if (GeneralStats.zoneMetas[i].boat.slots[j].getState != SlotMeta.SlotState.Free && GeneralStats.zoneMetas[i].boat.slots[j].nextSickPref.content > 0 && GeneralStats.zoneMetas[i].boat.slots[j].nextSickPref.content > GeneralStats.lastUpdateNPC.content)
+                    if (GeneralStats.zoneMetas[i].boat.slots[j].getState != (int)SlotMeta.SlotState.Free && GeneralStats.zoneMetas[i].boat.slots[j].nextSickPref.content > 0 && GeneralStats.zoneMetas[i].boat.slots[j].nextSickPref.content > GeneralStats.lastUpdateNPC.content)
                     {
                         if (GeneralStats.zoneMetas[i].boat.slots[j].nextSickPref.content > Tools.NowSeconds())
                         {
@@ -1089,7 +1089,7 @@ public class GameControl : MonoBehaviour
             {
                 if (boat.slots[i].cat != null)
                 {
-                    boat.slots[i].cat.StartExpression(Cat.CatExpressions.Normal);
+                    boat.slots[i].cat.StartExpression(Cat.CatExpressions.Normal, -1);
                 }
             }
         });

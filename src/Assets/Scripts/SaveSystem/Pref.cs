@@ -216,7 +216,8 @@ public class PrefBool : Pref
 	{
 		if (GetDirty() || _force)
 		{
-			_updater[_path + key] = content;
+			if (merge == Pref.MergeType.BoatLower && content && defaultContent != content) _updater[_path + key] = 1;
+			else _updater[_path + key] = content;
 		}
 	}
 	
@@ -248,6 +249,7 @@ public class PrefBool : Pref
 
 		if (_value is bool) valueLong = (bool)_value;
 		else if (_value is string) valueLong = WWW.UnEscapeURL((string)_value) == "true";
+		else if (_value is long) valueLong = (long)_value != 0L;
 		else
 		{
 			Debug.LogError("PARSE ERROR (bool) " + key);
@@ -260,7 +262,7 @@ public class PrefBool : Pref
 		{
 			SetValue(valueLong, true);
 		}
-		else if (merge == Pref.MergeType.Max)
+		else if (merge == Pref.MergeType.Max || merge == Pref.MergeType.Greater)
 		{
 			SetValue(content || valueLong, true);
 		}
@@ -271,6 +273,14 @@ public class PrefBool : Pref
 		else if (merge == Pref.MergeType.Local)
 		{
 			if(!HasKey()) SetValue(valueLong, true);
+		}
+		else if (merge == Pref.MergeType.UploadChanges)
+		{
+			if (!GetDirty()) SetValue(valueLong, true);
+		}
+		else if (merge == Pref.MergeType.UploadChangesFirst && !GetDirty() && _firstMerge)
+		{
+			SetValue(valueLong, true);
 		}
 
 		SetDirty(valueLong != m_content, false);

@@ -6,12 +6,10 @@ using System.Linq;
 
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Networking;
 using UnityEngine.SceneManagement ;
 using UnityEngine.Events ;
 
 
-using Unity.Tasks ;
 
 using Firebase.Analytics;
 
@@ -101,7 +99,7 @@ public class Options : MonoBehaviour {
 		SaveCentral.AddPref (notificationsEnabled) ;
 		SaveCentral.AddPref (language) ;
 
-		WoloAudio.sfxVolume = sfx.content ? 1 : 0 ;
+		MelvovexAudio.sfxVolume = sfx.content ? 1 : 0 ;
 
 		hopUrl = new ServerString ("platonicStore", "https://play.google.com/store/apps/developer?id=Example+Studio", ServerConfigs.ProviderType.Any) ;
 	}
@@ -155,7 +153,7 @@ public class Options : MonoBehaviour {
 	}
 
 	public static void RefreshOptionsStatic() {
-		WoloAudio.sfxVolume = sfx.content ? 1 : 0 ;
+		MelvovexAudio.sfxVolume = sfx.content ? 1 : 0 ;
 	}
 
 	public void RefreshOptions() {

@@ -990,7 +990,7 @@ public class BottleSlots : Interface
                 parpadeoIndex = 4;
             }
         }
-        else if (UIController.uiState == UIState.Fishing || UIController.uiState == UIState.PopUp || UIController.uiState == UIState.Menu)
+        else if (UIController.uiState == UIState.Main || UIController.uiState == UIState.PopUp || UIController.uiState == UIState.Menu)
         {
             bool breakFor = false;
             for (int i = 0; i < 3 && !breakFor; i++)
@@ -1327,7 +1327,7 @@ public class BottleSlots : Interface
                         {
                             MelvovexAudio.WEvent("popup", 0, 1, 1);
                             prizesLeft--;
-                            PopupPool.Instance.ReusePopup<SkinPopup>().PrepareFor(r.skin, newSkin);
+                            PopupPool.Instance.ReusePopup<SkinPopup>().PrepareFor(r.skin, newSkin, true, false);
                         });
 
                         if (newSkin && GeneralStats.lastRateShowed.content + 86400 < Belnoren.Tools.NowSeconds() && !GeneralStats.dontShowAgainRate.content && GeneralStats.newCatsAndSkins.content >= 5 && GeneralStats.idSkins[172].state.content == (int)GeneralStats.State.FREE)

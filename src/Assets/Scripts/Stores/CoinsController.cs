@@ -340,12 +340,12 @@ public class CoinsController : MonoBehaviour
         if (!marketEnabled)
             return;
 
-        if (BoxPopup.phase != BoxPopup.PopupPhase.Off)
+        if (BoxPopup.phase != BoxPopup.AnimPhase.Static)
             return;
 
         if (Fishing.ingame)
         {
-            if (Fishing.reducePhase == Fishing.FishingReducePhase.Off)
+            if (Fishing.reducePhase == ReducePhase.Prev)
                 return;
         }
 

@@ -1,4 +1,3 @@
-using MalbersAnimations.Scriptables;
 using UnityEngine;
 
 public class GiftsBoard : MonoBehaviour

@@ -1,3 +1,4 @@
+using Belnoren;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -36,7 +37,7 @@ public class FishLimitCatUI : MonoBehaviour
             SeenFixVideo();
         }),
         (() => {
-            Veil.instance.ActiveVeilWithTimer();
+            Veil.instance.ActiveVeilWithTimer(5f);
         }),
         (() => {
             Veil.instance.DisableVeil();
@@ -81,7 +82,7 @@ public class FishLimitCatUI : MonoBehaviour
     int prevTimeLeft = -1;
     private void Update()
     {
-        if (GameControl.instance.leadCat != null && UIController.uiState == UIState.None)
+        if (GameControl.instance.leadCat != null && UIController.uiState == UIState.Main)
         {
             transform.position = GameControl.instance.leadCat.transform.position;
         }
@@ -146,7 +147,7 @@ public class FishLimitCatUI : MonoBehaviour
                 if (!drawControls && GeneralStats.firstHardCoinFixDone.content && !Fishing.tutorialSeen.content && anyNoEmpty)
                 {
                     Fishing.tutorialSeen.SetValue(true);
-                    NewTutorial.instance.PrepareFor(NewTutorial.Tut.CoinFix);
+                    NewTutorial.instance.PrepareFor((int)NewTutorial.Tut.CoinFix);
                 }
             }
             hardButton.SetActive(drawHard);

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using MelvovexCAtExtension;
-using MelvovexCAtLimits;
 
 public class QuestsBoard : Interface
 {

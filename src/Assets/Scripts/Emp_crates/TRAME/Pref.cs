@@ -4,13 +4,11 @@ using Firebase;
 
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Networking;
 using UnityEngine.SceneManagement ;
 using UnityEngine.Events ;
 
 using Newtonsoft.Json ;
 
-using Unity.Tasks ;
 
 
 using Firebase.Analytics;
@@ -23,7 +21,7 @@ using Firebase.Database ;
 using SecPlayerPrefs ;
 
 public class Pref {
-    public enum MergeType { Greater, Incremental, IncrementalBoth, Local, Lower, SpecialUnlock, Server, UploadChanges, UploadChangesFirst, BoatLower, Tutorial, PriorityServer, AbosuleGreater, AbsoluteGreaterCat } ;
+    public enum MergeType { Greater, Incremental, IncrementalBoth, Local, Lower, SpecialUnlock, Server, UploadChanges, UploadChangesFirst, BoatLower, Tutorial, PriorityServer, AbosuleGreater, AbsoluteGreaterCat, Max } ;
 
     public string prefix = string.Empty ;
 	public string key ;

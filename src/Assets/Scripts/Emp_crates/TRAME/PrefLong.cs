@@ -4,13 +4,11 @@ using Firebase;
 
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Networking;
 using UnityEngine.SceneManagement ;
 using UnityEngine.Events ;
 
 using Newtonsoft.Json ;
 
-using Unity.Tasks ;
 
 
 using Firebase.Analytics;

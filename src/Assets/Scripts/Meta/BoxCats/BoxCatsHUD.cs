@@ -20,7 +20,7 @@ public class BoxCatsHUD : MonoBehaviour
         for(int i=0; i < 4; i++) {
             if (GameControl.instance.boat != null && GameControl.instance.boat.slots.Length > i) {
                 BoatSlot curSlot = GameControl.instance.boat.slots[i];
-                if (curSlot.boxCat != null && curSlot.boxCat.instance.activeSelf && UIController.uiState == UIState.Map)
+                if (curSlot.boxCat != null && curSlot.boxCat.instance.activeSelf && UIController.uiState == UIState.Main)
                 {
                   buttons[i].transform.position = curSlot.transform.position + new Vector3(xOffset * curSlot.transform.localScale.x, 0,0) + new Vector3(0f, yOffset, 0f);
                   if(i == 1 && GeneralStats.currentZone.content == 0 && GeneralStats.SlotsUnlocked() == 1){
@@ -42,7 +42,7 @@ public class BoxCatsHUD : MonoBehaviour
 
     public void OpenPopup(int slot)
     {
-        if(UIController.uiState == UIState.Map){
+        if(UIController.uiState == UIState.Main){
           MelvovexAudio.WEvent("popup");
           PopupPool.Instance.ReusePopup<BoxPopup>().Prepare(slot);
         }

@@ -3,7 +3,6 @@ using UnityEngine.EventSystems;
 
 using DG.Tweening;
 
-using GameEntityData;
 
 using UnityEngine.UI;
 
@@ -35,7 +34,7 @@ public class CatScroller : ScrollRect, IPointerUpHandler {
 
         itemPressedCopy = null;
 
-        if(eventData.pointerId < 1 && GeneralStats.tutorialPhase.content != Tutorial.Phase.Start) {
+        if(eventData.pointerId < 1 && GeneralStats.tutorialPhase.content != (int)Tutorial.TutorialPhases.Start) {
             locationIndex = CalculateNearestBoatSlot(eventData.position);//This method just give us the index of the nearest slot, but then we can only use if the distance is not too far away.
 
             if(locationIndex != -1 && GameControl.instance.boat.slots[locationIndex].cat != null) {

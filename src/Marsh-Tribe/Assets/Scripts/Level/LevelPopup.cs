@@ -57,7 +57,7 @@ public class LevelPopup : Popup
         if (delay < 0)
         {
 
-            WoloAudio.WEvent("button", 0, 1, 1);
+            MelvovexAudio.WEvent("button", 0, 1, 1);
             UIController.instance.ClosedMenu();
             switch(state)
             {
@@ -83,9 +83,9 @@ public class LevelPopup : Popup
 
     void Start(){
 
-        WoloAudio.WEvent("open_gacha", 0, 1, 1);
-        WoloAudio.WEvent("open_gacha_wee", 0, 1, 1);
-        WoloAudio.WEvent("open_gacha_new", 0, 1, 1);
+        MelvovexAudio.WEvent("open_gacha", 0, 1, 1);
+        MelvovexAudio.WEvent("open_gacha_wee", 0, 1, 1);
+        MelvovexAudio.WEvent("open_gacha_new", 0, 1, 1);
     }
 
     public override void Update()
@@ -97,7 +97,7 @@ public class LevelPopup : Popup
 
     public void Zone(int level){
 
-        WoloAudio.WEvent("new_zone_popup", 0, 1, 1);
+        MelvovexAudio.WEvent("new_zone_popup", 0, 1, 1);
         state = State.Zone;
         map.alpha = 1;
         currency.alpha = 0;
@@ -117,7 +117,7 @@ public class LevelPopup : Popup
 
     public void Currency(int type, int level, int qty){
 
-        WoloAudio.WEvent("lvl_popup", 0, 1, 1);
+        MelvovexAudio.WEvent("lvl_popup", 0, 1, 1);
 
         state = State.Currency;
         map.alpha = 0;

@@ -12,7 +12,9 @@ public class MetaCategory : ScriptableObject
         Jobs = 3,
         Food = 2,
         Civilizations = 4,
-        Special = 5
+        Special = 5,
+        Sweaters = Jobs,
+        SpecialEdition = Civilizations
     }
 
 

@@ -25,12 +25,17 @@ public class SlotMeta
     public enum SlotState
     {
 
+        Unknown = -1,
         Empty,
         Idle,
+        Paused,
+        Sick,
         Hungry = 4,
         Bored,
         Dirty,
-        Sleepy
+        Sleepy,
+        Free = Empty,
+        Happy = Idle
     }
 
     new public bool hasRelic {

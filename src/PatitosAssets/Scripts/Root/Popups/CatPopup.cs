@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using LitJson;
 
 public class CatPopup : Popup
 {
@@ -89,7 +88,7 @@ public class CatPopup : Popup
             onClosed = null;
         }
 
-        WoloAudio.WEvent("button");
+        MelvovexAudio.WEvent("button");
         UIController.UnRegisterCoinsController(canvas);
         Tutorial.instance.CatPopupClosed();
         UIController.instance.ClosedMenu();
@@ -333,7 +332,7 @@ public class CatPopup : Popup
                 socialButtonBaseImage.color = socialButtonBackgorundColors[0];
                 socialButtonText.text = Localization.GetText("achievement_cats_skins", 17);//* instagram
                 socialButton.onClick.AddListener(delegate () {
-                    WoloAudio.WEvent("button");
+                    MelvovexAudio.WEvent("button");
                     SocialManager.UrlClick("instagram");
                 });
                 break;
@@ -342,7 +341,7 @@ public class CatPopup : Popup
                 socialButtonBaseImage.color = socialButtonBackgorundColors[1];
                 socialButtonText.text = Localization.GetText("achievement_cats_skins", 16);//* facebook
                 socialButton.onClick.AddListener(delegate () {
-                    WoloAudio.WEvent("button");
+                    MelvovexAudio.WEvent("button");
                     SocialManager.UrlClick("facebook");
                 });
                 break;
@@ -351,7 +350,7 @@ public class CatPopup : Popup
                 socialButtonBaseImage.color = socialButtonBackgorundColors[2];
                 socialButtonText.text = Localization.GetText("achievement_cats_skins", 17);//* twitter
                 socialButton.onClick.AddListener(delegate () {
-                    WoloAudio.WEvent("button");
+                    MelvovexAudio.WEvent("button");
                     SocialManager.UrlClick("twitter");
                 });
                 break;
@@ -360,7 +359,7 @@ public class CatPopup : Popup
                 socialButtonBaseImage.color = socialButtonBackgorundColors[4];
                 socialButtonText.text = Localization.GetText("achievement_cats_skins", 18);//* video
                 socialButton.onClick.AddListener(delegate () {
-                    WoloAudio.WEvent("button");
+                    MelvovexAudio.WEvent("button");
                     SocialManager.UrlClick("youtube");
                 });
                 break;
@@ -406,20 +405,20 @@ public class CatPopup : Popup
             confeti.gameObject.SetActive(true);
             if (!avoidSfx)
             {
-                WoloAudio.WEvent("open_gacha");
-                WoloAudio.WEvent("open_gacha_wee");
-                WoloAudio.WEvent("open_gacha_new");
+                MelvovexAudio.WEvent("open_gacha");
+                MelvovexAudio.WEvent("open_gacha_wee");
+                MelvovexAudio.WEvent("open_gacha_new");
             }
         }
         else
         {
             if (!avoidSfx)
             {
-                WoloAudio.WEvent("open_gacha_repeat");
+                MelvovexAudio.WEvent("open_gacha_repeat");
             }
             else
             {
-                WoloAudio.WEvent("popup");
+                MelvovexAudio.WEvent("popup");
             }
 
             if (confeti.gameObject.activeSelf)
@@ -445,7 +444,7 @@ public class CatPopup : Popup
 
     public void Share()
     {
-        WoloAudio.WEvent("button");
+        MelvovexAudio.WEvent("button");
         QuestNotification.instance.FastHideNotification();
         if (newCat == true && DailySystem.shareDone.content == false)
         {
@@ -498,7 +497,7 @@ public class CatPopup : Popup
             else
             {
                 UIController.instance.queue.Add(()=>{
-                    WoloAudio.WEvent("popup");
+                    MelvovexAudio.WEvent("popup");
                     PopupPool.Instance.ReusePopup<FishingPopup>().HardMoney(1);
                 });
             }
@@ -513,7 +512,7 @@ public class CatPopup : Popup
 
     public void Collection()
     {
-        WoloAudio.WEvent("button");
+        MelvovexAudio.WEvent("button");
         UIController.instance.ClosedMenu();
         UIController.instance.ChangeState(UIState.MenuFullScreen);
         GameObject.Instantiate(closetMenu);

@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using System;
-using ClickableEvents;
 
 public static class SocialManager
 {

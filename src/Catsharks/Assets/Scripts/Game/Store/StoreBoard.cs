@@ -52,7 +52,7 @@ public class StoreBoard : Interface
     {
         if (popup.activeSelf == false)
         {
-            WoloAudio.WEvent("button");
+            MelvovexAudio.WEvent("button");
             foreach(UnityEvent callback in callbackList)
                 callback.Invoke();
 
@@ -63,7 +63,7 @@ public class StoreBoard : Interface
         }
         else
         {
-            WoloAudio.WEvent("button");
+            MelvovexAudio.WEvent("button");
             popup.SetActive(false);
         }
     }
@@ -99,7 +99,7 @@ public class StoreBoard : Interface
 
     public void BuyShells(int i)
     {
-        WoloAudio.WEvent("button");
+        MelvovexAudio.WEvent("button");
         Purchases.instance.BuyStars(i);
     }
 
@@ -112,8 +112,8 @@ public class StoreBoard : Interface
     {
         if (GeneralStats.wood.content >= woodCost)
         {
-            WoloAudio.WEvent("button");
-            WoloAudio.WEvent("popup");
+            MelvovexAudio.WEvent("button");
+            MelvovexAudio.WEvent("popup");
             popup.SetActive(true);
             woodsPopupItems.SetActive(true);
             shellsPopupItems.SetActive(false);
@@ -126,8 +126,8 @@ public class StoreBoard : Interface
     {
         if (GeneralStats.hardCoins.content >= hardCost)
         {
-            WoloAudio.WEvent("button");
-            WoloAudio.WEvent("popup");
+            MelvovexAudio.WEvent("button");
+            MelvovexAudio.WEvent("popup");
             popup.SetActive(true);
             woodsPopupItems.SetActive(false);
             shellsPopupItems.SetActive(true);
@@ -168,7 +168,7 @@ public class StoreBoard : Interface
             GeneralStats.AddHard(-25);
         }
 
-        WoloAudio.WEvent("buy");
+        MelvovexAudio.WEvent("buy");
 
         shellsText.color = (GeneralStats.hardCoins.content < hardCost) ? redTextColor : Color.white;
         woodsText.color = (GeneralStats.wood.content < woodCost) ? redTextColor : Color.white;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ClickableEvents;
 using UnityEngine.UI;
 
 public class UpgradePanel : MonoBehaviour
@@ -252,7 +251,7 @@ public class UpgradePanel : MonoBehaviour
 
             if (upgradeAvailable)
             {
-                WoloAudio.WEvent("buy");
+                MelvovexAudio.WEvent("buy");
                 Tutorial.instance.BoatUpgrading();
                 GeneralStats.AddWood(-GameControl.instance.boat.meta.r_woodCosts[GameControl.instance.boat.meta.state.content].content);
                 GeneralStats.AddCoins(-GameControl.instance.boat.meta.r_coinCosts[GameControl.instance.boat.meta.state.content].content);
@@ -262,7 +261,7 @@ public class UpgradePanel : MonoBehaviour
             }
             else
             {
-                WoloAudio.WEvent("button");
+                MelvovexAudio.WEvent("button");
 
                 UnityEngine.Events.UnityEvent _callback = new UnityEngine.Events.UnityEvent();
                 _callback.AddListener(UpdateLvl);
@@ -285,7 +284,7 @@ public class UpgradePanel : MonoBehaviour
 
     public void EquipButton()
     {
-        WoloAudio.WEvent("button");
+        MelvovexAudio.WEvent("button");
         GameControl.instance.boat.meta.equipedState.SetValue(actualLvl, false);
         GameControl.instance.ChangeBoat(GameControl.instance.boat.meta, actualLvl);
         GameControl.instance.boat.FillWithFreeCats();

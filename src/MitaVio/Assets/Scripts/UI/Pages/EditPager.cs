@@ -421,7 +421,7 @@ public class EditPager : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDra
         {
             if (categoryIndex != currentCategory && GeneralStats.tutorialPhase.content != 9)
             {
-                WoloAudio.WEvent("button");
+                MelvovexAudio.WEvent("button");
                 CategorySelectionIconPressed(categoryIndex);
             }
         }
@@ -683,7 +683,7 @@ public class EditPager : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDra
         pageIndex = Mathf.Clamp(pageIndex, 0, metaPagesCount - 1);
         if (realPageIndex == pageIndex)
         {
-            WoloAudio.WEvent("swipe");
+            MelvovexAudio.WEvent("swipe");
         }
         currentMetaPage = pageIndex;
 

@@ -115,12 +115,12 @@ public class Market : Interface {
 	}
 
 	public static void LoadPrefs () {
-		lastZone = new PrefInt ("lastZone", Pref.MergeType.Local);
-		lastBoat = new PrefInt ("lastBoat", Pref.MergeType.Local);
+		lastZone = new PrefInt ("lastZone", Pref.MergeType.Local, 0);
+		lastBoat = new PrefInt ("lastBoat", Pref.MergeType.Local, 0);
 		packID = new PrefInt ("packID", Pref.MergeType.Local, -1);
 		timePack = new PrefLong ("timePack", Pref.MergeType.Local, -1);
 		dailyProductsID = new PrefIntArray ("dailyProductsID", Pref.MergeType.Local, -1, 3);
-		shellsExchangeProduct = new PrefInt ("shellsExchangeProduct", Pref.MergeType.Local);
+		shellsExchangeProduct = new PrefInt ("shellsExchangeProduct", Pref.MergeType.Local, 0);
 		startingShells = new PrefInt ("startingShells", Pref.MergeType.Local, GeneralStats.hardCoins.content);
 		seenMarketPack = new PrefBool ("seenMarketPack", Pref.MergeType.Local, true);
 
@@ -398,7 +398,7 @@ public class Market : Interface {
 
 	public void QuestButton (int _index) {
 		if (DailySystem.QuestFinished (_index) && !DailySystem.QuestCollected (_index)) {
-			WoloAudio.WEvent ("button");
+			MelvovexAudio.WEvent ("button");
 			DailySystem.instance.ApplyRewardQuest (_index);
 			Refresh ();
 		}
@@ -607,7 +607,7 @@ public class Market : Interface {
 
 			if ((int)(wheel.localRotation.eulerAngles.z / 36.0f) != lastClick) {
 				lastClick = (int)(wheel.localRotation.eulerAngles.z / 36.0f);
-				WoloAudio.WEvent ("collect_material");
+				MelvovexAudio.WEvent ("collect_material");
 			}
 
 			if (t > 0.9995f && !lastSound) {
@@ -671,7 +671,7 @@ public class Market : Interface {
 			if (popup.activeSelf)
 				popup.SetActive (false);
 			else {
-				WoloAudio.WEvent ("button");
+				MelvovexAudio.WEvent ("button");
 				for (int i = 0; i < callbackList.Count; i++) {
 					callbackList [i].Invoke ();
 				}
@@ -808,7 +808,7 @@ public class Market : Interface {
 			GeneralStats.AddWood (r_wood1.content * GeneralStats.NPCsMultiplier());
 			UIController.instance.coinsController.BlockCoinRefresh (2);
 			wheelStop = delegate { 
-				WoloAudio.WEvent ("popup");
+				MelvovexAudio.WEvent ("popup");
 				var popup = PopupPool.Instance.ReusePopup<FishingPopup> ();
 				popup.Wood (r_wood1.content * GeneralStats.NPCsMultiplier(), FishingPopup.RewardLocation.Spin);
 				popup.ForceOrder (canvas.sortingOrder + 100, canvas.sortingLayerName);
@@ -819,7 +819,7 @@ public class Market : Interface {
 			GeneralStats.AddHard (r_shells.content);
 			UIController.instance.coinsController.BlockCoinRefresh (0);
 			wheelStop = delegate { 
-				WoloAudio.WEvent ("popup");
+				MelvovexAudio.WEvent ("popup");
 				var popup = PopupPool.Instance.ReusePopup<FishingPopup> ();
 				popup.HardMoney (r_shells.content);
 				popup.ForceOrder (canvas.sortingOrder + 100, canvas.sortingLayerName);
@@ -830,7 +830,7 @@ public class Market : Interface {
 			GeneralStats.AddCoins (r_coins1.content * GeneralStats.NPCsMultiplier());
 			UIController.instance.coinsController.BlockCoinRefresh (1);
 			wheelStop = delegate { 
-				WoloAudio.WEvent ("popup");
+				MelvovexAudio.WEvent ("popup");
 				var popup = PopupPool.Instance.ReusePopup<FishingPopup> ();
 				popup.ForceOrder (canvas.sortingOrder + 100, canvas.sortingLayerName);
 				popup.Money (r_coins1.content * GeneralStats.NPCsMultiplier (), FishingPopup.RewardLocation.Spin);
@@ -840,7 +840,7 @@ public class Market : Interface {
 		case 3:
 			Fishing.baitsQty.prefs [1].SetValue (Fishing.baitsQty.prefs [1].content + r_bait1.content);
 			wheelStop = delegate {
-				WoloAudio.WEvent ("popup");
+				MelvovexAudio.WEvent ("popup");
 				var popup = PopupPool.Instance.ReusePopup<FishingPopup> ();
 				popup.ForceOrder (canvas.sortingOrder + 100, canvas.sortingLayerName);
 				popup.Bait (r_bait1.content, 1);
@@ -850,7 +850,7 @@ public class Market : Interface {
 			GeneralStats.AddWood (r_wood2.content * GeneralStats.NPCsMultiplier());
 			UIController.instance.coinsController.BlockCoinRefresh (2);
 			wheelStop = delegate { 
-				WoloAudio.WEvent ("popup");
+				MelvovexAudio.WEvent ("popup");
 				var popup = PopupPool.Instance.ReusePopup<FishingPopup> ();
 				popup.ForceOrder (canvas.sortingOrder + 100, canvas.sortingLayerName);
 				popup.Wood (r_wood2.content * GeneralStats.NPCsMultiplier (), FishingPopup.RewardLocation.Spin);
@@ -861,7 +861,7 @@ public class Market : Interface {
 			GeneralStats.AddCoins (r_coins2.content * GeneralStats.NPCsMultiplier());
 			UIController.instance.coinsController.BlockCoinRefresh (1);
 			wheelStop = delegate { 
-				WoloAudio.WEvent ("popup");
+				MelvovexAudio.WEvent ("popup");
 				var popup = PopupPool.Instance.ReusePopup<FishingPopup> ();
 				popup.ForceOrder (canvas.sortingOrder + 100, canvas.sortingLayerName);
 				popup.Money (r_coins2.content * GeneralStats.NPCsMultiplier (), FishingPopup.RewardLocation.Spin);
@@ -871,7 +871,7 @@ public class Market : Interface {
 		case 6:
 			Fishing.baitsQty.prefs [0].SetValue (Fishing.baitsQty.prefs [0].content + r_bait2.content);
 			wheelStop = delegate {
-				WoloAudio.WEvent ("popup");
+				MelvovexAudio.WEvent ("popup");
 				var popup = PopupPool.Instance.ReusePopup<FishingPopup> ();
 				popup.ForceOrder (canvas.sortingOrder + 100, canvas.sortingLayerName);
 				popup.Bait (r_bait2.content, 0);
@@ -881,7 +881,7 @@ public class Market : Interface {
 			GeneralStats.AddWood (r_wood3.content * GeneralStats.NPCsMultiplier());
 			UIController.instance.coinsController.BlockCoinRefresh (2);
 			wheelStop = delegate { 
-				WoloAudio.WEvent ("popup");
+				MelvovexAudio.WEvent ("popup");
 				var popup = PopupPool.Instance.ReusePopup<FishingPopup> ();
 				popup.ForceOrder (canvas.sortingOrder + 100, canvas.sortingLayerName);
 				popup.Wood (r_wood3.content * GeneralStats.NPCsMultiplier (), FishingPopup.RewardLocation.Spin);
@@ -892,7 +892,7 @@ public class Market : Interface {
 			GeneralStats.AddCoins (r_coins3.content * GeneralStats.NPCsMultiplier());
 			UIController.instance.coinsController.BlockCoinRefresh (1);
 			wheelStop = delegate { 
-				WoloAudio.WEvent ("popup");
+				MelvovexAudio.WEvent ("popup");
 				var popup = PopupPool.Instance.ReusePopup<FishingPopup> ();
 				popup.ForceOrder (canvas.sortingOrder + 100, canvas.sortingLayerName);
 				popup.Money (r_coins3.content * GeneralStats.NPCsMultiplier (), FishingPopup.RewardLocation.Spin);
@@ -902,7 +902,7 @@ public class Market : Interface {
 		case 9:
 			Fishing.baitsQty.prefs [2].SetValue (Fishing.baitsQty.prefs [2].content + r_bait3.content);
 			wheelStop = delegate {
-				WoloAudio.WEvent ("popup");
+				MelvovexAudio.WEvent ("popup");
 				var popup = PopupPool.Instance.ReusePopup<FishingPopup> ();
 				popup.ForceOrder (canvas.sortingOrder + 100, canvas.sortingLayerName);
 				popup.Bait (r_bait3.content, 2);

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using LitJson;
 using DG.Tweening;
 using Belnoren;
 

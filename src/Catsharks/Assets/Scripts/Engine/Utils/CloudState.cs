@@ -1,0 +1,2 @@
+// The cloud save's state as SocialManager.GetCloudState reports it.
+public enum CloudState { AllOk, NoInternet, Error, NoGameCenter }

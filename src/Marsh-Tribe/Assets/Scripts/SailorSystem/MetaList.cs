@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class MetaList : ScriptableObject
+{
+
+    public Meta[] allMetas;
+    public int extraInfo;
+}

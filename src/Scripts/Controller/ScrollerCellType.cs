@@ -1,0 +1,2 @@
+// What a ScrollerCell shows (set from its meta by the page fillers).
+public enum ScrollerCellType { Blank, Cat, Skin }

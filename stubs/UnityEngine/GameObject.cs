@@ -1,0 +1,89 @@
+// Stand-in for UnityEngine.GameObject: components, active state, tags, lookup by name/tag.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public sealed class GameObject : Object
+	{
+		internal readonly List<Component> m_comps = new List<Component>();
+		internal Transform m_transform;
+		internal bool m_active = true, m_asset, m_keep;
+		public string tag = "Untagged";
+		public int layer;
+
+		public GameObject() : this("New Game Object") { }
+		public GameObject(string name, params Type[] components)
+		{
+			this.name = name;
+			m_transform = new Transform { m_go = this };
+			m_comps.Add(m_transform);
+			Engine.objects.Add(this);
+			foreach (var t in components) AddComponent(t);
+		}
+
+		public Transform transform => m_transform;
+		public GameObject gameObject => this;
+		public bool activeSelf => m_active;
+		public bool activeInHierarchy => m_active && (m_transform.m_parent is null || m_transform.m_parent.m_go.activeInHierarchy);
+		internal bool isAsset => m_transform.root.m_go.m_asset;
+		public bool CompareTag(string t) => tag == t;
+
+		public void SetActive(bool value)
+		{
+			if (m_active == value) return;
+			m_active = value;
+			Engine.Refresh(this);
+		}
+
+		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+		public Component AddComponent(Type type)
+		{
+			if (typeof(Transform).IsAssignableFrom(type))
+			{
+				if (type == typeof(RectTransform) && !(m_transform is RectTransform)) RectTransform.Upgrade(this);
+				return m_transform;
+			}
+			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
+				foreach (var q in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
+					if (q != null && GetComponent(q) is null) AddComponent(q);
+			var c = (Component)Activator.CreateInstance(type, true);
+			c.m_go = this;
+			m_comps.Add(c);
+			Engine.Added(c);
+			return c;
+		}
+
+		public T GetComponent<T>() { foreach (var c in m_comps) if (c is T t) return t; return default; }
+		public Component GetComponent(Type type) { foreach (var c in m_comps) if (type.IsInstanceOfType(c)) return c; return null; }
+		public T[] GetComponents<T>() => m_comps.OfType<T>().ToArray();
+		public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+		{
+			var l = new List<T>();
+			Collect(this, l, includeInactive);
+			return l.ToArray();
+		}
+		static void Collect<T>(GameObject g, List<T> l, bool all)
+		{
+			if (!all && !g.activeInHierarchy) return;
+			l.AddRange(g.m_comps.OfType<T>());
+			foreach (var ch in g.m_transform.m_children) Collect(ch.m_go, l, all);
+		}
+		public T GetComponentInParent<T>()
+		{
+			for (var t = m_transform; t != null; t = t.m_parent)
+			{
+				var c = t.m_go.GetComponent<T>();
+				if (c != null) return c;
+			}
+			return default;
+		}
+
+		public static GameObject Find(string name) => Engine.objects.FirstOrDefault(g => !g.m_destroyed && !g.isAsset && g.activeInHierarchy && g.name == name);
+		public static GameObject FindGameObjectWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
+		public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
+		public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.objects.Where(g => !g.m_destroyed && !g.isAsset && g.activeInHierarchy && g.tag == tag).ToArray();
+	}
+}

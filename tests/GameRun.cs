@@ -1,0 +1,102 @@
+// A run of the start in a load context of its own, so each test has the game's statics fresh.
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Loader;
+using Newtonsoft.Json.Linq;
+
+namespace Tests
+{
+	public sealed class GameRun : IDisposable
+	{
+		private static readonly string bin = Path.GetDirectoryName(typeof(GameRun).Assembly.Location);
+
+		private sealed class Context : AssemblyLoadContext
+		{
+			public Context() : base(true) { }
+			protected override Assembly Load(AssemblyName _name)
+			{
+				string path = Path.Combine(bin, _name.Name + ".dll");
+				return _name.Name != "Newtonsoft.Json" && File.Exists(path) ? LoadFromAssemblyPath(path) : null;
+			}
+		}
+
+		public readonly string dir;
+		public readonly StringWriter output = new StringWriter();
+		private readonly Context context = new Context();
+		private readonly Assembly player, game, stubs;
+		private readonly object session;
+		private bool quit;
+
+		// A new run on the save folder _dir (a fresh one when null)
+		public GameRun(string _dir = null)
+		{
+			dir = _dir ?? Path.Combine(Path.GetTempPath(), "catgame-" + Guid.NewGuid().ToString("N"));
+			player = context.LoadFromAssemblyPath(Path.Combine(bin, "Player.dll"));
+			game = context.LoadFromAssemblyPath(Path.Combine(bin, "Game.dll"));
+			stubs = context.LoadFromAssemblyPath(Path.Combine(bin, "Stubs.dll"));
+			stubs.GetType("UnityEngine.Engine").GetField("log").SetValue(null, output);
+			session = Activator.CreateInstance(player.GetType("Player.Session"), dir, output);
+		}
+
+		// Input lines, as on the start's standard input
+		public string Do(params string[] _lines)
+		{
+			int start = output.ToString().Length;
+			foreach (string line in _lines) session.GetType().GetMethod("Do").Invoke(session, new object[] { line });
+			return output.ToString().Substring(start);
+		}
+
+		public string Log { get { return output.ToString(); } }
+
+		public Type Type(string _name)
+		{
+			return (Type)player.GetType("Player.Session").GetMethod("FindType").Invoke(null, new object[] { _name });
+		}
+
+		// A static member, or a member of the active object of that type: "UIController.uiState"
+		public object Get(string _path)
+		{
+			int dot = _path.LastIndexOf('.');
+			Type type = Type(_path.Substring(0, dot));
+			string name = _path.Substring(dot + 1);
+			const BindingFlags all = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance | BindingFlags.FlattenHierarchy;
+			MemberInfo member = type.GetMember(name, all).First();
+			object target = null;
+			bool isStatic = member is FieldInfo f ? f.IsStatic : ((PropertyInfo)member).GetGetMethod(true).IsStatic;
+			if (!isStatic) target = stubs.GetType("UnityEngine.Object").GetMethod("FindObjectOfType", new[] { typeof(Type) }).Invoke(null, new object[] { type });
+			return member is FieldInfo field ? field.GetValue(target) : ((PropertyInfo)member).GetValue(target);
+		}
+
+		// Calls a static method, as only a test may (e.g. the billing stand-in's completion)
+		public object CallStatic(string _path, params object[] _args)
+		{
+			int dot = _path.LastIndexOf('.');
+			Type type = Type(_path.Substring(0, dot)) ?? stubs.GetType(_path.Substring(0, dot));
+			return type.GetMethod(_path.Substring(dot + 1)).Invoke(null, _args);
+		}
+
+		// The saved prefs (after a quit, or a save of the game)
+		public JObject Prefs
+		{
+			get
+			{
+				string file = Path.Combine(dir, "playerprefs.json");
+				return File.Exists(file) ? JObject.Parse(File.ReadAllText(file)) : new JObject();
+			}
+		}
+
+		public void Quit()
+		{
+			if (quit) return;
+			quit = true;
+			session.GetType().GetMethod("Quit").Invoke(session, null);
+		}
+
+		public void Dispose()
+		{
+			Quit();
+		}
+	}
+}
