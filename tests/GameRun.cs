@@ -74,7 +74,20 @@ namespace Tests
 		{
 			int dot = _path.LastIndexOf('.');
 			Type type = Type(_path.Substring(0, dot)) ?? stubs.GetType(_path.Substring(0, dot));
-			return type.GetMethod(_path.Substring(dot + 1)).Invoke(null, _args);
+			string name = _path.Substring(dot + 1);
+			MethodInfo method = type.GetMethods().First(m => m.Name == name && m.GetParameters().Length >= _args.Length
+				&& m.GetParameters().Select((p, i) => i >= _args.Length ? p.IsOptional : p.ParameterType.IsInstanceOfType(_args[i])).All(ok => ok));
+			object[] values = method.GetParameters().Select((p, i) => i < _args.Length ? _args[i] : p.DefaultValue).ToArray();
+			return method.Invoke(null, values);
+		}
+
+		// A member of an object of the game: field or property
+		public static object Member(object _target, string _name)
+		{
+			const BindingFlags all = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
+			Type type = _target.GetType();
+			FieldInfo field = type.GetField(_name, all);
+			return field != null ? field.GetValue(_target) : type.GetProperty(_name, all).GetValue(_target);
 		}
 
 		// The saved prefs (after a quit, or a save of the game)

@@ -48,12 +48,16 @@ namespace UnityEngine
 			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
 				foreach (var q in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
 					if (q != null && GetComponent(q) is null) AddComponent(q);
-			var c = (Component)Activator.CreateInstance(type, true);
+			var c = Create(type);
 			c.m_go = this;
 			m_comps.Add(c);
 			Engine.Added(c);
 			return c;
 		}
+
+		// Like Unity: the parameterless constructor when there is one, else an object with its fields unset
+		internal static Component Create(Type type) => (Component)(type.GetConstructor(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+			? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type));
 
 		public T GetComponent<T>() { foreach (var c in m_comps) if (c is T t) return t; return default; }
 		public Component GetComponent(Type type) { foreach (var c in m_comps) if (type.IsInstanceOfType(c)) return c; return null; }

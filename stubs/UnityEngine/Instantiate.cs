@@ -55,7 +55,7 @@ namespace UnityEngine
 			foreach (var c in src.m_comps)
 			{
 				if (c is Transform) continue;
-				var n = (Component)Activator.CreateInstance(c.GetType(), true);
+				var n = GameObject.Create(c.GetType());
 				n.m_go = g;
 				g.m_comps.Add(n);
 				map[c] = n;

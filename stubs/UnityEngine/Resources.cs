@@ -112,7 +112,8 @@ namespace UnityEngine
 		internal static Type FindType(string name)
 		{
 			if (s_types.TryGetValue(name, out var t)) return t;
-			foreach (var a in AppDomain.CurrentDomain.GetAssemblies())
+			// the assemblies loaded beside this one (a test may run several games, each in a load context of its own)
+			foreach (var a in System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(Resources).Assembly).Assemblies)
 			{
 				Type[] types;
 				try { types = a.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(x => x != null).ToArray(); }

@@ -304,7 +304,7 @@ public class Purchases : MonoBehaviour, IStoreListener
                 _wood = GeneralStats.zoneMetas[Market.lastZone.content].boat.r_woodCosts[Market.lastBoat.content].content * 2;
                 GeneralStats.AddWood(_wood);
                 _any = true;
-                StaticAnalytics.PurchasedWoodPack(_coin, e);
+                StaticAnalytics.PurchasedWoodPack(_wood, e);
                 UIController.instance.queue.Add(delegate
                 {
                     MelvovexAudio.WEvent("popup", 0, 1, 1);
