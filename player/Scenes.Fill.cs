@@ -11,8 +11,8 @@ namespace Player
 	{
 		static readonly Assembly engine = typeof(Engine).Assembly;
 
-		// length of an engine-typed array that the scene leaves to the filler (the code indexes up to 8 zones, 10 digits)
-		const int blankCount = 10;
+		// length of an engine-typed array that the scene leaves to the filler (the code indexes up to 8 zones, 10 digits, 15 quest types)
+		const int blankCount = 16;
 
 		// A prefab (an asset out of the scene, not loaded through Resources) with the component T
 		public static T Asset<T>(string _name) where T : Component
@@ -20,9 +20,14 @@ namespace Player
 			return Engine.NewPrefab(_name).AddComponent<T>();
 		}
 
-		// Every serialized field of the component still empty gets its blank (see Blank)
-		public static T Fill<T>(T _component) where T : Component
+		// Every serialized field of the component still empty gets its blank (see Blank); the arrays named get _count blanks
+		public static T Fill<T>(T _component, int _count = blankCount, params string[] _arrays) where T : Component
 		{
+			foreach (string name in _arrays)
+			{
+				FieldInfo field = _component.GetType().GetField(name);
+				field.SetValue(_component, Blank(field.FieldType, name, _component.transform, 0, _count));
+			}
 			FillFields(_component, _component.transform, 0);
 			return _component;
 		}
@@ -55,10 +60,14 @@ namespace Player
 			{
 				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
+					// a field hidden from the inspector holds only what Unity makes by itself: "", empty arrays and lists, plain objects
+					bool hidden = field.IsDefined(typeof(HideInInspector), true);
 					if (!(field.IsPublic || field.IsDefined(typeof(SerializeField), true)) || field.IsInitOnly || field.IsNotSerialized
-						|| field.IsDefined(typeof(HideInInspector), true) || field.GetValue(_target) != null) continue;
-					object value = Blank(field.FieldType, field.Name, _owner, _depth);
-					if (value != null) field.SetValue(_target, value);
+						|| (hidden && typeof(UnityEngine.Object).IsAssignableFrom(field.FieldType))) continue;
+					object value = field.GetValue(_target);
+					if (value is Array array && array.Length > 0 && array.GetValue(0) == null && !hidden)
+						for (int i = 0; i < array.Length; i++) array.SetValue(Blank(array.GetType().GetElementType(), field.Name + i, _owner, _depth), i);
+					else if (value == null && (value = Blank(field.FieldType, field.Name, _owner, _depth, hidden ? 0 : blankCount)) != null) field.SetValue(_target, value);
 				}
 			}
 		}
@@ -72,7 +81,7 @@ namespace Player
 
 		// The blank of a field: a child object carrying the engine component, a nameless asset (sprite, material...),
 		// an array of blankCount of them (or empty for the game's own types, which the scene sets by hand)
-		static object Blank(Type _type, string _name, Transform _owner, int _depth)
+		static object Blank(Type _type, string _name, Transform _owner, int _depth, int _count = blankCount)
 		{
 			if (_type == typeof(string)) return "";
 			if (_type == typeof(AnimationCurve)) return Linear();
@@ -82,7 +91,7 @@ namespace Player
 				Type element = _type.GetElementType();
 				if (!Serialized(element)) return null;
 				bool blank = element.IsValueType ? element.Assembly == engine || element.IsPrimitive : element.Assembly == engine || element == typeof(GameObject);
-				Array array = Array.CreateInstance(element, blank ? blankCount : 0);
+				Array array = Array.CreateInstance(element, blank ? _count : 0);
 				for (int i = 0; i < array.Length && !element.IsValueType; i++) array.SetValue(Blank(element, _name + i, _owner, _depth), i);
 				return array.Length > 0 && !element.IsValueType && array.GetValue(0) == null ? Array.CreateInstance(element, 0) : array;
 			}

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 namespace Player
 {
@@ -13,7 +14,7 @@ namespace Player
 
 		// prefabs that the scene points at
 		static Market market;
-		static GameObject intro, boxCat;
+		static GameObject intro, boxCat, maniqui;
 		static MenuController mainMenu;
 		static GameObject editCatsMenu, editSkinsMenu, upgradeMenu, mapMenu, questMenu;
 		static List<PopupPool.Pool> popups;
@@ -25,8 +26,8 @@ namespace Player
 			skinList = Resources.Load<MetaList>("Data/skins");
 			world = Resources.Load<MetaList>("Data/world");
 
-			foreach (CatMeta cat in catList.allMetas) Fill(Prefab<Cat>("Cats/" + cat.name));
-			foreach (SkinMeta skin in skinList.allMetas) Fill(Prefab<Skin>("Skins/" + skin.name));
+			foreach (CatMeta cat in catList.allMetas) CatParts(Prefab<Cat>("Cats/" + cat.name));
+			foreach (Skin skin in skinList.allMetas.Select(m => Fill(Prefab<Skin>("Skins/" + m.name)))) skin.tailReplacer = Part<TailReplacerFX>(skin);
 			foreach (ZoneMeta zone in world.allMetas)
 			{
 				Zone z = Fill(Prefab<Zone>("Zones/" + zone.name));
@@ -35,6 +36,9 @@ namespace Player
 			}
 			Fill(Prefab<BubblePool>("Proto/BubblePool")).bubblePrefab = Fill(Asset<Bubble>("Bubble")).gameObject;
 			boxCat = Fill(Asset<BoxFX>("BoxCat")).gameObject;
+			Cat dummy = CatParts(Asset<Cat>("Maniqui"));
+			dummy.isManiqui = true;
+			maniqui = dummy.gameObject;
 			intro = Fill(Asset<IntroFX>("Intro")).gameObject;
 			market = MarketPrefab();
 
@@ -42,24 +46,76 @@ namespace Player
 			Popup<CatPopup>(); Popup<SkinPopup>(); Popup<SocialCatPopup>(); Popup<RelicPopup>(); Popup<FishingPopup>();
 			Popup<ResourcesPopup>(); Popup<BoxPopup>(); Popup<RatePopup>(); Popup<QuitPopUp>(); Popup<MapPopup>();
 			Popup<LevelPopup>(); Popup<SeasonPopup>(); Popup<SpecialEventPopup>();
+			BoxPopup box = popups.Select(p => p.prefab.GetComponent<BoxPopup>()).First(p => p != null);
+			box.boxController = Part<BoxFX>(box);
+			SocialCatPopup social = popups.Select(p => p.prefab.GetComponent<SocialCatPopup>()).First(p => p != null);
+			social.happyHopSkinMeta = Meta<SkinMeta>(skinList, 73);
+			social.kawaiiSkinMeta = Meta<SkinMeta>(skinList, 183);
+			social.kawaiiCatMeta = (CatMeta)catList.allMetas[0];
 
-			editCatsMenu = Fill(Asset<CatEditorController>("EditCatsMenu")).gameObject;
-			editSkinsMenu = Fill(Asset<SkinEditorController>("EditSkinsMenu")).gameObject;
+			CatEditorController catEditor = Fill(Asset<CatEditorController>("EditCatsMenu"));
+			catEditor.editPager = Part<EditPagerCats>(catEditor);
+			editCatsMenu = catEditor.gameObject;
+			SkinEditorController skinEditor = Fill(Asset<SkinEditorController>("EditSkinsMenu"));
+			skinEditor.editPager = Part<EditPagerSkins>(skinEditor);
+			editSkinsMenu = skinEditor.gameObject;
 			upgradeMenu = Fill(Asset<UpgradeController>("UpgradeMenu")).gameObject;
-			mapMenu = Fill(Asset<MapController>("MapMenu")).gameObject;
-			questMenu = Fill(Asset<QuestsBoard>("QuestMenu")).gameObject;
+			MapController map = Fill(Asset<MapController>("MapMenu"));
+			map.zones = Enumerable.Range(0, 8).Select(i => Part<MapZoneController>(map, "Zone" + i)).ToArray();
+			foreach (MapZoneController zone in map.zones) zone.mapController = map;
+			map.zoneUIs = Enumerable.Range(0, 8).Select(i => Part<MapZoneUI>(map, "ZoneUI" + i)).ToArray();
+			mapMenu = map.gameObject;
+			QuestsBoard quests = Fill(Asset<QuestsBoard>("QuestMenu"), 4, "quest2Icons", "quest3Icons");
+			quests.currentQuests = Enumerable.Range(0, 3).Select(i => Part<Quest>(quests, "Quest" + i)).ToArray();
+			quests.gelatina = Part<GelatinaStartFX>(quests);
+			questMenu = quests.gameObject;
 			mainMenu = Asset<MenuController>("MainMenu");
 			mainMenu.mapMenu = mapMenu;
 			mainMenu.questMenu = questMenu;
 			mainMenu.storeMenu = market.gameObject;
-			mainMenu.closetMenu = Fill(Asset<ClosetPager>("ClosetMenu")).gameObject;
-			mainMenu.relicMenu = Fill(Asset<RelicsPager1>("RelicMenu")).gameObject;
-			OptionsBoard options = Fill(Asset<OptionsBoard>("OptionsMenu"));
+			ClosetPager closet = Asset<ClosetPager>("ClosetMenu");
+			closet.closetCanvas = New<Canvas>("closetCanvas", closet.transform).gameObject;
+			Fill(closet);
+			closet.pageFillerClosetA = Part<PageFillerCostume>(closet, "PageA");
+			closet.pageFillerClosetB = Part<PageFillerCostume>(closet, "PageB");
+			mainMenu.closetMenu = closet.gameObject;
+			RelicsPager1 relics = Fill(Asset<RelicsPager1>("RelicMenu"));
+			relics.pageFillerRelicA = Part<PageFillerRelic>(relics, "PageA");
+			relics.pageFillerRelicB = Part<PageFillerRelic>(relics, "PageB");
+			mainMenu.relicMenu = relics.gameObject;
+			CreditsBoard credits = Asset<CreditsBoard>("Credits");
+			credits.creditsCanvas = credits.gameObject;
+			OptionsBoard options = Asset<OptionsBoard>("OptionsMenu");
+			options.creditsCanvas = Fill(credits).gameObject;
+			Fill(options);
+			options.sfxSliderButton = Part<SliderButton>(options, "Sfx");
+			options.musicSliderButton = Part<SliderButton>(options, "Music");
+			options.notificationsSliderButton = Part<SliderButton>(options, "Notifications");
+			options.GPASliderButton = Part<SliderButton>(options, "GPA");
+			options.languageSelectedLocalizedText = Fill(New<Text>("Language", options.transform).gameObject.AddComponent<LocalizedText>());
 			Fill(options.gameObject.AddComponent<Options>()).board = options;
 			mainMenu.optionsMenu = options.gameObject;
 			mainMenu.giftsMenu = Fill(Asset<GiftsBoard>("GiftsMenu")).gameObject;
-			mainMenu.catsClosetMenu = editCatsMenu;
+			mainMenu.catsClosetMenu = closet.gameObject;
 			Fill(mainMenu);
+		}
+
+		// A part of a prefab or scene object: a child that carries the component T, its fields filled
+		static T Part<T>(Component _owner, string _name = null) where T : Component
+		{
+			return Fill(New<T>(_name ?? typeof(T).Name, _owner.transform));
+		}
+
+		static Cat CatParts(Cat _cat)
+		{
+			Fill(_cat).tailReplacer = Part<TailReplacerFX>(_cat);
+			return _cat;
+		}
+
+		// The asset of the data list whose name is "<id>_..."
+		static T Meta<T>(MetaList _list, int _id) where T : Meta
+		{
+			return (T)_list.allMetas.First(m => m.name.StartsWith(_id + "_"));
 		}
 
 		// A boat at an upgrade level: one slot more each level, the dirt spots of its data
@@ -82,14 +138,20 @@ namespace Player
 		{
 			Market m = Asset<Market>("Market");
 			Transform t = m.transform;
+			m.topCat = CatParts(New<Cat>("TopCat", t));
 			m.prePlacedProducts = Enumerable.Range(0, 6).Select(i => Product<StoreProduct>(t, Purchases.shellsPrefix + i))
 				.Concat(Enumerable.Range(0, 3).Select(i => Product<StoreProduct>(t, "sailorcats.baits" + i))).ToArray();
 			// in the order of Market.ChangingProducts
-			m.changingProducts = new StoreProduct[] { Product<StoreProduct_DailyBaits>(t, "sailorcats.daily0"), Product<StoreProduct_Video>(t, "video"),
-				Product<StoreProduct_Skin>(t, "skin"), Product<StoreProduct_DailyBaits>(t, "sailorcats.daily1"),
+			StoreProduct_Skin skin = Product<StoreProduct_Skin>(t, "skin");
+			skin.maniqui = CatParts(New<Cat>("Maniqui", skin.transform));
+			m.changingProducts = new StoreProduct[] { Product<StoreProduct_DailyBaits>(t, "sailorcats.daily0"), Product<StoreProduct_Video>(t, "video"), skin, Product<StoreProduct_DailyBaits>(t, "sailorcats.daily1"),
 				Product<StoreProduct_DailyResources>(t, "sailorcats.daily2"), Product<StoreProduct_Free>(t, "free") };
 			m.packProducts = Enumerable.Range(1, 7).Select(i => { StoreProduct_Pack p = Product<StoreProduct_Pack>(t, "sailorcats.pack" + i); p.sku = p.productID; return p; }).ToArray();
-			return Fill(m);
+			m.popup = New<Transform>("popup", t).gameObject;
+			m.popup.SetActive(false);
+			// one of each for the daily quests and the three daily products
+			return Fill(m, 3, "dailySlots", "questDescriptions", "questProgressionText", "questProgressionBar", "questCheck", "questButtonBackground",
+				"questChestIcon", "questOpenChestIcon", "questButtonText", "questButton", "questBar", "questIcons");
 		}
 
 		static T Product<T>(Transform _market, string _id) where T : StoreProduct
@@ -107,7 +169,7 @@ namespace Player
 		// Scene "main": Director first (Start runs in creation order), then the other core objects
 		public static void BuildMain()
 		{
-			Director director = Fill(New<Director>("Director"));
+			Director director = New<Director>("Director");
 			director.relicList = relicList;
 			director.catList = catList;
 			director.skinList = skinList;
@@ -117,6 +179,7 @@ namespace Player
 			director.anim = intro;
 			director.eventSystem = New<EventSystem>("EventSystem").gameObject;
 			director.eventSystem.SetActive(false);
+			Fill(director);
 
 			Camera camera = New<Camera>("Main Camera");
 			camera.gameObject.tag = "MainCamera";
@@ -126,6 +189,7 @@ namespace Player
 			Fill(cameraController);
 
 			Fishing fishing = Fill(New<Fishing>("Fishing"));
+			fishing.boyaFX = Part<BoyaFX>(fishing);
 			fishing.baitButtons = Enumerable.Range(0, 3).Select(i => New<Transform>("Bait" + i, fishing.transform))
 				.Select((t, i) => Filled(new Fishing.BaitButton { baitType = (Fishing.BaitButton.BaitType)i, transform = t }, t)).ToArray();
 
@@ -133,7 +197,8 @@ namespace Player
 			control.fishing = fishing;
 			control.storeMenu = market.gameObject;
 			control.seasonalSkins = Resources.Load<MetaList>("Data/seasonal").allMetas.Cast<SkinMeta>().ToArray();
-			control.maniquiPrefab = Fill(Asset<Cat>("Maniqui")).gameObject;
+			control.maniquiPrefab = maniqui;
+			control.craftSmoke = Part<CraftSmokeFX>(control);
 			Fill(control);
 
 			CoinsController coins = New<CoinsController>("CoinsController");
@@ -152,17 +217,25 @@ namespace Player
 			ui.coinsControllerCanvas = coins.canvas;
 			ui.mainCamera = camera;
 			ui.canvas = ui.gameObject.AddComponent<Canvas>();
+			ui.flash = Part<FlashFX>(ui);
+			ui.lockedVeil = Part<LockedVeil>(ui);
+			ui.marker_p1 = Part<MarkerComponents>(ui, "Marker1");
+			ui.marker_p2 = Part<MarkerComponents>(ui, "Marker2");
+			ui.marker_p3 = Part<MarkerComponents>(ui, "Marker3");
+			ui.marker_shoal_p1 = Part<MarkerComponents>(ui, "MarkerShoal1");
+			ui.marker_shoal_p2 = Part<MarkerComponents>(ui, "MarkerShoal2");
+			ui.marker_shoal_p3 = Part<MarkerComponents>(ui, "MarkerShoal3");
 			Fill(ui);
 
 			PopupPool pool = New<PopupPool>("PopupPool");
 			pool.pools = popups;
 
-			Fill(New<BottleSlots>("BottleSlots"));
+			Fill(New<BottleSlots>("BottleSlots")).popup.SetActive(false);
 			Fill(New<BottleSystem>("BottleSystem"));
 			Fill(New<CatUIController>("CatUIController"));
 			Fill(New<CatExpressionsCentral>("CatExpressionsCentral"));
 			Fill(New<Tutorial>("Tutorial"));
-			Fill(New<NewTutorial>("NewTutorial"));
+			Fill(New<NewTutorial>("NewTutorial")).tutorialVeil.SetActive(false);
 			New<BackStackAndroid>("BackStackAndroid");
 			Fill(New<Veil>("Veil"));
 			Fill(New<QuestNotification>("QuestNotification")).questMenu = questMenu;
@@ -175,6 +248,11 @@ namespace Player
 			boxes.baseScale = 1f;
 			New<Purchases>("Purchases");
 			New<Analytics>("Analytics");
+			Fill(New<FishAnimsFX>("FishAnimsFX"));
+			Fill(New<CoinPool>("CoinPool"));
+			Fill(New<BackgroundPatusas>("BackgroundPatusas"));
+			New<HShare>("HShare");
+			New<HeightmapProcessorFX>("HeightmapProcessorFX");
 		}
 	}
 }
