@@ -10,7 +10,7 @@ namespace Player
 		{
 			Session session = new Session(_args.Length > 0 ? _args[0] : "./save", Console.Out);
 			string line;
-			while ((line = Console.ReadLine()) != null) session.Do(line);
+			while (!UnityEngine.Engine.quitRequested && (line = Console.ReadLine()) != null) session.Do(line); // Application.Quit ends the run
 			session.Quit();
 			return 0;
 		}

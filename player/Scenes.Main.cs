@@ -46,6 +46,7 @@ namespace Player
 			Popup<CatPopup>(); Popup<SkinPopup>(); Popup<SocialCatPopup>(); Popup<RelicPopup>(); Popup<FishingPopup>();
 			Popup<ResourcesPopup>(); Popup<BoxPopup>(); Popup<RatePopup>(); Popup<QuitPopUp>(); Popup<MapPopup>();
 			Popup<LevelPopup>(); Popup<SeasonPopup>(); Popup<SpecialEventPopup>();
+			VideoRewards();
 			BoxPopup box = popups.Select(p => p.prefab.GetComponent<BoxPopup>()).First(p => p != null);
 			box.boxController = Part<BoxFX>(box);
 			SocialCatPopup social = popups.Select(p => p.prefab.GetComponent<SocialCatPopup>()).First(p => p != null);
@@ -53,13 +54,10 @@ namespace Player
 			social.kawaiiSkinMeta = Meta<SkinMeta>(skinList, 183);
 			social.kawaiiCatMeta = (CatMeta)catList.allMetas[0];
 
-			CatEditorController catEditor = Fill(Asset<CatEditorController>("EditCatsMenu"));
-			catEditor.editPager = Part<EditPagerCats>(catEditor);
-			editCatsMenu = catEditor.gameObject;
-			SkinEditorController skinEditor = Fill(Asset<SkinEditorController>("EditSkinsMenu"));
-			skinEditor.editPager = Part<EditPagerSkins>(skinEditor);
-			editSkinsMenu = skinEditor.gameObject;
+			CrewAssets();
+			editSkinsMenu = SkinEditorPrefab();
 			upgradeMenu = Fill(Asset<UpgradeController>("UpgradeMenu")).gameObject;
+			UpgradePagerParts(upgradeMenu.GetComponent<UpgradeController>());
 			MapController map = Fill(Asset<MapController>("MapMenu"));
 			map.zones = Enumerable.Range(0, 8).Select(i => Part<MapZoneController>(map, "Zone" + i)).ToArray();
 			foreach (MapZoneController zone in map.zones) zone.mapController = map;
@@ -73,16 +71,12 @@ namespace Player
 			mainMenu.mapMenu = mapMenu;
 			mainMenu.questMenu = questMenu;
 			mainMenu.storeMenu = market.gameObject;
-			ClosetPager closet = Asset<ClosetPager>("ClosetMenu");
-			closet.closetCanvas = New<Canvas>("closetCanvas", closet.transform).gameObject;
-			Fill(closet);
-			closet.pageFillerClosetA = Part<PageFillerCostume>(closet, "PageA");
-			closet.pageFillerClosetB = Part<PageFillerCostume>(closet, "PageB");
-			mainMenu.closetMenu = closet.gameObject;
+			ClosetAssets();
 			RelicsPager1 relics = Fill(Asset<RelicsPager1>("RelicMenu"));
 			relics.pageFillerRelicA = Part<PageFillerRelic>(relics, "PageA");
 			relics.pageFillerRelicB = Part<PageFillerRelic>(relics, "PageB");
 			mainMenu.relicMenu = relics.gameObject;
+			MapAndRelicParts(map, relics);
 			CreditsBoard credits = Asset<CreditsBoard>("Credits");
 			credits.creditsCanvas = credits.gameObject;
 			OptionsBoard options = Asset<OptionsBoard>("OptionsMenu");
@@ -96,8 +90,8 @@ namespace Player
 			Fill(options.gameObject.AddComponent<Options>()).board = options;
 			mainMenu.optionsMenu = options.gameObject;
 			mainMenu.giftsMenu = Fill(Asset<GiftsBoard>("GiftsMenu")).gameObject;
-			mainMenu.catsClosetMenu = closet.gameObject;
 			Fill(mainMenu);
+			OptionsParts();
 		}
 
 		// A part of a prefab or scene object: a child that carries the component T, its fields filled
@@ -133,34 +127,6 @@ namespace Player
 			boat.categories = dirt.Select((c, i) => new Boat.Categories { img = Blanks<Sprite>(3), position = Widgets<SpriteRenderer>("Dirt" + i, c.slots, boat.transform) }).ToArray();
 		}
 
-		// The market: the shells and bait products always in place, the daily ones, one pack a zone
-		static Market MarketPrefab()
-		{
-			Market m = Asset<Market>("Market");
-			Transform t = m.transform;
-			m.topCat = CatParts(New<Cat>("TopCat", t));
-			m.prePlacedProducts = Enumerable.Range(0, 6).Select(i => Product<StoreProduct>(t, Purchases.shellsPrefix + i))
-				.Concat(Enumerable.Range(0, 3).Select(i => Product<StoreProduct>(t, "sailorcats.baits" + i))).ToArray();
-			// in the order of Market.ChangingProducts
-			StoreProduct_Skin skin = Product<StoreProduct_Skin>(t, "skin");
-			skin.maniqui = CatParts(New<Cat>("Maniqui", skin.transform));
-			m.changingProducts = new StoreProduct[] { Product<StoreProduct_DailyBaits>(t, "sailorcats.daily0"), Product<StoreProduct_Video>(t, "video"), skin, Product<StoreProduct_DailyBaits>(t, "sailorcats.daily1"),
-				Product<StoreProduct_DailyResources>(t, "sailorcats.daily2"), Product<StoreProduct_Free>(t, "free") };
-			m.packProducts = Enumerable.Range(1, 7).Select(i => { StoreProduct_Pack p = Product<StoreProduct_Pack>(t, "sailorcats.pack" + i); p.sku = p.productID; return p; }).ToArray();
-			m.popup = New<Transform>("popup", t).gameObject;
-			m.popup.SetActive(false);
-			// one of each for the daily quests and the three daily products
-			return Fill(m, 3, "dailySlots", "questDescriptions", "questProgressionText", "questProgressionBar", "questCheck", "questButtonBackground",
-				"questChestIcon", "questOpenChestIcon", "questButtonText", "questButton", "questBar", "questIcons");
-		}
-
-		static T Product<T>(Transform _market, string _id) where T : StoreProduct
-		{
-			T product = New<T>(_id, _market);
-			product.productID = _id;
-			return Fill(product);
-		}
-
 		static void Popup<T>() where T : Popup
 		{
 			popups.Add(new PopupPool.Pool { tag = typeof(T) + "Pool", prefab = Fill(Asset<T>(typeof(T).Name)).gameObject, size = 1 });
@@ -182,6 +148,7 @@ namespace Player
 			Fill(director);
 
 			Camera camera = New<Camera>("Main Camera");
+			camera.transform.position = new Vector3(0f, 0f, -10f); // a 2D scene's camera: input points at depth 10 land on z 0
 			camera.gameObject.tag = "MainCamera";
 			CameraController cameraController = camera.gameObject.AddComponent<CameraController>();
 			cameraController.main = true;
@@ -232,7 +199,8 @@ namespace Player
 
 			Fill(New<BottleSlots>("BottleSlots")).popup.SetActive(false);
 			Fill(New<BottleSystem>("BottleSystem"));
-			Fill(New<CatUIController>("CatUIController"));
+			BottleParts();
+			CatCareParts(Fill(New<CatUIController>("CatUIController")));
 			Fill(New<CatExpressionsCentral>("CatExpressionsCentral"));
 			Fill(New<Tutorial>("Tutorial"));
 			Fill(New<NewTutorial>("NewTutorial")).tutorialVeil.SetActive(false);
@@ -253,6 +221,8 @@ namespace Player
 			Fill(New<BackgroundPatusas>("BackgroundPatusas"));
 			New<HShare>("HShare");
 			New<HeightmapProcessorFX>("HeightmapProcessorFX");
+			TutorialParts();
+			FishingParts();
 		}
 	}
 }

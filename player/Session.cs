@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.EventSystems;
 
 namespace Player
 {
@@ -25,7 +26,7 @@ namespace Player
 			Engine.Frame();
 		}
 
-		// One input line: "wait S", "screen", or "Type.Method [args]"
+		// One input line: "wait S", "screen", or "Type.Method [args]" ("Type[i].Method" for the i-th object)
 		public void Do(string _line)
 		{
 			string line = _line.Trim();
@@ -57,16 +58,19 @@ namespace Player
 		{
 			int dot = _target.LastIndexOf('.');
 			if (dot <= 0) { Console.Error.WriteLine("unknown input: " + _target); return; }
-			Type type = FindType(_target.Substring(0, dot));
+			string typeName = _target.Substring(0, dot);
+			int index = 0, open = typeName.IndexOf('['); // "Type[i].Method": the i-th active object of that type
+			if (open > 0) { index = int.Parse(typeName.Substring(open + 1).TrimEnd(']')); typeName = typeName.Substring(0, open); }
+			Type type = FindType(typeName);
 			string name = _target.Substring(dot + 1);
-			if (type == null) { Console.Error.WriteLine("unknown type: " + _target.Substring(0, dot)); return; }
+			if (type == null) { Console.Error.WriteLine("unknown type: " + typeName); return; }
 			MethodInfo method = type.GetMethods(BindingFlags.Public | BindingFlags.Static | BindingFlags.Instance)
 				.FirstOrDefault(m => m.Name == name && m.GetParameters().Count(p => !p.IsOptional) <= _args.Length && m.GetParameters().Length >= _args.Length);
 			if (method == null) { Console.Error.WriteLine("unknown method: " + _target); return; }
 			object target = null;
 			if (!method.IsStatic)
 			{
-				target = UnityEngine.Object.FindObjectOfType(type);
+				target = UnityEngine.Object.FindObjectsOfType(type).ElementAtOrDefault(index);
 				if (target == null) { Console.Error.WriteLine("no active " + type.Name + " for " + _target); return; }
 			}
 			ParameterInfo[] pars = method.GetParameters();
@@ -90,6 +94,13 @@ namespace Player
 		{
 			if (_type == typeof(string)) return _value;
 			if (_type.IsEnum) return Enum.Parse(_type, _value, true);
+			if (_type == typeof(PointerEventData) || _type == typeof(Vector3)) // a pointer for the drag and tap handlers: "x,y" or "x,y,dx,dy" in screen pixels; the mouse is there too
+			{
+				float[] v = _value.Split(',').Select(n => float.Parse(n, CultureInfo.InvariantCulture)).ToArray();
+				if (_type == typeof(Vector3)) return new Vector3(v[0], v[1], 0f); // a screen point "x,y", e.g. for UnityEngine.Input.set_mousePosition
+				Input.mousePosition = new Vector3(v[0], v[1], 0f);
+				return new PointerEventData(EventSystem.current) { position = new Vector2(v[0], v[1]), delta = v.Length > 3 ? new Vector2(v[2], v[3]) : Vector2.zero };
+			}
 			return Convert.ChangeType(_value, _type, CultureInfo.InvariantCulture);
 		}
 

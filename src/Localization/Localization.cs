@@ -19,7 +19,7 @@ public static class Localization
 		
 		string filename = FileName(lang);
 		
-		TextAsset asset = Resources.Load("Localization/" + filename) as TextAsset;
+		TextAsset asset = (Resources.Load("Localization/" + filename) ?? Resources.Load("Localization/L_EN")) as TextAsset;
 		
 		string all;
 		

@@ -20,6 +20,8 @@ public class CraftSmokeFX : MonoBehaviour
         smoke.Stop();
         endPuff.Play();
         time = endTime;
+        BoatMeta boat = GameControl.instance.boat.meta; // the puff unveils the boat at its new level
+        GameControl.instance.ChangeBoat(boat, boat.equipedState.content);
     }
 
     public void Disappear()

@@ -258,6 +258,8 @@ public class PrefBool : Pref
 			return 2; // invalid merge
 		}
 
+		if (!loaded) { bool tmp = content; } // Loading value if not yet done
+
 		if (_override || merge == Pref.MergeType.Server)
 		{
 			SetValue(valueLong, true);

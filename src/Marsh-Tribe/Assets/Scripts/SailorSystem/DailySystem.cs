@@ -76,7 +76,9 @@ public class DailySystem : ScriptableObject
 
             NewCycle(cycle);
 
-            if (Director.instance != null && Director.instance.market != null)
+            if (Market.instance != null)
+                Market.instance.Reset();
+            else if (Director.instance != null && Director.instance.market != null)
                 Director.instance.market.Reset();
             if (Market.instance != null)
                 Market.instance.ResetMarket();

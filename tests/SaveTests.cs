@@ -1,0 +1,130 @@
+using System;
+using System.IO;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Tests
+{
+	// J28 save and cloud sync: the prefs on the device, the cloud save in the database stand-in (database.json)
+	public class SaveTests
+	{
+		static GameRun Boot(string _dir = null)
+		{
+			GameRun run = new GameRun(_dir);
+			run.Do("Belnoren.Legal.HitConsent", "wait 20");
+			return run;
+		}
+
+		static int Coins(GameRun _run)
+		{
+			return (int)GameRun.Member(_run.Get("GeneralStats.coins"), "content");
+		}
+
+		// the player's cloud save: users/<id>/sailorcats
+		static JObject Cloud(GameRun _run)
+		{
+			JObject users = (JObject)JObject.Parse(File.ReadAllText(Path.Combine(_run.dir, "database.json")))["users"];
+			return (JObject)((JProperty)users.First).Value["sailorcats"];
+		}
+
+		// J28: what a run earned is there in the next run on the same device
+		[Fact]
+		public void ProgressStaysForNextRun()
+		{
+			string dir;
+			using (GameRun run = Boot())
+			{
+				run.CallStatic("GeneralStats.AddCoins", 500);
+				dir = run.dir;
+			}
+			using (GameRun run = new GameRun(dir))
+			{
+				Assert.Contains("coinsText: 520", run.Do("wait 12", "screen"));
+			}
+		}
+
+		// J28: dirty prefs wait for the upload interval (900 s, Octahedron.ResetTiming), then a check uploads them
+		[Fact]
+		public void DirtyPrefsUploadAfterInterval()
+		{
+			using (GameRun run = Boot())
+			{
+				long count = (long)Cloud(run)["saveCountServer"];
+				run.CallStatic("GeneralStats.AddCoins", 500);
+				run.Do("UIController.ShowMenu", "wait 1");
+				Assert.Equal(20, (int)Cloud(run)["coins"]);
+				run.Do("MenuController.CloseMenu", "wait 1", "Octahedron.ResetTiming", "UIController.ShowMenu", "wait 1");
+				Assert.Equal(520, (int)Cloud(run)["coins"]);
+				Assert.Equal(count + 1, (long)Cloud(run)["saveCountServer"]);
+			}
+		}
+
+		// J28: a new device (database kept, local prefs gone) merges the newer cloud save back and refreshes the boat
+		[Fact]
+		public void NewDeviceMergesCloudSave()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "catgame-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			File.WriteAllText(Path.Combine(dir, "playerprefs.json"), "{\"ints\": {\"coins\": 1000, \"wood\": 1000, \"cats2\": 1}}");
+			using (GameRun run = Boot(dir))
+			{
+				run.Do("UIController.ShowUpgradeMenu", "wait 1", "UpgradePanel[1].BoatButton", "wait 3");
+				run.Do("Octahedron.ResetTiming", "UIController.ShowMenu", "wait 1");
+			}
+			File.Delete(Path.Combine(dir, "playerprefs.json"));
+			File.Delete(Path.Combine(dir, "auth_user.txt"));
+			using (GameRun run = Boot(dir))
+			{
+				Assert.Contains("SAVECENTRAL MERGE", run.Log);
+				Assert.Equal(850, Coins(run));
+				Assert.Equal(2, ((Array)GameRun.Member(run.Get("GameControl.boat"), "slots")).Length);
+				run.Quit();
+				Assert.Equal(1, (int)run.Prefs["ints"]["worldlakelake_boatstate"]);
+				Assert.Equal(2, (int)run.Prefs["ints"]["worldlakelake_boatslot_1catID"]);
+				Assert.Equal((long)Cloud(run)["saveCount"], long.Parse((string)run.Prefs["strings"]["saveCount"]));
+			}
+		}
+
+		// A pref saved with _local (unset when null) in an earlier session, merged in this one with the cloud's _server
+		static object Merged(string _class, string _merge, object _local, object _server, string _state = "Server")
+		{
+			using (GameRun run = new GameRun())
+			{
+				Type type = run.Type(_class);
+				object merge = Enum.Parse(run.Type("Pref.MergeType"), _merge);
+				object[] args = _class == "PrefBool" ? new object[] { "rule", merge, false, false } : new object[] { "rule", merge, 0, false, "" };
+				if (_local != null) type.GetMethod("SetValue").Invoke(Activator.CreateInstance(type, args), new[] { _local, false });
+				object pref = Activator.CreateInstance(type, args);
+				type.GetMethod("Merge").Invoke(pref, new[] { _server, Enum.Parse(run.Type("SaveCentral.SyncState"), _state), false, false });
+				return new object[] { GameRun.Member(pref, "content"), type.GetMethod("GetDirty").Invoke(pref, null) };
+			}
+		}
+
+		// J28: each MergeType's rule; dirty = the local value differs from the cloud's and goes up on the next upload
+		[Theory]
+		[InlineData("Greater", 600, 520L, 600, true)]
+		[InlineData("Greater", 30, 520L, 520, false)]
+		[InlineData("Lower", 3, 1L, 1, false)]
+		[InlineData("Local", 7, 9L, 7, true)]
+		[InlineData("Local", null, 9L, 9, false)]            // a new device takes the cloud's
+		[InlineData("Server", 7, 9L, 9, false)]
+		[InlineData("UploadChanges", 7, 9L, 7, true)]        // a change not yet uploaded stays
+		[InlineData("Incremental", 5, 100L, 105, true)]      // what was earned here adds to the cloud's
+		[InlineData("Tutorial", 12, -1L, -1, false)]         // a tutorial finished elsewhere is finished
+		[InlineData("AbosuleGreater", -1, 1L, 1, false)]     // a skin seen elsewhere is no longer new
+		[InlineData("Greater", 7, "x", 7, true)]             // a value of the wrong type is not merged
+		public void IntPrefMerges(string _merge, object _local, object _server, int _content, bool _dirty)
+		{
+			Assert.Equal(new object[] { _content, _dirty }, Merged("PrefInt", _merge, _local, _server));
+		}
+
+		[Theory]
+		[InlineData("Greater", false, true, true, false)]
+		[InlineData("Lower", true, false, false, false)]
+		[InlineData("UploadChanges", true, false, true, true)]
+		public void BoolPrefMerges(string _merge, bool _local, bool _server, bool _content, bool _dirty)
+		{
+			Assert.Equal(new object[] { _content, _dirty }, Merged("PrefBool", _merge, _local, _server));
+		}
+	}
+}
