@@ -9,11 +9,6 @@ public class ServerProvider_GameAnalytics : ServerProvider
 		provider = ServerConfigs.ProviderType.GameAnalytics;
 	}
 
-	public override string Name()
-	{
-		return "GameAnalytics";
-	}
-
 	public override void Initialize()
 	{
 		initialized = true;

@@ -10,11 +10,6 @@ public class ServerProvider_Firebase : ServerProvider
 		provider = ServerConfigs.ProviderType.Firebase;
 	}
 
-	public override string Name()
-	{
-		return "Firebase";
-	}
-
 	public override void Initialize()
 	{
 		if (initialized)

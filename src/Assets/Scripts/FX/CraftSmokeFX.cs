@@ -20,7 +20,7 @@ public class CraftSmokeFX : MonoBehaviour
         smoke.Stop();
         endPuff.Play();
         time = endTime;
-        BoatMeta boat = GameControl.instance.boat.meta; // the puff unveils the boat at its new level
+        BoatMeta boat = GameControl.instance.boat.meta; // la nube final descubre el barco en su nuevo nivel
         GameControl.instance.ChangeBoat(boat, boat.equipedState.content);
     }
 

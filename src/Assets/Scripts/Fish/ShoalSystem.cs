@@ -5,7 +5,7 @@ using UnityEngine;
 // Al agotarse, otro aparece en esa zona pasado shoalDelay.
 public static class ShoalSystem
 {
-	public enum ShoalType { None = -1, Wood = 0, Coins = 1, Shells = 2, Relic = 3 }
+	public enum ShoalType { Wood = 0, Coins = 1, Shells = 2, Relic = 3 }
 
 	public static PrefInt[] shoalTypes;			// -1 = sin banco
 	public static PrefInt[] shoalUses;

@@ -6,9 +6,7 @@ public class ZoneMeta : Meta
     public enum States
     {
 
-        LOCKED = -1,
-        UNLOCKED = 0,
-        NEW = 1
+        UNLOCKED = 0
     }
 
     public BoatMeta boat;
