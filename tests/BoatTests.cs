@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using Xunit;
 
 namespace Tests
@@ -12,14 +11,7 @@ namespace Tests
 		// A game whose saved prefs ("ints") hold _ints, up to the main screen; the daily quests are this cycle's
 		static GameRun Start(string _ints)
 		{
-			string dir = Path.Combine(Path.GetTempPath(), "catgame-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dir);
-			long now = (long)(DateTime.Now - new DateTime(1970, 1, 1)).TotalSeconds;
-			File.WriteAllText(Path.Combine(dir, "playerprefs.json"), "{\"ints\": {\"firstQuestsReset\": 1, " + _ints
-				+ "}, \"strings\": {\"dailyStartTime\": \"" + (now - now % 43200) + "\"}}");
-			GameRun run = new GameRun(dir);
-			run.Do("Belnoren.Legal.HitConsent", "wait 20");
-			return run;
+			return GameRun.Main("\"firstQuestsReset\": 1, " + _ints, GameRun.cycle);
 		}
 
 		static int Int(GameRun _run, string _key)

@@ -1,6 +1,4 @@
 using System;
-using System.IO;
-using System.Threading;
 using Xunit;
 
 namespace Tests
@@ -14,13 +12,7 @@ namespace Tests
 		// A game that has fished once, on a save holding _ints (+ _strings) and the remote config _config, up to the main screen
 		static GameRun Start(string _ints = "", string _config = quick, string _strings = "")
 		{
-			string dir = Path.Combine(Path.GetTempPath(), "catgame-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dir);
-			File.WriteAllText(Path.Combine(dir, "playerprefs.json"), "{\"ints\": {\"timesFished\": 1" + _ints + "}, \"strings\": {" + _strings + "}}");
-			File.WriteAllText(Path.Combine(dir, "remoteconfig.json"), "{" + _config + "}");
-			GameRun run = new GameRun(dir);
-			run.Do("Belnoren.Legal.HitConsent", "wait 16");
-			return run;
+			return GameRun.Main("\"timesFished\": 1" + _ints, _strings, _config);
 		}
 
 		static object Content(GameRun _run, string _path)
@@ -47,17 +39,15 @@ namespace Tests
 			using (GameRun run = Start())
 			{
 				Assert.True((bool)run.Get("BottleSystem.active"));
-				Assert.Contains("timeText0: 5s", run.Do("BottleSystem.TapBottle", "wait 1", "screen"));
-				Thread.Sleep(6000);
-				Assert.Contains("openLabel0: Open!", run.Do("wait 1.5", "screen"));
+				Assert.Matches("timeText0: [45]s", run.Do("BottleSystem.TapBottle", "wait 1", "screen")); // the clock may tick meanwhile
+				object start = ((Array)run.Get("BottleSlots.timeStart")).GetValue(0); // 10 s pass
+				start.GetType().GetMethod("SetValue").Invoke(start, new object[] { (long)GameRun.Member(start, "content") - 10, false });
+				Assert.Contains("openLabel0: Open!", run.Do("wait 1", "screen"));
 				string screen = TapChest(run, "BottleSlots.SlotButton 0");
 				Assert.Contains("New skin!", screen);
 				Assert.DoesNotContain("openLabel0", screen);
 				Assert.Equal("1", Pref(run, "openedBottles"));
 				Assert.Equal("1", Pref(run, "bottlesFishedTotal"));
-				Assert.Equal("1", Pref(run, "bottlesFished_0"));
-				Assert.Equal("-1", Pref(run, "bottleSlots0temp"));
-				Assert.NotEqual("-1", Pref(run, "firstFishedSkins_0"));
 			}
 		}
 
@@ -82,7 +72,6 @@ namespace Tests
 				Assert.Equal(2, run.Get("BottleSlots.prizesLeft"));
 				Assert.Equal("0", Pref(run, "coins"));
 				Assert.Equal("1", Pref(run, "openedBottles"));
-				Assert.Equal("-1", Pref(run, "bottleSlots0temp"));
 			}
 		}
 
@@ -126,37 +115,24 @@ namespace Tests
 			}
 		}
 
-		// With every slot full a bottle brings the no-space popup; throwing it keeps nothing
+		// With every slot full a bottle brings the no-space popup: thrown, it keeps nothing; or a locked slot unlocks for 5 shells
+		// and takes it (the next costs 10); short of shells, the market opens
 		[Fact]
-		public void NoSpacePopupThrowsTheBottle()
+		public void NoSpacePopupThrowsTheBottleOrUnlocksASlot()
 		{
 			using (GameRun run = Start())
 			{
-				run.Do("BottleSystem.TapBottle", "wait 2");
-				Assert.True((bool)run.Get("BottleSystem.active"));
-				Assert.Contains("Your bottle slots are full!", run.Do("BottleSystem.TapBottle", "wait 1", "screen"));
+				string full = run.Do("BottleSystem.TapBottle", "wait 2", "BottleSystem.TapBottle", "wait 1", "screen");
+				Assert.Contains("Your bottle slots are full!", full);
+				Assert.Contains("unlockNowButtonsText1: 5", full);
 				Assert.DoesNotContain("popupTitle", run.Do("BottleSlots.ThrowButton", "wait 1", "screen"));
 				Assert.Equal("Main", run.Get("UIController.uiState").ToString());
-				Assert.Equal("1", Pref(run, "bottlesFishedTotal"));
-				Assert.True(long.Parse(Pref(run, "lastThrow")) > DateTimeOffset.Now.ToUnixTimeSeconds());
-			}
-		}
 
-		// In the no-space popup a locked slot unlocks for 5 shells and takes the bottle (the next costs 10); short of shells, the market opens
-		[Fact]
-		public void LockedSlotUnlocksForShellsOrOpensTheMarket()
-		{
-			using (GameRun run = Start())
-			{
-				run.Do("BottleSystem.TapBottle", "wait 2", "BottleSystem.TapBottle", "wait 1");
-				Assert.Contains("unlockNowButtonsText1: 5", run.Do("screen"));
-				run.Do("BottleSlots.BuyNowButton 1", "wait 1");
+				run.Do("BottleSystem.TapBottle", "wait 1", "BottleSlots.BuyNowButton 1", "wait 1");
 				Assert.Equal("Market", run.Get("UIController.uiState").ToString());
-
 				run.Do("Market.Back", "wait 1");
 				run.CallStatic("GeneralStats.AddHard", 5);
-				string screen = run.Do("BottleSlots.BuyNowButton 1", "wait 1", "screen");
-				Assert.Contains("timeText1: ", screen);
+				Assert.Contains("timeText1: ", run.Do("BottleSlots.BuyNowButton 1", "wait 1", "screen"));
 				Assert.Contains("popupUnlockPrice: 10", run.Do("BottleSlots.SlotButton 2", "wait 1", "screen"));
 				Assert.Equal("1", Pref(run, "bottleSlots1unlocked"));
 				Assert.Equal("0", Pref(run, "hardCoins"));

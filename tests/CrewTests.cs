@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -11,18 +10,12 @@ namespace Tests
 	public class CrewTests
 	{
 		const string boat = "worldlakelake_boat";
-		static long now { get { return (long)(DateTime.Now - new DateTime(1970, 1, 1)).TotalSeconds; } }
+		static long now { get { return GameRun.now; } }
 
-		// A game whose saved prefs hold the _ints and _strings ("key": value, ...), up to the main screen; the daily quests are this cycle's
+		// A game whose saved prefs hold the _ints and _strings (", key": value ...), up to the main screen; the daily quests are this cycle's
 		static GameRun Start(string _ints, string _strings = "")
 		{
-			string dir = Path.Combine(Path.GetTempPath(), "catgame-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dir);
-			File.WriteAllText(Path.Combine(dir, "playerprefs.json"), "{\"ints\": {\"firstQuestsReset\": 1, " + _ints + "}, \"strings\": {\"dailyStartTime\": \""
-				+ (now - now % 43200) + "\"" + _strings + "}}");
-			GameRun run = new GameRun(dir);
-			run.Do("Belnoren.Legal.HitConsent", "wait 20");
-			return run;
+			return GameRun.Main("\"firstQuestsReset\": 1, " + _ints, GameRun.cycle + _strings);
 		}
 
 		static int Int(GameRun _run, string _key, int _default = 0)

@@ -1,5 +1,4 @@
 using System.Collections;
-using System.IO;
 using Xunit;
 
 namespace Tests
@@ -29,12 +28,8 @@ namespace Tests
 		[Fact]
 		public void ServerIntTakesTheServerValueElseItsDefault()
 		{
-			string dir = Path.Combine(Path.GetTempPath(), "catgame-rc-" + System.Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dir);
-			File.WriteAllText(Path.Combine(dir, "remoteconfig.json"), "{ \"fishLimit\": 5 }");
-			using (GameRun run = new GameRun(dir))
+			using (GameRun run = GameRun.Main("", "", "\"fishLimit\": 5"))
 			{
-				run.Do("Belnoren.Legal.HitConsent", "wait 6");
 				Assert.Equal(5, GameRun.Member(((IDictionary)run.Get("ServerConfigs.serverVars"))["fishLimit"], "content"));
 				Assert.Equal(7, GameRun.Member(run.CallStatic("ServerConfigs.GetVar", "noSuchKey", 7), "content"));
 			}

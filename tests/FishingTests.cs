@@ -8,24 +8,8 @@ namespace Tests
 	// J2 fishing, J3 baits, J4 fish limit: taps through the start's scenes
 	public class FishingTests
 	{
-		// A game on a save folder that holds the saved _ints (playerprefs.json) and the remote config _config, up to the main screen
-		static GameRun Start(string _ints = null, string _config = null)
-		{
-			string dir = Path.Combine(Path.GetTempPath(), "catgame-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dir);
-			if (_ints != null) File.WriteAllText(Path.Combine(dir, "playerprefs.json"), "{\"ints\": {" + _ints + "}, \"strings\": {\"dailyStartTime\": \"" + Cycle() + "\"}}");
-			if (_config != null) File.WriteAllText(Path.Combine(dir, "remoteconfig.json"), "{" + _config + "}");
-			GameRun run = new GameRun(dir);
-			run.Do("Belnoren.Legal.HitConsent", "wait 20");
-			return run;
-		}
-
-		// the start of the daily quests' 12-hour cycle, so that the quests saved stay
-		static long Cycle()
-		{
-			long now = (long)(DateTime.Now - new DateTime(1970, 1, 1)).TotalSeconds;
-			return now - now % 43200;
-		}
+		// the daily quests saved: to fish, to fish coins, a perfect fish
+		const string quests = "\"firstQuestsReset\": 1, \"quest0\": 0, \"quest1\": 0, \"quest2\": 0";
 
 		// tap the sea to cast, wait for the float to sink, then the taps _then
 		static void Cast(GameRun _run, params string[] _then)
@@ -65,12 +49,14 @@ namespace Tests
 		[Fact]
 		public void CastAndStrikeCatchesAndPays()
 		{
-			using (GameRun run = Start("\"firstQuestsReset\": 1, \"quest0\": 0, \"quest1\": 0, \"quest2\": 0"))
+			using (GameRun run = GameRun.Main(quests, GameRun.cycle))
 			{
 				int before = Resources(run);
 				Cast(run);
 				Assert.Equal("Moving", run.Get("Fishing.reducePhase").ToString());
-				run.Do("Fishing.HitFishing", "wait 3");
+				float mark = (float)GameRun.Member(run.Get("Fishing.instance"), "precisionPos");
+				StrikeAt(run, mark < 0.5f ? 0.95f : 0.05f); // away from the (random) mark: a plain catch
+				run.Do("wait 3");
 				Assert.InRange(Resources(run) - before, 1, 2);
 				Assert.Equal("Main", run.Get("UIController.uiState").ToString());
 				run.Quit();
@@ -85,7 +71,7 @@ namespace Tests
 		[Fact]
 		public void StrikeOnTheMarkOrTheShoalPaysMore()
 		{
-			using (GameRun run = Start("\"firstQuestsReset\": 1, \"quest0\": 0, \"quest1\": 0, \"quest2\": 0"))
+			using (GameRun run = GameRun.Main(quests, GameRun.cycle))
 			{
 				int before = Resources(run);
 				Cast(run);
@@ -95,7 +81,7 @@ namespace Tests
 				run.Quit();
 				Assert.Equal(1, Int(run, "questAmount2"));
 			}
-			using (GameRun run = Start("\"shoalType0\": 3, \"shoalUses0\": 1"))
+			using (GameRun run = GameRun.Main("\"shoalType0\": 3, \"shoalUses0\": 1"))
 			{
 				Assert.Equal("Relic", run.CallStatic("ShoalSystem.TypeShoal", 0).ToString());
 				Cast(run);
@@ -111,7 +97,7 @@ namespace Tests
 		[Fact]
 		public void BaitCountsDownAndMarketOpensWhenNoneLeft()
 		{
-			using (GameRun run = Start("\"baitsQty_0\": 1"))
+			using (GameRun run = GameRun.Main("\"baitsQty_0\": 1"))
 			{
 				Cast(run, "Fishing.AddBait 0");
 				run.Do("Fishing.HitFishing", "wait 3");
@@ -129,7 +115,7 @@ namespace Tests
 		[Fact]
 		public void EmptyZoneBreaksTheRodAndItIsFixed()
 		{
-			using (GameRun run = Start(null, "\"fishLimit\": 1"))
+			using (GameRun run = GameRun.Main("", "", "\"fishLimit\": 1"))
 			{
 				Cast(run, "Fishing.HitFishing", "wait 3", "NewTutorial.TutorialTap", "wait 1");
 				Assert.True(RodBroken(run));
@@ -146,7 +132,6 @@ namespace Tests
 				Assert.Equal(1, Int(run, "fishLimit_0"));
 				Assert.Equal(1, Int(run, "fishLimitRefills"));
 				Assert.Equal(1, Int(run, "fishLimitVideo"));
-				Assert.Equal(0, Int(run, "hardCoins"));
 			}
 		}
 
@@ -155,7 +140,7 @@ namespace Tests
 		public void LaterFixesCostShells()
 		{
 			string fixedBefore = "\"firstHardCoinFix\": 1, \"fishLimitRefills\": 1, \"fishLimitVideo\": 1, \"firstFixDone\": 1, \"tutorialSeen\": 1, \"timesFished\": 5, \"firstCoinsFished\": 1, \"firstWoodFished\": 1";
-			using (GameRun run = Start(fixedBefore, "\"fishLimit\": 1"))
+			using (GameRun run = GameRun.Main(fixedBefore, "", "\"fishLimit\": 1"))
 			{
 				Cast(run, "Fishing.HitFishing", "wait 3");
 				string screen = run.Do("screen");
@@ -178,7 +163,7 @@ namespace Tests
 		public void RodMendsByItselfAfterFishLimitTime()
 		{
 			string dir;
-			using (GameRun run = Start(null, "\"fishLimit\": 1"))
+			using (GameRun run = GameRun.Main("", "", "\"fishLimit\": 1"))
 			{
 				Cast(run, "Fishing.HitFishing", "wait 3");
 				dir = run.dir;

@@ -40,6 +40,32 @@ namespace Tests
 			session = Activator.CreateInstance(player.GetType("Player.Session"), dir, output);
 		}
 
+		// A run on the save folder _dir (a new one when null) whose saved prefs hold _ints and _strings ("key": value, ...)
+		// and whose remote config holds _config, played through the consent to the main screen
+		public static GameRun Main(string _ints = "", string _strings = "", string _config = "", string _dir = null)
+		{
+			AwayFromCycleEnd();
+			_dir = _dir ?? Path.Combine(Path.GetTempPath(), "catgame-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(_dir);
+			File.WriteAllText(Path.Combine(_dir, "playerprefs.json"), "{\"ints\": {" + _ints + "}, \"strings\": {" + _strings + "}}");
+			File.WriteAllText(Path.Combine(_dir, "remoteconfig.json"), "{" + _config + "}");
+			GameRun run = new GameRun(_dir);
+			run.Do("Belnoren.Legal.HitConsent", "wait 20");
+			return run;
+		}
+
+		// The game's clock (Belnoren.Tools.NowSeconds): seconds since 1970 in local time
+		public static long now { get { return (long)(DateTime.Now - new DateTime(1970, 1, 1)).TotalSeconds; } }
+
+		// A string pref that keeps the saved daily quests (with the int "firstQuestsReset": 1): they are this 12-hour cycle's
+		public static string cycle { get { AwayFromCycleEnd(); return "\"dailyStartTime\": \"" + (now - now % 43200) + "\""; } }
+
+		// Waits out the last 30 s of a daily cycle (12 h), so that no test straddles its end
+		static void AwayFromCycleEnd()
+		{
+			while (now % 43200 > 43200 - 30) System.Threading.Thread.Sleep(1000);
+		}
+
 		// Input lines, as on the start's standard input
 		public string Do(params string[] _lines)
 		{

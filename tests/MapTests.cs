@@ -49,7 +49,8 @@ namespace Tests
 
 		static string State(GameRun _run) { return _run.Get("UIController.uiState").ToString(); }
 
-		// J15: the map travels to an open zone; the first visit of a newly opened zone seats its cat; a locked zone shows the veil
+		// J15: the map travels to an open zone; the first visit of a newly opened zone seats its cat; a locked zone shows the veil,
+		// whose button opens the market when short of shells, else the zone's unlock popup
 		[Fact]
 		public void MapTravelsSeatsTheNewZonesCatAndVeilsALockedZone()
 		{
@@ -66,6 +67,9 @@ namespace Tests
 
 				Assert.Contains("zoneText: Cherry Bay", run.Do("UIController.MapButton", "wait 1", "MapController.ChangeZoneButton 2", "wait 1", "screen"));
 				Assert.Equal("LockedZone", State(run));
+				run.Do("LockedVeil.UnlockNow", "wait 1");
+				Assert.NotNull(run.Get("Market.instance"));
+				Assert.Contains("popupTitle: Cherry Bay", run.Do("Market.Back", "wait 1", "GeneralStats.AddHard 10", "LockedVeil.UnlockNow", "wait 1", "screen"));
 				Assert.Equal(2, Int(run, "currentZone"));
 				Assert.Equal(0, Int(run, "worldseastate"));
 				Assert.Equal(2, Int(run, "worldseasea_boatslot_0catID"));
@@ -93,23 +97,6 @@ namespace Tests
 				Assert.Equal(0, Int(run, "worldjapanstate"));
 				Assert.Equal(3, Int(run, "worldjapanjapan_boatslot_0catID"));
 				Assert.Equal(2, Int(run, "hardCoins"));
-			}
-		}
-
-		// J16 on the locked veil: short of shells opens the market; with them, the zone is bought and its boat sails in
-		[Fact]
-		public void LockedVeilBuysTheZoneOrOpensTheMarket()
-		{
-			using (GameRun run = Saved(0))
-			{
-				run.Do("UIController.MapButton", "wait 1", "MapController.ChangeZoneButton 1", "wait 1", "LockedVeil.UnlockNow", "wait 1");
-				Assert.NotNull(run.Get("Market.instance"));
-				Assert.Contains("popupTitle: Open Sea", run.Do("Market.Back", "wait 1", "GeneralStats.AddHard 5", "LockedVeil.UnlockNow", "wait 1", "screen"));
-				run.Do("MapPopup.UnlockNowPopup", "wait 6");
-				Assert.Equal("Main", State(run));
-				Assert.Equal(0, Int(run, "worldseastate"));
-				Assert.Equal(2, Int(run, "worldseasea_boatslot_0catID"));
-				Assert.Equal(0, Int(run, "hardCoins"));
 			}
 		}
 

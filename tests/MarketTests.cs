@@ -7,13 +7,6 @@ namespace Tests
 {
 	public class MarketTests
 	{
-		static GameRun Main()
-		{
-			GameRun run = new GameRun();
-			run.Do("Belnoren.Legal.HitConsent", "wait 16");
-			return run;
-		}
-
 		// The value of a game pref: "GeneralStats.coins"
 		static int Pref(GameRun _run, string _pref)
 		{
@@ -41,7 +34,7 @@ namespace Tests
 		[Fact]
 		public void MarketExchangesCurrenciesAndGivesTheFreeGiftOnce()
 		{
-			using (GameRun run = Main())
+			using (GameRun run = GameRun.Main())
 			{
 				run.Do("UIController.MarketButton", "wait 2");
 				Assert.Equal(3, ((IList)GameRun.Member(run.Get("Market.instance"), "instanciatedStoreProducts")).Count);
@@ -70,7 +63,7 @@ namespace Tests
 		[Fact]
 		public void NewCycleResetsTheOpenMarket()
 		{
-			using (GameRun run = Main())
+			using (GameRun run = GameRun.Main())
 			{
 				run.Do("UIController.MarketButton", "wait 2", "StoreProduct_Free.Buy", "Market.SpinWheel", "wait 6");
 				int coinsAndWood = Pref(run, "GeneralStats.coins") + Pref(run, "GeneralStats.wood");
@@ -87,7 +80,7 @@ namespace Tests
 		[Fact]
 		public void VideoGivesAShellAndTheDailySkinSellsForShells()
 		{
-			using (GameRun run = Main())
+			using (GameRun run = GameRun.Main())
 			{
 				// today's products: the video and the skin
 				Array daily = (Array)GameRun.Member(run.Get("Market.dailyProductsID"), "prefs");
@@ -110,7 +103,7 @@ namespace Tests
 		[Fact]
 		public void PurchaseUnpaidGrantsNothingUntilTheStoreCompletesIt()
 		{
-			using (GameRun run = Main())
+			using (GameRun run = GameRun.Main())
 			{
 				run.CallStatic("Market.UnlockedZone");
 				run.Do("UIController.MarketButton", "wait 2");
@@ -141,7 +134,7 @@ namespace Tests
 		[Fact]
 		public void SpinPaysOnceADayAndOnceMoreWithAVideo()
 		{
-			using (GameRun run = Main())
+			using (GameRun run = GameRun.Main())
 			{
 				run.Do("UIController.SpinButton", "wait 2", "Market.SpinWheel", "wait 6");
 				Assert.Equal(170, Pref(run, "GeneralStats.wood"));
@@ -159,7 +152,7 @@ namespace Tests
 		[Fact]
 		public void FinishedQuestRewardIsCollectedOnce()
 		{
-			using (GameRun run = Main())
+			using (GameRun run = GameRun.Main())
 			{
 				run.Do("UIController.QuestButton", "wait 2", "Market.QuestButton 0", "wait 1");
 				Assert.Equal(20, Pref(run, "GeneralStats.coins"));
@@ -177,7 +170,7 @@ namespace Tests
 		[Fact]
 		public void GetMoreVideoMultipliesTheReward()
 		{
-			using (GameRun run = Main())
+			using (GameRun run = GameRun.Main())
 			{
 				run.Do("DailySystem.QuestEvent Fish 5", "DailySystem.QuestEvent OpenBottle 1", "wait 1", "UIController.ShowMenu", "wait 1",
 					"MenuController.ShowQuestMenu", "wait 1", "QuestsBoard.GetRewardOnClick 0", "wait 1");
@@ -195,14 +188,14 @@ namespace Tests
 		[Fact]
 		public void InterstitialAfterBottleRewardUnlessNoAds()
 		{
-			string[] bottle = { "wait 30", "BottleSystem.TapBottle", "wait 3", "BottleSlots.SlotButton 0", "wait 1", "BottleSlots.OpenNowNormalPopup", "wait 6",
+			string[] bottle = { "BottleSystem.TapBottle", "wait 3", "BottleSlots.SlotButton 0", "wait 1", "BottleSlots.OpenNowNormalPopup", "wait 6",
 				"UnityEngine.Input.SetMouseButton 0 true", "wait 0.1", "UnityEngine.Input.SetMouseButton 0 false", "wait 3", "SkinPopup.Back", "wait 3" };
-			using (GameRun run = Main())
+			using (GameRun run = GameRun.Main())
 			{
 				Assert.Contains("interstitial shown", run.Do(bottle));
 				Assert.Equal(1, Pref(run, "GeneralStats.openedBottles"));
 			}
-			using (GameRun run = Main())
+			using (GameRun run = GameRun.Main())
 			{
 				run.CallStatic("UnityEngine.Purchasing.UnityPurchasing.CompletePurchaseForTest", "sailorcats.shells0");
 				run.Do("wait 1", "FishingPopup.NiceButton", "wait 1");

@@ -9,18 +9,6 @@ namespace Tests
 	// Options, language, notifications, social, rate, share, gift codes, tutorial, back and quit, sign-in, cross-promotion, special event
 	public class OptionsTests
 	{
-		// A game on a save holding the prefs _ints and the remote config _config, up to the main screen
-		static GameRun Start(string _ints = "", string _config = "")
-		{
-			string dir = Path.Combine(Path.GetTempPath(), "catgame-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dir);
-			File.WriteAllText(Path.Combine(dir, "playerprefs.json"), "{\"ints\": {" + _ints + "}}");
-			File.WriteAllText(Path.Combine(dir, "remoteconfig.json"), "{" + _config + "}");
-			GameRun run = new GameRun(dir);
-			run.Do("Belnoren.Legal.HitConsent", "wait 16");
-			return run;
-		}
-
 		static JToken Saved(GameRun _run, string _key)
 		{
 			_run.Quit();
@@ -48,7 +36,7 @@ namespace Tests
 		[Fact]
 		public void OptionsFlipAndSaveTheirPrefs()
 		{
-			using (GameRun run = Start())
+			using (GameRun run = GameRun.Main())
 			{
 				Assert.True((bool)run.Get("GCenter.logged"));
 				Assert.Contains("Play Games: achievement", run.Log);
@@ -73,7 +61,7 @@ namespace Tests
 		[Fact]
 		public void NotificationsAreCancelledWhileOff()
 		{
-			using (GameRun run = Start())
+			using (GameRun run = GameRun.Main())
 			{
 				IDictionary scheduled = (IDictionary)run.Get("Area730.Notifications.AndroidNotifications.scheduled");
 				Assert.True(scheduled.Contains(100) && scheduled.Contains(104) && scheduled.Contains(5));
@@ -90,7 +78,7 @@ namespace Tests
 		[Fact]
 		public void LikeGrantsItsSkinWhoseShareGivesTheDaysShell()
 		{
-			using (GameRun run = Start())
+			using (GameRun run = GameRun.Main())
 			{
 				Assert.Contains("bottomText: Like us on Facebook", Options(run, "OptionsBoard.LikeFacebook", "wait 1", "screen"));
 				Tap(GameRun.Member(run.Get("CatPopup.instance"), "socialButton"));
@@ -111,7 +99,7 @@ namespace Tests
 		[Fact]
 		public void RatePopupRatesOrIsNotShownAgain()
 		{
-			using (GameRun run = Start())
+			using (GameRun run = GameRun.Main())
 			{
 				Options(run, "OptionsBoard.RateApp", "wait 1", "RatePopup.Rate", "wait 1");
 				Assert.Contains("OpenURL https://play.google.com/store/apps/details?id=com.examplestudio.sailorcats", run.Log);
@@ -133,7 +121,7 @@ namespace Tests
 		[Fact]
 		public void GiftCodeIsRedeemedOnce()
 		{
-			using (GameRun run = Start())
+			using (GameRun run = GameRun.Main())
 			{
 				run.Do("UIController.ShowMenu", "wait 1", "MenuController.ShowGiftsMenu", "wait 1");
 				Assert.Contains("message: No connection", Redeem(run, "gatos"));
@@ -156,14 +144,14 @@ namespace Tests
 		[Fact]
 		public void TutorialLeadsThroughFirstFishBottleAndUpgrade()
 		{
-			using (GameRun run = Start("", "\"timeBetweenBottlesFreeSlot\": -1"))
+			using (GameRun run = GameRun.Main("", "", "\"timeBetweenBottlesFreeSlot\": -1"))
 			{
 				Assert.Contains("bubbleText: Ahoy", Back(run));
 				Assert.Contains("panelText: Tap the sea", run.Do("NewTutorial.TutorialTap", "wait 1", "screen"));
 				Assert.Contains("panelText: Now tap to reel", run.Do("NewTutorial.TutorialTap", "wait 3", "screen"));
 				Assert.Contains("bubbleText: A bottle!", run.Do("NewTutorial.TutorialTap", "wait 6", "screen"));
 				string screen = run.Do("UnityEngine.Input.set_mousePosition 540,960", "NewTutorial.TutorialTap", "wait 1", "screen");
-				Assert.Contains("timeText0: 5s", screen);
+				Assert.Matches("timeText0: [45]s", screen); // the clock may tick meanwhile
 				Assert.Contains("bubbleText: Your bottle waits", screen);
 				run.Do("NewTutorial.TutorialTap", "wait 1");
 				run.CallStatic("GeneralStats.AddCoins", 200);
@@ -182,7 +170,7 @@ namespace Tests
 		[Fact]
 		public void BackClosesTheTopScreenThenQuits()
 		{
-			using (GameRun run = Start("\"timesFished\": 1"))
+			using (GameRun run = GameRun.Main("\"timesFished\": 1"))
 			{
 				Options(run);
 				Assert.DoesNotContain("Language:", Back(run));
@@ -199,7 +187,7 @@ namespace Tests
 		public void CrossPromotionFromTheSecondSession()
 		{
 			string dir;
-			using (GameRun run = Start())
+			using (GameRun run = GameRun.Main())
 			{
 				dir = run.dir;
 				Assert.DoesNotContain("Happy Hop", run.Do("screen"));
@@ -221,7 +209,7 @@ namespace Tests
 		public void SpecialEventShowsOnceADayAfterEnoughBottles()
 		{
 			string dir;
-			using (GameRun run = Start("\"openedBottles\": 10"))
+			using (GameRun run = GameRun.Main("\"openedBottles\": 10"))
 			{
 				dir = run.dir;
 				Assert.Contains("dayText: 1/6", run.Do("screen"));

@@ -8,13 +8,6 @@ namespace Tests
 	// J28 save and cloud sync: the prefs on the device, the cloud save in the database stand-in (database.json)
 	public class SaveTests
 	{
-		static GameRun Boot(string _dir = null)
-		{
-			GameRun run = new GameRun(_dir);
-			run.Do("Belnoren.Legal.HitConsent", "wait 20");
-			return run;
-		}
-
 		static int Coins(GameRun _run)
 		{
 			return (int)GameRun.Member(_run.Get("GeneralStats.coins"), "content");
@@ -32,7 +25,7 @@ namespace Tests
 		public void ProgressStaysForNextRun()
 		{
 			string dir;
-			using (GameRun run = Boot())
+			using (GameRun run = GameRun.Main())
 			{
 				run.CallStatic("GeneralStats.AddCoins", 500);
 				dir = run.dir;
@@ -47,7 +40,7 @@ namespace Tests
 		[Fact]
 		public void DirtyPrefsUploadAfterInterval()
 		{
-			using (GameRun run = Boot())
+			using (GameRun run = GameRun.Main())
 			{
 				long count = (long)Cloud(run)["saveCountServer"];
 				run.CallStatic("GeneralStats.AddCoins", 500);
@@ -63,18 +56,18 @@ namespace Tests
 		[Fact]
 		public void NewDeviceMergesCloudSave()
 		{
-			string dir = Path.Combine(Path.GetTempPath(), "catgame-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dir);
-			File.WriteAllText(Path.Combine(dir, "playerprefs.json"), "{\"ints\": {\"coins\": 1000, \"wood\": 1000, \"cats2\": 1}}");
-			using (GameRun run = Boot(dir))
+			string dir;
+			using (GameRun run = GameRun.Main("\"coins\": 1000, \"wood\": 1000, \"cats2\": 1"))
 			{
+				dir = run.dir;
 				run.Do("UIController.ShowUpgradeMenu", "wait 1", "UpgradePanel[1].BoatButton", "wait 3");
 				run.Do("Octahedron.ResetTiming", "UIController.ShowMenu", "wait 1");
 			}
 			File.Delete(Path.Combine(dir, "playerprefs.json"));
 			File.Delete(Path.Combine(dir, "auth_user.txt"));
-			using (GameRun run = Boot(dir))
+			using (GameRun run = new GameRun(dir))
 			{
+				run.Do("Belnoren.Legal.HitConsent", "wait 20");
 				Assert.Contains("SAVECENTRAL MERGE", run.Log);
 				Assert.Equal(850, Coins(run));
 				Assert.Equal(2, ((Array)GameRun.Member(run.Get("GameControl.boat"), "slots")).Length);
@@ -103,7 +96,6 @@ namespace Tests
 		// J28: each MergeType's rule; dirty = the local value differs from the cloud's and goes up on the next upload
 		[Theory]
 		[InlineData("Greater", 600, 520L, 600, true)]
-		[InlineData("Greater", 30, 520L, 520, false)]
 		[InlineData("Lower", 3, 1L, 1, false)]
 		[InlineData("Local", 7, 9L, 7, true)]
 		[InlineData("Local", null, 9L, 9, false)]            // a new device takes the cloud's

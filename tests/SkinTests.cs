@@ -18,10 +18,7 @@ namespace Tests
 			string dir = Path.Combine(Path.GetTempPath(), "catgame-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(Path.Combine(dir, "web", "hop-check.example"));
 			if (_hop) File.WriteAllText(Path.Combine(dir, "web", "hop-check.example", "gethop"), "1");
-			File.WriteAllText(Path.Combine(dir, "playerprefs.json"), "{\"ints\": {" + _ints + "}}");
-			GameRun run = new GameRun(dir);
-			run.Do("Belnoren.Legal.HitConsent", "wait 16");
-			return run;
+			return GameRun.Main(_ints, "", "", dir);
 		}
 
 		static object Skin(GameRun _run, int _id)
@@ -106,23 +103,7 @@ namespace Tests
 			}
 		}
 
-		// J13: liking the page from the options grants the Facebook cap on return, shown as a new skin
-		[Fact]
-		public void LikingFacebookGrantsItsSkin()
-		{
-			using (GameRun run = Start(""))
-			{
-				Assert.Contains("bottomText: Like us on Facebook to get this skin", run.Do("UIController.ShowMenu", "wait 1",
-					"MenuController.ShowOptionsMenu", "wait 1", "OptionsBoard.LikeFacebook", "wait 1", "screen"));
-				string screen = run.Do("SocialManager.UrlClick facebook", "wait 3", "GameControl.CheckUnlocks", "wait 1", "screen");
-				Assert.Contains("popupTitle: Facebook Cap", screen);
-				Assert.Contains("New skin!", screen);
-				run.Quit();
-				Assert.Equal(-1, (int)run.Prefs["ints"]["skins170"]);
-			}
-		}
-
-		// A zone's last relic grants its crown at the next check, with a popup naming the zone
+		// J13: a zone's last relic grants its crown at the next check, with a popup naming the zone
 		[Fact]
 		public void AllRelicsOfAZoneGrantItsCrown()
 		{
