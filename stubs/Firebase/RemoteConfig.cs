@@ -1,4 +1,4 @@
-// Stand-in for Firebase Remote Config: FetchAsync reads <Engine.dataPath>/remoteconfig.json (its server: a flat JSON object key -> value), ActivateFetched makes those values current, GetValue gives the current value, else the default set, else the static one.
+// Stand-in for Firebase Remote Config: FetchAsync reads <Engine.dataPath>/remoteconfig.json (its server: a flat JSON object key -> value), ActivateFetched makes those values current, GetValue gives the current value, else the static one.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -10,7 +10,7 @@ using UnityEngine;
 
 namespace Firebase.RemoteConfig
 {
-	public enum ValueSource { StaticValue, DefaultValue, RemoteValue }
+	public enum ValueSource { StaticValue, RemoteValue }
 
 	public struct ConfigValue
 	{
@@ -27,22 +27,11 @@ namespace Firebase.RemoteConfig
 
 	public static class FirebaseRemoteConfig
 	{
-		static readonly Dictionary<string, string> defaults = new Dictionary<string, string>();
 		static Dictionary<string, string> active = new Dictionary<string, string>();
 		static Dictionary<string, string> fetched;
 		static DateTime fetchTime;
 
-		static FirebaseRemoteConfig() { Engine.onReset += () => { defaults.Clear(); active = new Dictionary<string, string>(); fetched = null; }; }
-
-		public static IEnumerable<string> Keys { get { return active.Keys.Union(defaults.Keys).ToList(); } }
-
-		public static void SetDefaults(IDictionary<string, object> _defaults)
-		{
-			defaults.Clear();
-			foreach (KeyValuePair<string, object> pair in _defaults) defaults[pair.Key] = Text(JToken.FromObject(pair.Value ?? string.Empty));
-		}
-
-		public static FirebaseTask FetchAsync() { return FetchAsync(TimeSpan.FromHours(12)); }
+		static FirebaseRemoteConfig() { Engine.onReset += () => { active = new Dictionary<string, string>(); fetched = null; }; }
 
 		// Values fetched less than _cacheExpiration ago are kept; otherwise the server's file is read again (no file: the server has no values).
 		public static FirebaseTask FetchAsync(TimeSpan _cacheExpiration)
@@ -68,7 +57,6 @@ namespace Firebase.RemoteConfig
 		public static ConfigValue GetValue(string _key)
 		{
 			if (active.TryGetValue(_key, out string value)) return new ConfigValue(value, ValueSource.RemoteValue);
-			if (defaults.TryGetValue(_key, out value)) return new ConfigValue(value, ValueSource.DefaultValue);
 			return new ConfigValue(null, ValueSource.StaticValue);
 		}
 

@@ -1,4 +1,4 @@
-// Stand-in for Secure PlayerPrefs (the studio's extended copy): typed get/set with defaults kept in UnityEngine.PlayerPrefs, unencrypted; longs as text, bools as 0/1.
+// Stand-in for Secure PlayerPrefs (the studio's extended copy): typed get/set with defaults kept in UnityEngine.PlayerPrefs, unencrypted; longs as text.
 using System.Globalization;
 using UnityEngine;
 
@@ -19,9 +19,6 @@ namespace SecPlayerPrefs
 
 		public static string GetString(string _key, string _default) { return PlayerPrefs.GetString(_key, _default); }
 		public static void SetString(string _key, string _value) { PlayerPrefs.SetString(_key, _value); }
-
-		public static bool GetBool(string _key, bool _default) { return PlayerPrefs.GetInt(_key, _default ? 1 : 0) != 0; }
-		public static void SetBool(string _key, bool _value) { PlayerPrefs.SetInt(_key, _value ? 1 : 0); }
 
 		public static long GetLong(string _key, long _default)
 		{

@@ -11,7 +11,6 @@ namespace Spine.Unity
 	{
 		public SkeletonRenderer skeletonRenderer;
 		public string boneName;
-		public bool valid;
 
 		public bool SetBone(string _name)
 		{
@@ -19,6 +18,6 @@ namespace Spine.Unity
 			return skeletonRenderer != null;
 		}
 
-		public void Initialize() { valid = skeletonRenderer != null && !string.IsNullOrEmpty(boneName); }
+		public void Initialize() { }
 	}
 }

@@ -5,7 +5,6 @@ namespace UnityEngine.EventSystems
 {
 	public interface IPointerUpHandler { void OnPointerUp(PointerEventData eventData); }
 	public interface IPointerClickHandler { void OnPointerClick(PointerEventData eventData); }
-	public interface IInitializePotentialDragHandler { void OnInitializePotentialDrag(PointerEventData eventData); }
 	public interface IBeginDragHandler { void OnBeginDrag(PointerEventData eventData); }
 	public interface IDragHandler { void OnDrag(PointerEventData eventData); }
 	public interface IEndDragHandler { void OnEndDrag(PointerEventData eventData); }
@@ -39,13 +38,13 @@ namespace UnityEngine.EventSystems
 		void OnEnable() { current = this; }
 		void OnDisable() { if (current == this) current = null; }
 
-		// The UI under a screen position: every active graphic on an enabled canvas that takes raycasts and whose
+		// The UI under a screen position: every active graphic on an enabled canvas whose
 		// rectangle holds the point; front first (what comes later in the hierarchy is drawn on top).
 		public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
 		{
 			raycastResults.Clear();
 			foreach (UnityEngine.UI.Graphic g in FindObjectsOfType<UnityEngine.UI.Graphic>())
-				if (g.raycastTarget && g.isActiveAndEnabled && g.Contains(eventData.position))
+				if (g.isActiveAndEnabled && g.Contains(eventData.position))
 					raycastResults.Insert(0, new RaycastResult { gameObject = g.gameObject });
 		}
 	}

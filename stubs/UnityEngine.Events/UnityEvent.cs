@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Events: UnityAction delegates and UnityEvents that call their listeners in the order they were added.
+// Stand-in for UnityEngine.Events: UnityAction delegates; UnityEvent calls its listeners in the order they were added, UnityEvent<T0> only keeps them.
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
@@ -10,7 +10,6 @@ namespace UnityEngine.Events
 	{
 		protected readonly List<TAction> listeners = new List<TAction>();
 		public void AddListener(TAction call) { listeners.Add(call); }
-		public void RemoveListener(TAction call) { listeners.Remove(call); }
 		public void RemoveAllListeners() { listeners.Clear(); }
 	}
 
@@ -19,8 +18,6 @@ namespace UnityEngine.Events
 		public void Invoke() { foreach (UnityAction a in listeners.ToArray()) a(); }
 	}
 
-	public class UnityEvent<T0> : UnityEventBase<UnityAction<T0>>
-	{
-		public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in listeners.ToArray()) a(arg0); }
-	}
+	// Kept listeners only: nothing raises one here.
+	public class UnityEvent<T0> : UnityEventBase<UnityAction<T0>> { }
 }

@@ -43,12 +43,12 @@ namespace UnityEngine.UI
 		}
 	}
 
-	// Drags move the content along the allowed axes; there is no inertia.
+	// Drags move the content (across only when horizontal); there is no inertia.
 	[RequireComponent(typeof(RectTransform))]
-	public class ScrollRect : UIBehaviour, IInitializePotentialDragHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
+	public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
 	{
 		public RectTransform content;
-		public bool horizontal = true, vertical = true;
+		public bool horizontal = true;
 		public Vector2 velocity;
 		public float verticalNormalizedPosition;
 
@@ -59,7 +59,7 @@ namespace UnityEngine.UI
 		public virtual void OnDrag(PointerEventData eventData)
 		{
 			if (content == null || !IsActive()) return;
-			content.anchoredPosition += new Vector2(horizontal ? eventData.delta.x : 0f, vertical ? eventData.delta.y : 0f);
+			content.anchoredPosition += new Vector2(horizontal ? eventData.delta.x : 0f, eventData.delta.y);
 		}
 	}
 }

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.AnimationCurve and Keyframe: Hermite evaluation between keys, clamped outside.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -17,16 +16,6 @@ namespace UnityEngine
 	{
 		public Keyframe[] keys = new Keyframe[0];
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; Array.Sort(this.keys, (p, q) => p.time.CompareTo(q.time)); }
-		public int length => keys.Length;
-		public Keyframe this[int i] => keys[i];
-
-		public int AddKey(float time, float value)
-		{
-			var l = new List<Keyframe>(keys) { new Keyframe(time, value) };
-			l.Sort((p, q) => p.time.CompareTo(q.time));
-			keys = l.ToArray();
-			return Array.FindIndex(keys, k => k.time == time);
-		}
 
 		public float Evaluate(float t)
 		{
@@ -50,6 +39,5 @@ namespace UnityEngine
 			float d = t1 == t0 ? 0 : (v1 - v0) / (t1 - t0);
 			return new AnimationCurve(new Keyframe(t0, v0, 0, d), new Keyframe(t1, v1, d, 0));
 		}
-		public static AnimationCurve EaseInOut(float t0, float v0, float t1, float v1) => new AnimationCurve(new Keyframe(t0, v0), new Keyframe(t1, v1));
 	}
 }

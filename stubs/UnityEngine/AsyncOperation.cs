@@ -8,8 +8,6 @@ namespace UnityEngine
 		Action<AsyncOperation> m_completed;
 		public bool isDone { get; private set; }
 		public float progress { get; internal set; }
-		public bool allowSceneActivation { get; set; } = true;
-		public int priority { get; set; }
 		public event Action<AsyncOperation> completed
 		{
 			add { if (isDone) value(this); else m_completed += value; }

@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.Component and Behaviour: what is attached to a GameObject.
-using System;
 
 namespace UnityEngine
 {
@@ -9,13 +8,9 @@ namespace UnityEngine
 		public GameObject gameObject => m_go;
 		public Transform transform => m_go?.m_transform;
 		public override string name { get => m_go?.name; set => m_go.name = value; }
-		public string tag { get => m_go.tag; set => m_go.tag = value; }
+		public string tag => m_go.tag;
 		public bool CompareTag(string t) => m_go.CompareTag(t);
 		public T GetComponent<T>() => m_go.GetComponent<T>();
-		public Component GetComponent(Type type) => m_go.GetComponent(type);
-		public T[] GetComponents<T>() => m_go.GetComponents<T>();
-		public T GetComponentInChildren<T>(bool includeInactive = false) => m_go.GetComponentInChildren<T>(includeInactive);
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_go.GetComponentsInChildren<T>(includeInactive);
 		public T GetComponentInParent<T>() => m_go.GetComponentInParent<T>();
 	}
 

@@ -23,32 +23,10 @@ namespace UnityEngine
 		public void Reset() { }
 	}
 
-	public class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		readonly float m_until;
-		public WaitForSecondsRealtime(float time) { m_until = Time.unscaledTime + time; }
-		public override bool keepWaiting => Time.unscaledTime < m_until;
-	}
-
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		readonly Func<bool> m_pred;
-		public WaitUntil(Func<bool> predicate) { m_pred = predicate; }
-		public override bool keepWaiting => !m_pred();
-	}
-
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> m_pred;
-		public WaitWhile(Func<bool> predicate) { m_pred = predicate; }
-		public override bool keepWaiting => m_pred();
-	}
-
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal static readonly List<Coroutine> s_all = new List<Coroutine>();
 		internal MonoBehaviour m_owner;
-		internal IEnumerator m_root;
 		internal bool m_done;
 		readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
 		object m_wait;
@@ -60,7 +38,7 @@ namespace UnityEngine
 		{
 			if (routine == null) { Debug.LogError("StartCoroutine: routine is null"); return null; }
 			if (!mb.m_go.activeInHierarchy) { Debug.LogError("Coroutine couldn't be started because the game object '" + mb.name + "' is inactive!"); return null; }
-			var c = new Coroutine { m_owner = mb, m_root = routine };
+			var c = new Coroutine { m_owner = mb };
 			c.m_stack.Push(routine);
 			s_all.Add(c);
 			c.Step();

@@ -12,9 +12,8 @@ namespace UnityEngine
 	{
 		public static float step = 1f / 30;
 		public static string dataPath = "./save";
-		static string s_res, s_web;
-		public static string resourcesPath { get => s_res ?? Path.Combine(AppContext.BaseDirectory, "Resources"); set => s_res = value; }
-		public static string webPath { get => s_web ?? Path.Combine(dataPath, "web"); set => s_web = value; }
+		public static string resourcesPath => Path.Combine(AppContext.BaseDirectory, "Resources");
+		public static string webPath => Path.Combine(dataPath, "web");
 		public static bool quitRequested;
 		public static TextWriter log;
 		public static event Action onFrame;
@@ -24,10 +23,8 @@ namespace UnityEngine
 		internal static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 		internal static readonly Dictionary<string, Object> prefabs = new Dictionary<string, Object>();
 		internal static readonly List<AsyncOperation> ops = new List<AsyncOperation>();
-		internal class Inv { public MonoBehaviour mb; public string method; public float at, rate; }
-		internal static readonly List<Inv> Invokes = new List<Inv>();
 		static readonly List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>(), s_deferred = new List<MonoBehaviour>(), s_starting = new List<MonoBehaviour>();
-		static readonly List<(Object o, float at)> s_doomed = new List<(Object, float)>();
+		static readonly List<Object> s_doomed = new List<Object>();
 		static int s_defer;
 		static bool s_quit;
 		internal static bool inEndOfFrame;
@@ -66,21 +63,12 @@ namespace UnityEngine
 			Coroutine.Run(false);
 			try { onFrame?.Invoke(); } catch (Exception e) { Debug.LogException(e); }
 			Each("LateUpdate");
-			foreach (var i in Invokes.ToArray())
-			{
-				if (i.mb.m_destroyed) Invokes.Remove(i);
-				else if (Time.time >= i.at && Invokes.Contains(i))
-				{
-					if (i.rate > 0) i.at += i.rate; else Invokes.Remove(i);
-					Call(i.mb, i.method);
-				}
-			}
 			inEndOfFrame = true;
 			Coroutine.Run(true);
 			inEndOfFrame = false;
-			var due = s_doomed.FindAll(d => Time.time >= d.at);
-			s_doomed.RemoveAll(d => Time.time >= d.at);
-			foreach (var d in due) DestroyNow(d.o);
+			var due = s_doomed.ToArray();
+			s_doomed.Clear();
+			foreach (var o in due) DestroyNow(o);
 			objects.RemoveAll(g => g.m_destroyed);
 			s_behaviours.RemoveAll(b => b.m_destroyed);
 		}
@@ -102,7 +90,7 @@ namespace UnityEngine
 		{
 			foreach (var g in objects) { g.m_destroyed = true; foreach (var c in g.m_comps) c.m_destroyed = true; }
 			objects.Clear(); s_behaviours.Clear(); s_deferred.Clear(); s_starting.Clear(); s_doomed.Clear();
-			ops.Clear(); Invokes.Clear(); scenes.Clear(); prefabs.Clear(); Coroutine.s_all.Clear();
+			ops.Clear(); scenes.Clear(); prefabs.Clear(); Coroutine.s_all.Clear();
 			s_defer = 0; s_quit = quitRequested = false;
 			Time.Reset(); Input.Reset(); Resources.Reset(); PlayerPrefs.Reset();
 			onReset?.Invoke();
@@ -144,7 +132,7 @@ namespace UnityEngine
 			foreach (var t in g.m_transform.m_children.ToArray()) Refresh(t.m_go);
 		}
 
-		internal static void Destroy(Object o, float t) { if (!(o is null) && !o.m_destroyed) s_doomed.Add((o, Time.time + t)); }
+		internal static void Destroy(Object o) { if (!(o is null) && !o.m_destroyed) s_doomed.Add(o); }
 
 		internal static void DestroyNow(Object o)
 		{
@@ -164,7 +152,6 @@ namespace UnityEngine
 					if (mb.m_on) { mb.m_on = false; Call(mb, "OnDisable"); }
 					if (mb.m_awoken) Call(mb, "OnDestroy");
 					Coroutine.Stop(x => x.m_owner == mb);
-					Invokes.RemoveAll(i => i.mb == mb);
 				}
 				c.m_go.m_comps.Remove(c);
 				c.m_destroyed = true;

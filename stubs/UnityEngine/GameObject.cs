@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.GameObject: components, active state, tags, lookup by name/tag.
+// Stand-in for UnityEngine.GameObject: components, active state, tags, lookup by tag.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,16 +11,14 @@ namespace UnityEngine
 		internal Transform m_transform;
 		internal bool m_active = true, m_asset, m_keep;
 		public string tag = "Untagged";
-		public int layer;
 
 		public GameObject() : this("New Game Object") { }
-		public GameObject(string name, params Type[] components)
+		public GameObject(string name)
 		{
 			this.name = name;
 			m_transform = new Transform { m_go = this };
 			m_comps.Add(m_transform);
 			Engine.objects.Add(this);
-			foreach (var t in components) AddComponent(t);
 		}
 
 		public Transform transform => m_transform;
@@ -46,8 +44,7 @@ namespace UnityEngine
 				return m_transform;
 			}
 			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (var q in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-					if (q != null && GetComponent(q) is null) AddComponent(q);
+				if (GetComponent(r.m_Type0) is null) AddComponent(r.m_Type0);
 			var c = Create(type);
 			c.m_go = this;
 			m_comps.Add(c);
@@ -61,7 +58,6 @@ namespace UnityEngine
 
 		public T GetComponent<T>() { foreach (var c in m_comps) if (c is T t) return t; return default; }
 		public Component GetComponent(Type type) { foreach (var c in m_comps) if (type.IsInstanceOfType(c)) return c; return null; }
-		public T[] GetComponents<T>() => m_comps.OfType<T>().ToArray();
 		public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
 		{
@@ -85,9 +81,7 @@ namespace UnityEngine
 			return default;
 		}
 
-		public static GameObject Find(string name) => Engine.objects.FirstOrDefault(g => !g.m_destroyed && !g.isAsset && g.activeInHierarchy && g.name == name);
 		public static GameObject FindGameObjectWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-		public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
 		public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.objects.Where(g => !g.m_destroyed && !g.isAsset && g.activeInHierarchy && g.tag == tag).ToArray();
 	}
 }

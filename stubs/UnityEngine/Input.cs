@@ -3,13 +3,13 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32, Mouse0 = 323, Mouse1 = 324, Mouse2 = 325 }
+	// Mouse button n is Mouse0 + n.
+	public enum KeyCode { Escape, Mouse0 }
 
 	public static class Input
 	{
 		public static Vector3 mousePosition { get; set; }
 		public static bool multiTouchEnabled { get; set; } = true;
-		public static int touchCount => 0;
 		static readonly Dictionary<KeyCode, (bool down, int frame)> s_keys = new Dictionary<KeyCode, (bool, int)>();
 
 		// For the start: press (true) or release (false) a key or mouse button; the change is seen by the next frame.

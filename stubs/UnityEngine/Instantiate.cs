@@ -12,7 +12,7 @@ namespace UnityEngine
 		const BindingFlags Fields = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 		static readonly MethodInfo s_memberwise = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
 
-		internal static Object Clone(Object original, Transform parent, bool worldStays, Vector3? pos, Quaternion? rot)
+		internal static Object Clone(Object original, Transform parent)
 		{
 			if (original is null) throw new ArgumentException("The Object you want to instantiate is null.");
 			var src = original as GameObject ?? (original as Component)?.m_go;
@@ -39,8 +39,7 @@ namespace UnityEngine
 				g.name = src.name + "(Clone)";
 				var tr = g.m_transform;
 				tr.SetParent(parent, false);
-				if (pos.HasValue) { tr.position = pos.Value; tr.rotation = rot.Value; }
-				else if (worldStays) { tr.position = src.m_transform.position; tr.rotation = src.m_transform.rotation; }
+				if (parent is null) { tr.position = src.m_transform.position; tr.rotation = src.m_transform.rotation; }
 				return map[original];
 			}
 			finally { EndScene(); }
@@ -48,7 +47,7 @@ namespace UnityEngine
 
 		static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map)
 		{
-			var g = new GameObject(src.name) { m_active = src.m_active, tag = src.tag, layer = src.layer };
+			var g = new GameObject(src.name) { m_active = src.m_active, tag = src.tag };
 			if (src.m_transform is RectTransform) RectTransform.Upgrade(g);
 			map[src] = g;
 			map[src.m_transform] = g.m_transform;

@@ -10,10 +10,7 @@ namespace UnityEngine
 {
 	public static class JsonUtility
 	{
-		public static string ToJson(object obj, bool prettyPrint = false) => JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, UnityJson.Settings);
 		public static T FromJson<T>(string json) => JsonConvert.DeserializeObject<T>(json, UnityJson.Settings);
-		public static object FromJson(string json, Type type) => JsonConvert.DeserializeObject(json, type, UnityJson.Settings);
-		public static void FromJsonOverwrite(string json, object objectToOverwrite) => JsonConvert.PopulateObject(json, objectToOverwrite, UnityJson.Settings);
 	}
 
 	// Fields as Unity serializes them; a field holding a UnityEngine.Object (or an array/List of them) holds a Resources path.
@@ -56,11 +53,9 @@ namespace UnityEngine
 				reader.Skip();
 				return null;
 			}
-			public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
-			{
-				var o = value as Object;
-				if (o) writer.WriteValue(Resources.PathOf(o)); else writer.WriteNull();
-			}
+			// Only read: nothing writes JSON with these rules.
+			public override bool CanWrite => false;
+			public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) => throw new NotSupportedException();
 		}
 	}
 }

@@ -24,9 +24,7 @@ namespace UnityEngine
 			if (type != typeof(TextAsset)) { var a = Asset(path); if (!(a is null)) return Fit(a, type); }
 			return type.IsAssignableFrom(typeof(TextAsset)) ? Text(path) : null;
 		}
-		public static ResourceRequest LoadAsync(string path) => new ResourceRequest(path, typeof(Object));
 		public static ResourceRequest LoadAsync(string path, Type type) => new ResourceRequest(path, type);
-		public static ResourceRequest LoadAsync<T>(string path) where T : Object => new ResourceRequest(path, typeof(T));
 
 		static Object Fit(Object o, Type type)
 		{
@@ -79,13 +77,6 @@ namespace UnityEngine
 			catch (Exception e) { Debug.LogError("Resources: no placeholder " + type.Name + " for " + path + ": " + e.Message); return null; }
 			o.name = Path.GetFileName(path);
 			return s_cache["p:" + path] = o;
-		}
-
-		internal static string PathOf(Object o)
-		{
-			foreach (var kv in s_cache) if (ReferenceEquals(kv.Value, o)) return kv.Key.Substring(2);
-			foreach (var kv in Engine.prefabs) if (ReferenceEquals(kv.Value, o)) return kv.Key;
-			return o.name;
 		}
 
 		static string FindFile(string path, string ext)

@@ -14,12 +14,6 @@ namespace UnityEngine.SceneManagement
 			return new Load(sceneName, mode);
 		}
 
-		public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
-		{
-			if (Engine.scenes.ContainsKey(sceneName)) Build(sceneName, mode);
-			else Debug.LogError("Scene '" + sceneName + "' couldn't be loaded: it is not registered");
-		}
-
 		class Load : AsyncOperation
 		{
 			readonly string m_name;
@@ -29,7 +23,7 @@ namespace UnityEngine.SceneManagement
 			internal override bool Tick()
 			{
 				progress = Math.Min(0.9f, ++m_frames * 0.3f);
-				if (m_frames < 3 || !allowSceneActivation) return false;
+				if (m_frames < 3) return false;
 				Build(m_name, m_mode);
 				return true;
 			}

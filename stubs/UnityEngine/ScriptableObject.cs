@@ -22,9 +22,7 @@ namespace UnityEngine
 	public class TextAsset : Object
 	{
 		readonly byte[] m_bytes;
-		public TextAsset(string text) : this(Encoding.UTF8.GetBytes(text ?? "")) { }
 		internal TextAsset(byte[] bytes) { m_bytes = bytes; }
-		public byte[] bytes => m_bytes.ToArray();
 		public string text => Encoding.UTF8.GetString(m_bytes.Length >= 3 && m_bytes[0] == 0xEF && m_bytes[1] == 0xBB && m_bytes[2] == 0xBF ? m_bytes.Skip(3).ToArray() : m_bytes);
 		public override string ToString() => text;
 	}

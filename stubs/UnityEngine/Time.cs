@@ -4,7 +4,6 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float timeScale = 1;
-		public static float fixedDeltaTime = 0.02f;
 		public static float deltaTime => Engine.step * timeScale;
 		public static float unscaledDeltaTime => Engine.step;
 		public static float time => (float)s_time;

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum Space { World, Self }
-
 	public class Transform : Component, IEnumerable
 	{
 		internal Transform m_parent;
@@ -59,12 +57,10 @@ namespace UnityEngine
 		public Vector3 localEulerAngles { get => m_rot.eulerAngles; set => m_rot = Quaternion.Euler(value); }
 		public Vector3 position { get => m_parent is null ? m_pos : m_parent.TransformPoint(m_pos); set => m_pos = m_parent is null ? value : m_parent.InverseTransformPoint(value); }
 		public Quaternion rotation { get => m_parent is null ? m_rot : m_parent.rotation * m_rot; set => m_rot = m_parent is null ? value : Quaternion.Inverse(m_parent.rotation) * value; }
-		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
 		public Vector3 lossyScale => m_parent is null ? m_scale : Vector3.Scale(m_parent.lossyScale, m_scale);
 		public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
 		public Vector3 right { get => rotation * Vector3.right; set => rotation = Quaternion.FromToRotation(Vector3.right, value); }
 		public Matrix4x4 localToWorldMatrix => Matrix4x4.TRS(position, rotation, lossyScale);
-		public Vector3 forward => rotation * Vector3.forward;
 
 		public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
 		public Vector3 InverseTransformPoint(Vector3 p)
@@ -73,14 +69,13 @@ namespace UnityEngine
 			return new Vector3(Div(v.x, s.x), Div(v.y, s.y), Div(v.z, s.z));
 		}
 		public Vector3 TransformDirection(Vector3 d) => rotation * d;
-		public void Translate(Vector3 v, Space relativeTo = Space.Self) => position += relativeTo == Space.Self ? TransformDirection(v) : v;
+		public void Translate(Vector3 v) => position += TransformDirection(v);
 	}
 
 	public class RectTransform : Transform
 	{
 		public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
 		public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
-		public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
 		public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
 		public Vector2 anchoredPosition { get => localPosition; set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
 		public Rect rect
@@ -90,7 +85,7 @@ namespace UnityEngine
 				var p = m_parent as RectTransform;
 				Vector2 ps = p != null ? p.rect.size : new Vector2(Screen.width, Screen.height);
 				var size = new Vector2(ps.x * (anchorMax.x - anchorMin.x), ps.y * (anchorMax.y - anchorMin.y)) + sizeDelta;
-				return new Rect(-pivot.x * size.x, -pivot.y * size.y, size.x, size.y);
+				return new Rect(-size.x / 2, -size.y / 2, size.x, size.y); // pivot in the middle
 			}
 		}
 

@@ -18,7 +18,6 @@ namespace UnityEngine
 
 		public bool isDone => Time.frameCount > m_frame;
 		public override bool keepWaiting => !isDone;
-		public byte[] bytes => Answer() ? m_bytes : new byte[0];
 		public string text => Answer() ? Encoding.UTF8.GetString(m_bytes) : "";
 		public string error { get { Answer(); return m_error; } }
 		public void Dispose() { }

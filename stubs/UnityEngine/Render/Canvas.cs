@@ -22,6 +22,6 @@ namespace UnityEngine
 
 	public class RectOffset
 	{
-		public int left, right, top, bottom;
+		public int left;
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.ParticleSystem: keeps whether it plays, how many particles it has emitted and its module settings; nothing is simulated or drawn.
+// Stand-in for UnityEngine.ParticleSystem: keeps its module settings; nothing is emitted, simulated or drawn.
 namespace UnityEngine
 {
 	public class ParticleSystem : Component
@@ -6,8 +6,6 @@ namespace UnityEngine
 		public struct MinMaxCurve
 		{
 			public float constant;
-			public MinMaxCurve(float constant) { this.constant = constant; }
-			public static implicit operator MinMaxCurve(float constant) { return new MinMaxCurve(constant); }
 		}
 
 		// The modules are views on their system, as in Unity: setting a module's property sets it on the system.
@@ -28,19 +26,16 @@ namespace UnityEngine
 		}
 
 		[SerializeField] bool emissionEnabled = true;
-		[SerializeField] MinMaxCurve rateOverTime = 10f;
+		[SerializeField] MinMaxCurve rateOverTime = new MinMaxCurve { constant = 10f };
 		[SerializeField] Transform customSimulationSpace;
 		[SerializeField] float simulationSpeed = 1f;
 
 		public EmissionModule emission { get { return new EmissionModule(this); } }
 		public MainModule main { get { return new MainModule(this); } }
-		public bool isPlaying { get; private set; }
-		public int particleCount { get; private set; }
-
-		public void Play() { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
-		public void Clear() { particleCount = 0; }
+		public void Play() { }
+		public void Stop() { }
+		public void Clear() { }
 		public void Simulate(float t) { }
-		public void Emit(int count) { particleCount += count; }
+		public void Emit(int count) { }
 	}
 }
