@@ -14,11 +14,6 @@ namespace Tests
 			return GameRun.Main("\"firstQuestsReset\": 1, " + _ints, GameRun.cycle);
 		}
 
-		static int Int(GameRun _run, string _key)
-		{
-			return (int?)_run.Prefs["ints"][_key] ?? 0;
-		}
-
 		static int Slots(GameRun _run)
 		{
 			return ((Array)GameRun.Member(_run.Get("GameControl.boat"), "slots")).Length;
@@ -36,12 +31,12 @@ namespace Tests
 				Assert.Equal("Main", run.Get("UIController.uiState").ToString());
 				Assert.Equal(2, Slots(run));
 				run.Quit();
-				Assert.Equal(1, Int(run, boat + "state"));
-				Assert.Equal(1, Int(run, boat + "equipedState"));
-				Assert.Equal(850, Int(run, "coins"));
-				Assert.Equal(900, Int(run, "wood"));
-				Assert.Equal(2, Int(run, boat + "slot_1catID"));
-				Assert.Equal(1, Int(run, "questAmount1"));
+				Assert.Equal(1, run.SavedInt(boat + "state"));
+				Assert.Equal(1, run.SavedInt(boat + "equipedState"));
+				Assert.Equal(850, run.SavedInt("coins"));
+				Assert.Equal(900, run.SavedInt("wood"));
+				Assert.Equal(2, run.SavedInt(boat + "slot_1catID"));
+				Assert.Equal(1, run.SavedInt("questAmount1"));
 			}
 		}
 
@@ -56,9 +51,9 @@ namespace Tests
 				run.Do("SkinPopup.ClosePopupButton", "wait 2");
 				run.Quit();
 				Assert.NotNull(run.Prefs["strings"]["lastRateShowed"]); // the rate popup was shown
-				Assert.Equal(3, Int(run, boat + "state"));
-				Assert.Equal(-1, Int(run, "skins74"));
-				Assert.Equal(5000 - 1500, Int(run, "coins"));
+				Assert.Equal(3, run.SavedInt(boat + "state"));
+				Assert.Equal(-1, run.SavedInt("skins74"));
+				Assert.Equal(5000 - 1500, run.SavedInt("coins"));
 			}
 		}
 
@@ -74,9 +69,9 @@ namespace Tests
 				run.Do("UpgradePanel[2].BoatButton", "wait 1");
 				Assert.NotNull(run.Get("Market.instance"));
 				run.Quit();
-				Assert.Equal(0, Int(run, boat + "equipedState"));
-				Assert.Equal(1, Int(run, boat + "state"));
-				Assert.True(Int(run, "coins") >= 300 && Int(run, "wood") >= 300); // the crew's income only
+				Assert.Equal(0, run.SavedInt(boat + "equipedState"));
+				Assert.Equal(1, run.SavedInt(boat + "state"));
+				Assert.True(run.SavedInt("coins") >= 300 && run.SavedInt("wood") >= 300); // the crew's income only
 			}
 		}
 	}

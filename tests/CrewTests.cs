@@ -18,11 +18,6 @@ namespace Tests
 			return GameRun.Main("\"firstQuestsReset\": 1, " + _ints, GameRun.cycle + _strings);
 		}
 
-		static int Int(GameRun _run, string _key, int _default = 0)
-		{
-			return (int?)_run.Prefs["ints"][_key] ?? _default;
-		}
-
 		static int Coins(GameRun _run)
 		{
 			return (int)GameRun.Member(_run.Get("GeneralStats.coins"), "content");
@@ -56,9 +51,9 @@ namespace Tests
 				run.Do("CatEditorController.Close", "wait 2");
 				Assert.Equal("Main", run.Get("UIController.uiState").ToString());
 				run.Quit();
-				Assert.Equal(9, Int(run, boat + "slot_0catID"));
-				Assert.Equal(-1, Int(run, boat + "slot_1catID"));
-				Assert.Equal(1, Int(run, "cats9"));
+				Assert.Equal(9, run.SavedInt(boat + "slot_0catID"));
+				Assert.Equal(-1, run.SavedInt(boat + "slot_1catID"));
+				Assert.Equal(1, run.SavedInt("cats9"));
 			}
 		}
 
@@ -73,9 +68,9 @@ namespace Tests
 				run.Do("NestedCatScroller.OnBeginDrag 405.6,288,2,20", "NestedCatScroller.OnDrag 540,1300", "NestedCatScroller.OnEndDrag 540,1300", "wait 1");
 				run.Do("CatEditorController.Close", "wait 2");
 				run.Quit();
-				Assert.Equal(1, Int(run, boat + "slot_0catID"));
-				Assert.Equal(-1, Int(run, boat + "slot_1catID", -1));
-				Assert.Equal(-1, Int(run, boat + "slot_2catID", -1));
+				Assert.Equal(1, run.SavedInt(boat + "slot_0catID"));
+				Assert.Equal(-1, run.SavedInt(boat + "slot_1catID", -1));
+				Assert.Equal(-1, run.SavedInt(boat + "slot_2catID", -1));
 			}
 		}
 
@@ -101,8 +96,8 @@ namespace Tests
 				run.Do("UnityEngine.UI.InputField.set_text Tom", "CatUIController.OnEditEnd Tom");
 				run.Quit();
 				Assert.Equal("Tom", (string)run.Prefs["strings"]["cats11_name"]);
-				Assert.Equal(1, Int(run, "firstCatCared"));
-				Assert.Equal(2, Int(run, "questAmount1"));
+				Assert.Equal(1, run.SavedInt("firstCatCared"));
+				Assert.Equal(2, run.SavedInt("questAmount1"));
 				Assert.True(long.Parse((string)run.Prefs["strings"][boat + "slot_1nextSickPref"]) > now);
 			}
 		}
@@ -169,7 +164,7 @@ namespace Tests
 				}
 				Assert.Equal(coins + 4, Coins(run));
 				run.Quit();
-				Assert.All(Enumerable.Range(0, 4), i => Assert.Equal(-1, Int(run, "lake_boat_dirtSlotIndex_level0_category0_sprite" + i)));
+				Assert.All(Enumerable.Range(0, 4), i => Assert.Equal(-1, run.SavedInt("lake_boat_dirtSlotIndex_level0_category0_sprite" + i)));
 			}
 		}
 
@@ -185,11 +180,11 @@ namespace Tests
 				run.Do("CatPopup.Close", "wait 1", "BoatSlot[4].CatPressed", "wait 1", "BoxPopup.BuyCat", "wait 1");
 				Assert.Equal("MoreShells", run.Get("Market.currentSource").ToString());
 				run.Quit();
-				Assert.Equal(0, Int(run, "hardCoins"));
-				int cat = Int(run, boat + "slot_2catID");
+				Assert.Equal(0, run.SavedInt("hardCoins"));
+				int cat = run.SavedInt(boat + "slot_2catID");
 				Assert.Contains(cat, new[] { 10, 11, 12 });
-				Assert.Equal(-1, Int(run, "cats" + cat));
-				Assert.Equal(1, new[] { 10, 11, 12 }.Count(c => Int(run, "cats" + c) != 0));
+				Assert.Equal(-1, run.SavedInt("cats" + cat));
+				Assert.Equal(1, new[] { 10, 11, 12 }.Count(c => run.SavedInt("cats" + c) != 0));
 			}
 		}
 	}

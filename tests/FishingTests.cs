@@ -28,11 +28,6 @@ namespace Tests
 			step.SetValue(null, 1f / 30);
 		}
 
-		static int Int(GameRun _run, string _key)
-		{
-			return (int?)_run.Prefs["ints"][_key] ?? 0;
-		}
-
 		// coins and wood, as the game holds them
 		static int Resources(GameRun _run)
 		{
@@ -60,10 +55,10 @@ namespace Tests
 				Assert.InRange(Resources(run) - before, 1, 2);
 				Assert.Equal("Main", run.Get("UIController.uiState").ToString());
 				run.Quit();
-				Assert.Equal(1, Int(run, "timesFished"));
-				Assert.Equal(1, Int(run, "totalFishes"));
-				Assert.Equal(79, Int(run, "fishLimit_0"));
-				Assert.Equal(1, Int(run, "questAmount0"));
+				Assert.Equal(1, run.SavedInt("timesFished"));
+				Assert.Equal(1, run.SavedInt("totalFishes"));
+				Assert.Equal(79, run.SavedInt("fishLimit_0"));
+				Assert.Equal(1, run.SavedInt("questAmount0"));
 			}
 		}
 
@@ -79,7 +74,7 @@ namespace Tests
 				int gain = Resources(run) - before;
 				Assert.True(gain >= 5 && gain % 5 == 0, "x5 prize: " + gain);
 				run.Quit();
-				Assert.Equal(1, Int(run, "questAmount2"));
+				Assert.Equal(1, run.SavedInt("questAmount2"));
 			}
 			using (GameRun run = GameRun.Main("\"shoalType0\": 3, \"shoalUses0\": 1"))
 			{
@@ -105,9 +100,9 @@ namespace Tests
 				Assert.Equal("MoreBaits", run.Get("Market.currentSource").ToString());
 				Assert.Equal("Prev", run.Get("Fishing.reducePhase").ToString());
 				run.Quit();
-				Assert.Equal(0, Int(run, "baitsQty_0"));
-				Assert.Equal(1, Int(run, "firstBaitsUsed_0"));
-				Assert.Equal(1, Int(run, "timesFished"));
+				Assert.Equal(0, run.SavedInt("baitsQty_0"));
+				Assert.Equal(1, run.SavedInt("firstBaitsUsed_0"));
+				Assert.Equal(1, run.SavedInt("timesFished"));
 			}
 		}
 
@@ -129,9 +124,9 @@ namespace Tests
 				run.Do("FishLimitCatUI.Video", "wait 1");
 				Assert.False(RodBroken(run));
 				run.Quit();
-				Assert.Equal(1, Int(run, "fishLimit_0"));
-				Assert.Equal(1, Int(run, "fishLimitRefills"));
-				Assert.Equal(1, Int(run, "fishLimitVideo"));
+				Assert.Equal(1, run.SavedInt("fishLimit_0"));
+				Assert.Equal(1, run.SavedInt("fishLimitRefills"));
+				Assert.Equal(1, run.SavedInt("fishLimitVideo"));
 			}
 		}
 
@@ -153,8 +148,8 @@ namespace Tests
 				run.Do("FishLimitCatUI.Hard", "wait 1");
 				Assert.False(RodBroken(run));
 				run.Quit();
-				Assert.Equal(0, Int(run, "hardCoins"));
-				Assert.Equal(2, Int(run, "fishLimitRefills"));
+				Assert.Equal(0, run.SavedInt("hardCoins"));
+				Assert.Equal(2, run.SavedInt("fishLimitRefills"));
 			}
 		}
 
@@ -182,7 +177,7 @@ namespace Tests
 				run.Do("wait 10");
 				Assert.False(RodBroken(run));
 				run.Quit();
-				Assert.Equal(1, Int(run, "fishLimit_0"));
+				Assert.Equal(1, run.SavedInt("fishLimit_0"));
 			}
 		}
 	}

@@ -133,6 +133,12 @@ namespace Tests
 			session.GetType().GetMethod("Quit").Invoke(session, null);
 		}
 
+		// A saved int pref, or _default when it was never saved
+		public int SavedInt(string _key, int _default = 0)
+		{
+			return (int?)Prefs["ints"][_key] ?? _default;
+		}
+
 		public void Dispose()
 		{
 			Quit();
