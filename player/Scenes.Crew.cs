@@ -37,10 +37,7 @@ namespace Player
 			pager.pageSelectionImageList = new List<Image> { New<Image>("Selection", tab) };
 			pager.sectionNewImageList = new List<Image> { New<Image>("New", tab) };
 
-			Trash trash = New<Trash>("Trash", editor.transform);
-			trash.transform.position = new Vector3(0f, 3.5f, 0f);
-			trash.scroller = pager.gameObject;
-			trash.pageFillers = new List<PageFillerEdit> { pager.pageFillerEditA, pager.pageFillerEditB };
+			Trash trash = EditorTrash(editor.transform, pager.gameObject, pager.pageFillerEditA, pager.pageFillerEditB);
 			editor.trash = trash.gameObject.AddComponent<Image>();
 			NestedCatScroller nested = New<NestedCatScroller>("NestedCatScroller", editor.transform);
 			nested.editPager = pager;

@@ -63,10 +63,7 @@ namespace Player
 			pager.pageSelectionImageList = pager.pageButtonsGOList.Select(g => New<Image>("Selection", g.transform)).ToList();
 			pager.sectionNewImageList = pager.pageButtonsGOList.Select(g => New<Image>("New", g.transform)).ToList();
 
-			Trash trash = New<Trash>("Trash", editor.transform);
-			trash.transform.position = new Vector3(0f, 3.5f, 0f);
-			trash.scroller = pager.gameObject;
-			trash.pageFillers = new List<PageFillerEdit> { pager.pageFillerEditA, pager.pageFillerEditB };
+			Trash trash = EditorTrash(editor.transform, pager.gameObject, pager.pageFillerEditA, pager.pageFillerEditB);
 			editor.trash = trash.gameObject.AddComponent<Image>();
 			NestedSkinScroller nested = New<NestedSkinScroller>("NestedSkinScroller", editor.transform);
 			nested.editPager = pager;
@@ -75,6 +72,16 @@ namespace Player
 			New<SkinScroller>("SkinScroller", editor.transform).trash = trash;
 			editor.editPager = pager;
 			return Fill(editor).gameObject;
+		}
+
+		// An editor's trash, above the boat: a cat or skin dropped there leaves its slot
+		static Trash EditorTrash(Transform _editor, GameObject _scroller, PageFillerEdit _pageA, PageFillerEdit _pageB)
+		{
+			Trash trash = New<Trash>("Trash", _editor);
+			trash.transform.position = new Vector3(0f, 3.5f, 0f);
+			trash.scroller = _scroller;
+			trash.pageFillers = new List<PageFillerEdit> { _pageA, _pageB };
+			return trash;
 		}
 
 		// A closet: its canvas is the whole menu (closing destroys it), pages of 8 cells
