@@ -76,12 +76,13 @@ public class DailySystem : ScriptableObject
 
             NewCycle(cycle);
 
-            if (Market.instance != null)
+            if (Market.instance != null){
+
                 Market.instance.Reset();
+                Market.instance.ResetMarket();
+            }
             else if (Director.instance != null && Director.instance.market != null)
                 Director.instance.market.Reset();
-            if (Market.instance != null)
-                Market.instance.ResetMarket();
         }
     }
 
