@@ -26,7 +26,7 @@ namespace Player
 			Engine.Frame();
 		}
 
-		// One input line: "wait S", "screen", or "Type.Method [args]" ("Type[i].Method" for the i-th object)
+		// One input line: "wait S", "screen", "pause", "resume", or "Type.Method [args]" ("Type[i].Method" for the i-th object, "Type[name].Method" for the one so named)
 		public void Do(string _line)
 		{
 			string line = _line.Trim();
@@ -34,6 +34,12 @@ namespace Player
 			string[] parts = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 			if (parts[0] == "wait") Engine.Run(parts.Length > 1 ? float.Parse(parts[1], CultureInfo.InvariantCulture) : 1f);
 			else if (parts[0] == "screen") output.Write(Screen());
+			else if (parts[0] == "pause" || parts[0] == "resume") // the player leaves the game, or comes back to it
+			{
+				Engine.Broadcast("OnApplicationPause", parts[0] == "pause");
+				Engine.Broadcast("OnApplicationFocus", parts[0] == "resume");
+				Engine.Frame();
+			}
 			else
 			{
 				Tap(parts[0], parts.Skip(1).ToArray());
@@ -50,6 +56,7 @@ namespace Player
 			{
 				if (!string.IsNullOrEmpty(text.text)) result += text.gameObject.name + ": " + text.text.Replace("\n", " ") + "\n";
 			}
+			foreach (string text in GUI.drawn) result += "GUI: " + text.Replace("\n", " ") + "\n";
 			return result + "--------------\n";
 		}
 
@@ -59,8 +66,9 @@ namespace Player
 			int dot = _target.LastIndexOf('.');
 			if (dot <= 0) { Console.Error.WriteLine("unknown input: " + _target); return; }
 			string typeName = _target.Substring(0, dot);
-			int index = 0, open = typeName.IndexOf('['); // "Type[i].Method": the i-th active object of that type
-			if (open > 0) { index = int.Parse(typeName.Substring(open + 1).TrimEnd(']')); typeName = typeName.Substring(0, open); }
+			string pick = null;
+			int open = typeName.IndexOf('['); // "Type[i].Method": the i-th active object of that type; "Type[name].Method": the one whose object is so named
+			if (open > 0) { pick = typeName.Substring(open + 1).TrimEnd(']'); typeName = typeName.Substring(0, open); }
 			Type type = FindType(typeName);
 			string name = _target.Substring(dot + 1);
 			if (type == null) { Console.Error.WriteLine("unknown type: " + typeName); return; }
@@ -70,12 +78,14 @@ namespace Player
 			object target = null;
 			if (!method.IsStatic)
 			{
-				target = UnityEngine.Object.FindObjectsOfType(type).ElementAtOrDefault(index);
+				UnityEngine.Object[] all = UnityEngine.Object.FindObjectsOfType(type);
+				target = pick == null ? all.FirstOrDefault() : int.TryParse(pick, out int index) ? all.ElementAtOrDefault(index) : all.FirstOrDefault(o => o.name == pick);
 				if (target == null) { Console.Error.WriteLine("no active " + type.Name + " for " + _target); return; }
 			}
 			ParameterInfo[] pars = method.GetParameters();
 			object[] values = new object[pars.Length];
-			for (int i = 0; i < pars.Length; i++) values[i] = i < _args.Length ? Parse(_args[i], pars[i].ParameterType) : pars[i].DefaultValue;
+			try { for (int i = 0; i < pars.Length; i++) values[i] = i < _args.Length ? Parse(_args[i], pars[i].ParameterType) : pars[i].DefaultValue; }
+			catch (Exception e) { Console.Error.WriteLine("bad argument for " + _target + ": " + e.Message); return; }
 			try { method.Invoke(target, values); }
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
 		}
@@ -92,6 +102,7 @@ namespace Player
 
 		private static object Parse(string _value, Type _type)
 		{
+			if (_value == "\"\"") _value = ""; // "" stands for an empty argument
 			if (_type == typeof(string)) return _value;
 			if (_type.IsEnum) return Enum.Parse(_type, _value, true);
 			if (_type == typeof(PointerEventData) || _type == typeof(Vector3)) // a pointer for the drag and tap handlers: "x,y" or "x,y,dx,dy" in screen pixels; the mouse is there too

@@ -13,11 +13,11 @@ namespace Tests
 			return (int)GameRun.Member(_run.Get("GeneralStats.coins"), "content");
 		}
 
-		// the player's cloud save: users/<id>/sailorcats
+		// the player's cloud save: users/<id>/sailorcats, <id> as the Play Games reference gives it
 		static JObject Cloud(GameRun _run)
 		{
-			JObject users = (JObject)JObject.Parse(File.ReadAllText(Path.Combine(_run.dir, "database.json")))["users"];
-			return (JObject)((JProperty)users.First).Value["sailorcats"];
+			JObject database = JObject.Parse(File.ReadAllText(Path.Combine(_run.dir, "database.json")));
+			return (JObject)database["users"][(string)((JProperty)database["references"].First).Value]["sailorcats"];
 		}
 
 		// J28: what a run earned is there in the next run on the same device
@@ -65,6 +65,7 @@ namespace Tests
 			}
 			File.Delete(Path.Combine(dir, "playerprefs.json"));
 			File.Delete(Path.Combine(dir, "auth_user.txt"));
+			File.Delete(Path.Combine(dir, "android_id.txt"));
 			using (GameRun run = new GameRun(dir))
 			{
 				run.Do("Belnoren.Legal.HitConsent", "wait 20");

@@ -1,4 +1,4 @@
-// Stand-in for the Unity player loop: the frame, the lifecycle calls (Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy), scenes and assets the start registers.
+// Stand-in for the Unity player loop: the frame, the lifecycle calls (Awake, OnEnable, Start, Update, LateUpdate, OnGUI, OnDisable, OnDestroy), scenes and assets the start registers.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -63,6 +63,8 @@ namespace UnityEngine
 			Coroutine.Run(false);
 			try { onFrame?.Invoke(); } catch (Exception e) { Debug.LogException(e); }
 			Each("LateUpdate");
+			GUI.drawn.Clear();
+			Each("OnGUI");
 			inEndOfFrame = true;
 			Coroutine.Run(true);
 			inEndOfFrame = false;

@@ -52,9 +52,16 @@ namespace UnityEngine
 			return c;
 		}
 
-		// Like Unity: the parameterless constructor when there is one, else an object with its fields unset
-		internal static Component Create(Type type) => (Component)(type.GetConstructor(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-			? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type));
+		// Like Unity: the parameterless constructor when there is one, else an object with its fields unset but for the engine's own (id, enabled)
+		internal static Component Create(Type type)
+		{
+			if (type.GetConstructor(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+				return (Component)Activator.CreateInstance(type, true);
+			var c = (Component)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+			c.m_id = NextId();
+			if (c is Behaviour b) b.m_enabled = true;
+			return c;
+		}
 
 		public T GetComponent<T>() { foreach (var c in m_comps) if (c is T t) return t; return default; }
 		public Component GetComponent(Type type) { foreach (var c in m_comps) if (type.IsInstanceOfType(c)) return c; return null; }

@@ -1,4 +1,6 @@
-// Stand-in for UnityEngine's immediate-mode GUI (GUI, GUIStyle, GUISkin): keeps the color and styles; nothing is drawn, a button answers a click of the pointer inside it.
+// Stand-in for UnityEngine's immediate-mode GUI (GUI, GUIStyle, GUISkin): keeps the color, the styles and the texts drawn in the last frame; a button answers the release of the pointer inside it.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
 	public class GUIStyle
@@ -19,12 +21,15 @@ namespace UnityEngine
 	{
 		public static Color color = Color.white;
 		public static GUISkin skin = new GUISkin();
-		public static void Label(Rect position, string text, GUIStyle style) { }
+		// The texts drawn by OnGUI in the last frame, for the start's screen
+		public static readonly List<string> drawn = new List<string>();
+		public static void Label(Rect position, string text, GUIStyle style) { drawn.Add(text); }
 
 		// GUI rectangles count y from the top of the screen.
 		public static bool Button(Rect position, string text)
 		{
-			return Input.GetMouseButtonDown(0) && position.Contains(new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y));
+			drawn.Add(text);
+			return Input.GetMouseButtonUp(0) && position.Contains(new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y));
 		}
 	}
 }
