@@ -93,9 +93,13 @@ namespace Tests
 				Rub(run);
 				Assert.Equal(1, SlotState(run, 1));
 				Assert.InRange(Coins(run) - coins, 1, 2);
+				object nameField = GameRun.Member(run.Get("CatUIController.instance"), "nameField");
 				run.Do("UnityEngine.UI.InputField.set_text Tom", "CatUIController.OnEditEnd Tom");
+				Assert.Equal("Tom", GameRun.Member(nameField, "text"));
+				run.Do("UnityEngine.UI.InputField.set_text \"\"", "CatUIController.OnEditEnd \"\""); // an empty name gives the cat its own name back
+				Assert.Equal("Ginger", GameRun.Member(nameField, "text"));
 				run.Quit();
-				Assert.Equal("Tom", (string)run.Prefs["strings"]["cats11_name"]);
+				Assert.Equal("", (string)run.Prefs["strings"]["cats11_name"]);
 				Assert.Equal(1, run.SavedInt("firstCatCared"));
 				Assert.Equal(2, run.SavedInt("questAmount1"));
 				Assert.True(long.Parse((string)run.Prefs["strings"][boat + "slot_1nextSickPref"]) > now);

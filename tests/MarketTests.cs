@@ -166,6 +166,26 @@ namespace Tests
 			}
 		}
 
+		// J21: each quest step shows its notice with the new count; the board shows the cycle's quests, their progress, a collected one as collected
+		[Fact]
+		public void QuestStepsShowTheirNoticeAndTheBoardTheirProgress()
+		{
+			using (GameRun run = GameRun.Main("\"tutorialSeen\": 1, \"timesFished\": 5, \"firstQuestsReset\": 1, \"quest0\": 1, \"quest1\": 0, \"quest2\": 0, "
+				+ "\"questAmount0\": 1, \"questCollected0\": 1", GameRun.cycle))
+			{
+				Assert.Contains("quantityText: 1/3", run.Do("DailySystem.QuestEvent FishPefect 1", "wait 1", "screen"));
+				run.Do("DailySystem.QuestEvent FishPefect many"); // a bad argument: reported, and the run goes on
+				Assert.Contains("quantityText: 2/3", run.Do("wait 4", "DailySystem.QuestEvent FishPefect 1", "wait 1", "screen"));
+				string board = run.Do("wait 4", "UIController.ShowMenu", "wait 1", "MenuController.ShowQuestMenu", "wait 1", "screen");
+				Assert.Contains("titleText: Golden catch", board);
+				Assert.Contains("progressBarText: 0/100", board);
+				Assert.Contains("progressBarText: 2/3", board);
+				object collected = ((Array)GameRun.Member(run.Get("QuestsBoard.instance"), "currentQuests")).GetValue(0);
+				Assert.True((bool)GameRun.Member(GameRun.Member(collected, "checkBox"), "activeSelf"));
+				Assert.False((bool)GameRun.Member(GameRun.Member(GameRun.Member(collected, "rewardButton"), "gameObject"), "activeSelf"));
+			}
+		}
+
 		// J22: the quest board's reward popup offers a video that multiplies the reward
 		[Fact]
 		public void GetMoreVideoMultipliesTheReward()

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -31,7 +32,7 @@ namespace Tests
 			return _run.Do("UnityEngine.Input.SetKey Escape true", "UnityEngine.Input.SetKey Escape false", "wait 1", "screen");
 		}
 
-		// J24, J25, J35: the toggles flip and save their prefs, the next language (English text where none is shipped) relabels,
+		// J24, J25, J35: the toggles flip and save their prefs, the next language relabels and translates,
 		// Google Play signs out, consent is asked again, the credits open and close
 		[Fact]
 		public void OptionsFlipAndSaveTheirPrefs()
@@ -43,6 +44,7 @@ namespace Tests
 				Assert.Contains("Language: English", Options(run, "screen"));
 				string screen = run.Do("OptionsBoard.ToggleSFXVolume", "OptionsBoard.ToggleMusicVolume", "OptionsBoard.LerpToNextLanguage", "OptionsBoard.ToggleGPALog", "screen");
 				Assert.Contains("Language: Español", screen);
+				Assert.Contains("gamecenterText: Tus ID:", screen); // the texts too
 				Assert.Contains("versionText: Version 1.0 - Android", screen);
 				Assert.Equal(1, run.Get("Localization.currentLang"));
 				Assert.Equal(0f, run.Get("MelvovexAudio.sfxVolume"));
@@ -71,6 +73,21 @@ namespace Tests
 				run.Do("OptionsBoard.ToggleNotifications");
 				Assert.True(scheduled.Contains(100) && scheduled.Contains(5));
 				Assert.Equal(1, (int)Saved(run, "options_notifications"));
+			}
+		}
+
+		// J24: ten taps on the debug text open the debug menu, a row each scheduled notification; its Close (top of the screen) closes it
+		[Fact]
+		public void DebugMenuListsTheNotificationsAndCloses()
+		{
+			using (GameRun run = GameRun.Main())
+			{
+				string screen = Options(run, Enumerable.Repeat("OptionsBoard.DebugText", 10).Concat(new[] { "wait 1", "screen" }).ToArray());
+				Assert.Contains("GUI: Close", screen);
+				Assert.Contains("GUI: 100", screen);
+				Assert.Contains("GUI: We miss you!", screen);
+				screen = run.Do("UnityEngine.Input.set_mousePosition 540,1900", "UnityEngine.Input.SetMouseButton 0 true", "wait 0.1", "UnityEngine.Input.SetMouseButton 0 false", "wait 1", "screen");
+				Assert.DoesNotContain("GUI:", screen);
 			}
 		}
 
@@ -166,7 +183,7 @@ namespace Tests
 			}
 		}
 
-		// J34: back closes the top screen; at the root it asks to quit; quitting ends the game with its prefs saved
+		// J34: back closes the top screen; at the root (the menu closed) it asks to quit; quitting ends the game with its prefs saved
 		[Fact]
 		public void BackClosesTheTopScreenThenQuits()
 		{
@@ -174,6 +191,7 @@ namespace Tests
 			{
 				Options(run);
 				Assert.DoesNotContain("Language:", Back(run));
+				run.Do("MenuController.CloseMenu", "wait 1");
 				Back(run);
 				Assert.Equal("PopUp", run.Get("UIController.uiState").ToString());
 				run.Do("QuitPopUp.QuitGame");
@@ -220,6 +238,11 @@ namespace Tests
 			using (GameRun run = new GameRun(dir))
 			{
 				Assert.DoesNotContain("dayText", run.Do("wait 14", "screen"));
+			}
+			// last month's track done: this month's starts over
+			using (GameRun run = GameRun.Main("\"openedBottles\": 10, \"specialEventProgression\": 6, \"lastMonthSpecialEvent\": " + (DateTime.Now.Year * 12 + DateTime.Now.Month - 1)))
+			{
+				Assert.Contains("dayText: 1/6", run.Do("screen"));
 			}
 		}
 	}

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -33,6 +34,72 @@ namespace Tests
 			using (GameRun run = new GameRun(dir))
 			{
 				Assert.Contains("coinsText: 520", run.Do("wait 12", "screen"));
+			}
+		}
+
+		// The database stand-in's JSON tree, changed by _change (as another device or the server would) when given
+		static JObject Database(string _dir, Action<JObject> _change = null)
+		{
+			string file = Path.Combine(_dir, "database.json");
+			JObject database = JObject.Parse(File.ReadAllText(file));
+			if (_change != null) { _change(database); File.WriteAllText(file, database.ToString()); }
+			return database;
+		}
+
+		static int Count(string _log, string _line)
+		{
+			return _log.Split('\n').Count(l => l.Trim() == _line);
+		}
+
+		// J28: the next start on this device finds the save by the device's id, and a newer save on the server is merged once
+		[Fact]
+		public void NextStartFindsTheSaveByDeviceAndMergesOnce()
+		{
+			string dir;
+			using (GameRun run = GameRun.Main())
+			{
+				dir = run.dir;
+			}
+			JObject database = Database(dir, _db => {
+				JObject save = (JObject)_db["users"][(string)((JProperty)_db["references"].First).Value]["sailorcats"];
+				save["coins"] = 900;
+				save["saveCountServer"] = 9;
+			});
+			string id = (string)((JProperty)database["references"].First).Value;
+			Assert.Equal(id, (string)database["references_devices"][File.ReadAllText(Path.Combine(dir, "android_id.txt"))]);
+			using (GameRun run = new GameRun(dir))
+			{
+				Assert.Contains("coinsText: 900", run.Do("wait 14", "screen"));
+				Assert.Equal(1, Count(run.Log, "SAVECENTRAL MERGE"));
+			}
+		}
+
+		// J28: a save that the server flags "?" is wiped once: the game back to a new one, the flag gone
+		[Fact]
+		public void ServerWipeFlagWipesTheSaveOnce()
+		{
+			string dir;
+			using (GameRun run = GameRun.Main("\"coins\": 800"))
+			{
+				dir = run.dir;
+			}
+			Database(dir, _db => {
+				JObject save = (JObject)_db["users"][(string)((JProperty)_db["references"].First).Value]["sailorcats"];
+				save["?"] = true;
+				save["saveCountServer"] = 9;
+			});
+			using (GameRun run = new GameRun(dir))
+			{
+				run.Do("wait 14");
+				Assert.Equal(1, Count(run.Log, "SAVECENTRAL CLEAR"));
+				Assert.Equal(20, Coins(run));
+				Assert.Null(Cloud(run)["?"]);
+			}
+			using (GameRun run = new GameRun(dir))
+			{
+				run.Do("wait 14");
+				Assert.DoesNotContain("SAVECENTRAL CLEAR", run.Log);
+				Assert.Equal(20, Coins(run));
 			}
 		}
 

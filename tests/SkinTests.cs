@@ -135,5 +135,21 @@ namespace Tests
 				Assert.Equal(-1, (int)run.Prefs["ints"]["skins73"]);
 			}
 		}
+
+		// J26, J13: Instagram is not installed, so its button opens the web page; back in the game the Instagram skin comes with its popup
+		[Fact]
+		public void InstagramFollowedOnTheWebGrantsItsSkinOnReturn()
+		{
+			using (GameRun run = Start(""))
+			{
+				run.Do("UIController.ShowMenu", "wait 1", "MenuController.ShowOptionsMenu", "wait 1", "OptionsBoard.LikeInstagram", "wait 1",
+					"UnityEngine.UI.Button[socialButton].OnPointerClick 0,0", "wait 3");
+				Assert.Contains("OpenURL https://www.instagram.com/", run.Log);
+				Assert.Contains("popupTitle: Instagram Camera", run.Do("pause", "wait 1", "resume", "wait 2", "screen"));
+				run.Quit();
+				Assert.Equal(1, (int)run.Prefs["ints"]["wasInstagramLiked"]);
+				Assert.Equal(-1, (int)run.Prefs["ints"]["skins168"]);
+			}
+		}
 	}
 }

@@ -73,7 +73,7 @@ public class BackStackAndroid : MonoBehaviour
 
     public static void RemoveAt(int index)
     {
-        if(CanGoBack && index < stack.Count)
+        if(CanGoBack && index > 0 && index < stack.Count) // the root UIController stays
         {
             stack.RemoveAt(index);
         }

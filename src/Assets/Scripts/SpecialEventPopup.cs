@@ -58,8 +58,8 @@ public class SpecialEventPopup : Popup
 		base.Back();
 	}
 
-	// Shows today's step; a new month starts the track over.
-	public void Initialize()
+	// A new month starts the track over (GameControl, before it checks the track).
+	public static void NewMonth()
 	{
 		int month = DateTime.Now.Year * 12 + DateTime.Now.Month;
 		if (GeneralStats.lastMonthSpecialEvent.content != month)
@@ -67,6 +67,11 @@ public class SpecialEventPopup : Popup
 			GeneralStats.lastMonthSpecialEvent.SetValue(month);
 			GeneralStats.specialEventProgression.SetValue(0);
 		}
+	}
+
+	// Shows today's step.
+	public void Initialize()
+	{
 		int step = GeneralStats.specialEventProgression.content;
 		dayText.text = (step + 1) + "/" + prizesQty.Length;
 		prizeText.text = prizesType[step] == Reward.Skin ? seasonalSkin.GetName() : prizesQty[step].ToString();

@@ -153,7 +153,6 @@ public static class SaveCentral {
             pref.Erase () ;
             pref.Save () ;
         }
-        SetInt ("petUnl", 24, 0) ; // default
     }
 
     public static Action<SyncState> onMerge ;

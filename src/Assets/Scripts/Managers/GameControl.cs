@@ -633,6 +633,7 @@ public class GameControl : MonoBehaviour
             });
         }
 
+        SpecialEventPopup.NewMonth();
         Debug.Log(GeneralStats.openedBottles.content >= (GraphicManager.ReducedFilters ? SpecialEventPopup.minBottlesEvent_lowq : SpecialEventPopup.minBottlesEvent_original));
         Debug.Log(Tools.NowDays() != GeneralStats.lastSessionDaySpecialEvent.content);
         Debug.Log(seasonalSkins[(DateTime.Now.Month - 1)*2+ (GraphicManager.ReducedFilters ? 0 : 1)].state.content == 0);

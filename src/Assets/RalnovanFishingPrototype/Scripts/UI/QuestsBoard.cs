@@ -80,6 +80,7 @@ public class QuestsBoard : Interface
   
         UpdateQuestIcon(0);
         Update();
+        OnQuestProgressUpdated();
 
         questCanvas.worldCamera = Camera.main;
 
