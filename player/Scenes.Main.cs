@@ -58,23 +58,24 @@ namespace Player
 			editSkinsMenu = SkinEditorPrefab();
 			upgradeMenu = Fill(Asset<UpgradeController>("UpgradeMenu")).gameObject;
 			UpgradePagerParts(upgradeMenu.GetComponent<UpgradeController>());
-			MapController map = Fill(Asset<MapController>("MapMenu"));
+			MapController map = Fill(Asset<MapController>("MapMenu"), 4, Enumerable.Range(0, 8).Select(i => "zone" + i).ToArray());
 			map.zones = Enumerable.Range(0, 8).Select(i => Part<MapZoneController>(map, "Zone" + i)).ToArray();
 			foreach (MapZoneController zone in map.zones) zone.mapController = map;
 			map.zoneUIs = Enumerable.Range(0, 8).Select(i => Part<MapZoneUI>(map, "ZoneUI" + i)).ToArray();
 			mapMenu = map.gameObject;
-			QuestsBoard quests = Fill(Asset<QuestsBoard>("QuestMenu"), 4, "quest2Icons", "quest3Icons");
+			QuestsBoard quests = Asset<QuestsBoard>("QuestMenu");
+			quests.questCanvas = quests.gameObject.AddComponent<Canvas>(); // closing destroys the canvas: the whole board
+			Fill(quests, 4, "quest2Icons", "quest3Icons");
 			quests.currentQuests = Enumerable.Range(0, 3).Select(i => Part<Quest>(quests, "Quest" + i)).ToArray();
 			quests.gelatina = Part<GelatinaStartFX>(quests);
 			questMenu = quests.gameObject;
 			mainMenu = Asset<MenuController>("MainMenu");
+			mainMenu.menuPanel = mainMenu.gameObject; // closing destroys the panel: the whole menu
 			mainMenu.mapMenu = mapMenu;
 			mainMenu.questMenu = questMenu;
 			mainMenu.storeMenu = market.gameObject;
 			ClosetAssets();
 			RelicsPager1 relics = Fill(Asset<RelicsPager1>("RelicMenu"));
-			relics.pageFillerRelicA = Part<PageFillerRelic>(relics, "PageA");
-			relics.pageFillerRelicB = Part<PageFillerRelic>(relics, "PageB");
 			mainMenu.relicMenu = relics.gameObject;
 			MapAndRelicParts(map, relics);
 			CreditsBoard credits = Asset<CreditsBoard>("Credits");
@@ -156,8 +157,9 @@ namespace Player
 			Fill(cameraController);
 
 			Fishing fishing = Fill(New<Fishing>("Fishing"));
+			fishing.shoalPatusa.enabled = fishing.shoalNormalPatusa.enabled = false; // the shoal pointers start hidden
 			fishing.boyaFX = Part<BoyaFX>(fishing);
-			fishing.baitButtons = Enumerable.Range(0, 3).Select(i => New<Transform>("Bait" + i, fishing.transform))
+			fishing.baitButtons = Enumerable.Range(0, 3).Select(i => New<Transform>("Bait" + i, fishing.baitPanel.transform))
 				.Select((t, i) => Filled(new Fishing.BaitButton { baitType = (Fishing.BaitButton.BaitType)i, transform = t }, t)).ToArray();
 
 			GameControl control = New<GameControl>("GameControl");
@@ -214,6 +216,7 @@ namespace Player
 			BoxCatPool boxes = New<BoxCatPool>("BoxCatPool");
 			boxes.prefab = boxCat;
 			boxes.baseScale = 1f;
+			Fill(New<BoxCatsHUD>("BoxCatsHUD"), 4, "buttons"); // a box's button over each of the four slots
 			New<Purchases>("Purchases");
 			New<Analytics>("Analytics");
 			Fill(New<FishAnimsFX>("FishAnimsFX"));

@@ -23,7 +23,11 @@ namespace Player
 			tutorial.bubbleText.transform.SetParent(tutorial.tutorialBubblePanel.transform, false);
 			tutorial.panelText.transform.SetParent(tutorial.panel.transform, false);
 			tutorial.veilText.transform.SetParent(tutorial.tutorialVeil.transform, false);
-			for (int i = 0; i < 3; i++) tutorial.baitsQty[i].transform.SetParent(tutorial.baits[i].transform, false);
+			for (int i = 0; i < 3; i++)
+			{
+				tutorial.baits[i].transform.SetParent(tutorial.tutorialVeil.transform, false);
+				tutorial.baitsQty[i].transform.SetParent(tutorial.baits[i].transform, false);
+			}
 		}
 	}
 }

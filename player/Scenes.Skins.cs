@@ -32,14 +32,14 @@ namespace Player
 		static readonly MetaCategory.Collection[] collections = { MetaCategory.Collection.Hats, MetaCategory.Collection.Kigurumis,
 			MetaCategory.Collection.Food, MetaCategory.Collection.Jobs, MetaCategory.Collection.Civilizations, MetaCategory.Collection.Special };
 
-		// A page of cells under its own slide (the pagers move a page's parent or grandparent), a row of 4 from _y down
-		static T PageOfCells<T>(Component _owner, string _name, float _y, bool _holder) where T : PageFiller
+		// A page of _count cells under its own slide (the pagers move a page's parent or grandparent), in rows of 4 from _y down
+		static T PageOfCells<T>(Component _owner, string _name, float _y, bool _holder, int _count = pageSize) where T : PageFiller
 		{
 			Transform slide = New<Transform>("Slide" + _name, _owner.transform);
 			slide.position = new Vector3(0f, _y, 0f);
 			T page = Part<T>(_holder ? New<Transform>("Holder" + _name, slide) : slide, _name);
-			page.itemTransformList = Enumerable.Range(0, pageSize).Select(i => New<ScrollerCell>("Cell" + i, page.transform)).ToList();
-			for (int i = 0; i < pageSize; i++) Fill(page.itemTransformList[i]).transform.localPosition = new Vector3(-2.1f + 1.4f * (i % 4), -1.2f * (i / 4), 0f);
+			page.itemTransformList = Enumerable.Range(0, _count).Select(i => New<ScrollerCell>("Cell" + i, page.transform)).ToList();
+			for (int i = 0; i < _count; i++) Fill(page.itemTransformList[i]).transform.localPosition = new Vector3(-2.1f + 1.4f * (i % 4), -1.2f * (i / 4), 0f);
 			return page;
 		}
 
@@ -104,8 +104,10 @@ namespace Player
 			popups.Select(p => p.prefab.GetComponent<SkinPopup>()).First(p => p != null).closetMenu = mainMenu.closetMenu;
 			CatPopup catPopup = popups.Select(p => p.prefab.GetComponent<CatPopup>()).First(p => p != null);
 			catPopup.closetMenu = mainMenu.catsClosetMenu;
-			// the unlock-check and social buttons sit in panels of their own (the popup shows and hides the panels)
+			// the unlock-check and social buttons, their texts on them, sit in panels of their own (the popup shows and hides the panels)
 			foreach (Button button in new[] { catPopup.hopCheckButton, catPopup.socialButton }) button.transform.SetParent(New<Transform>(button.name + "Panel", catPopup.transform), false);
+			Under(catPopup.hopCheckButton.gameObject, catPopup.hopCheckButtonText);
+			Under(catPopup.socialButton.gameObject, catPopup.socialButtonText);
 		}
 	}
 }

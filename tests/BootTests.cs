@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Tests
@@ -5,7 +6,7 @@ namespace Tests
 	public class BootTests
 	{
 		// J1: the scene "init" asks for consent, then the curtain loads "main", which boots to the main screen
-		// with the zone's boat, its crew and the HUD's counts
+		// with the zone's boat, its crew and the HUD's counts; the menu and the quest board close
 		[Fact]
 		public void ConsentThenCurtainBootsToTheMainScreen()
 		{
@@ -21,6 +22,11 @@ namespace Tests
 				Assert.StartsWith("lake_boat_0", GameRun.Member(boat, "name").ToString());
 				Assert.NotNull(GameRun.Member(((object[])GameRun.Member(boat, "slots"))[0], "cat"));
 				Assert.Contains("coinsText: 20", run.Do("screen"));
+
+				// the menu closes as a whole (its market timer beside the HUD's), a tap opens one; the quest board closes as a whole
+				Assert.Single(Regex.Matches(run.Do("UIController.ShowMenu", "wait 1", "MenuController.CloseMenu", "wait 1", "screen"), "marketTimer: "));
+				Assert.Equal(2, Regex.Matches(run.Do("UIController.ShowMenu", "wait 1", "screen"), "marketTimer: ").Count);
+				Assert.DoesNotContain("timerTimeLeftText", run.Do("MenuController.ShowQuestMenu", "wait 1", "QuestsBoard.Back", "wait 1", "screen"));
 				Assert.DoesNotContain("Exception", run.Log);
 			}
 		}

@@ -168,14 +168,14 @@ namespace Tests
 			}
 		}
 
-		// J10: a box on an empty seat sells a random new cat for a shell (one normal cat owned), shows it and seats it;
-		// the next box costs 3 shells, more than are left, so the market opens on shells
+		// J10: a box on an empty seat (its button on the HUD) sells a random new cat for a shell (one normal cat owned), shows it and seats it;
+		// the next box (the box itself tapped) costs 3 shells, more than are left, so the market opens on shells
 		[Fact]
 		public void BoxCatBoughtForShellsThenMarketWhenShort()
 		{
 			using (GameRun run = Start("\"" + boat + "state\": 3, \"" + boat + "equipedState\": 3, \"cats9\": 1, \"" + boat + "slot_1catID\": 9, \"hardCoins\": 1"))
 			{
-				run.Do("BoatSlot[3].CatPressed", "wait 1", "BoxPopup.BuyCat", "wait 3");
+				run.Do("BoxCatsHUD.OpenPopup 2", "wait 1", "BoxPopup.BuyCat", "wait 3");
 				Assert.Contains("bottomText: ", run.Do("screen"));
 				run.Do("CatPopup.Close", "wait 1", "BoatSlot[4].CatPressed", "wait 1", "BoxPopup.BuyCat", "wait 1");
 				Assert.Equal("MoreShells", run.Get("Market.currentSource").ToString());

@@ -49,6 +49,7 @@ namespace Tests
 				int before = Resources(run);
 				Cast(run);
 				Assert.Equal("Moving", run.Get("Fishing.reducePhase").ToString());
+				Assert.DoesNotContain("baitsNumber", run.Do("screen")); // a first cast: the bait panel hides, its counts with it
 				float mark = (float)GameRun.Member(run.Get("Fishing.instance"), "precisionPos");
 				StrikeAt(run, mark < 0.5f ? 0.95f : 0.05f); // away from the (random) mark: a plain catch
 				run.Do("wait 3");
@@ -86,6 +87,14 @@ namespace Tests
 				Assert.False((bool)run.CallStatic("ShoalSystem.HasShoal", 0));
 				Assert.NotEqual("", GameRun.Member(run.Get("RelicPopup.titleText"), "text"));
 			}
+		}
+
+		// A session that starts with a shoal up (the first shoal not yet fished) points at it with the tutorial's step
+		[Fact]
+		public void ShoalUpAtTheStartShowsTheShoalStep()
+		{
+			using (GameRun run = GameRun.Main("\"timesFished\": 1, \"shoalType0\": 1, \"shoalUses0\": 1"))
+				Assert.Contains("bubbleText: A shoal!", run.Do("screen"));
 		}
 
 		// J3: a bait is used on the catch; with none left the market opens on baits

@@ -49,6 +49,12 @@ namespace Tests
 
 		static string State(GameRun _run) { return _run.Get("UIController.uiState").ToString(); }
 
+		// A tap (press and release) at (540, _y) on the screen, then 6 s
+		static void Tap(GameRun _run, int _y)
+		{
+			_run.Do("UnityEngine.Input.set_mousePosition 540," + _y, "UnityEngine.Input.SetMouseButton 0 true", "UnityEngine.Input.SetMouseButton 0 false", "wait 6");
+		}
+
 		// J15: the map travels to an open zone; the first visit of a newly opened zone seats its cat; a locked zone shows the veil,
 		// whose button opens the market when short of shells, else the zone's unlock popup
 		[Fact]
@@ -61,9 +67,15 @@ namespace Tests
 				Assert.Contains("lockedName: Cherry Bay", map);
 				Assert.DoesNotContain("\nlockedName: Open Sea", map);
 
-				run.Do("MapController.ChangeZoneButton 1", "wait 6");
+				// a tap on the map: zone i is the band at y 1800 - 240 i; only an open zone travels
+				Tap(run, 1320);
+				Assert.Equal("MenuFullScreen", State(run));
+				Tap(run, 1560);
 				Assert.Equal("Main", State(run));
 				Assert.Equal("sea", GameRun.Member(run.Get("GameControl.loadedZone"), "name"));
+				run.Do("UIController.MapButton", "wait 1");
+				Tap(run, 1800);
+				Assert.Equal("lake", GameRun.Member(run.Get("GameControl.loadedZone"), "name"));
 
 				Assert.Contains("zoneText: Cherry Bay", run.Do("UIController.MapButton", "wait 1", "MapController.ChangeZoneButton 2", "wait 1", "screen"));
 				Assert.Equal("LockedZone", State(run));
@@ -112,6 +124,10 @@ namespace Tests
 				string album = run.Do("RelicPopup.Close", "wait 1", "UIController.ShowMenu", "wait 1", "MenuController.ShowRelicMenu", "wait 1", "screen");
 				Assert.Contains("relicQuantityText: 2/24", album);
 				Assert.Contains("titleText: Quiet Lake", album);
+				// a tap on a cell (rows of 4 from the top left) opens its relic: relic 1 is found, relic 24 (the last cell) is not
+				Assert.Contains("titleText: Old Coin", run.Do("RelicsPager1.OnPointerClick 136.8,1632", "wait 1", "screen"));
+				Assert.Contains("titleText: ????", run.Do("RelicPopup.Close", "wait 1", "RelicsPager1.OnPointerClick 943.2,480", "wait 1", "screen"));
+				run.Do("RelicPopup.Close", "wait 1");
 				Assert.Contains("titleText: Open Sea", run.Do("RelicsPager1.LerpToNextPage", "wait 1", "screen"));
 				run.Do("RelicsPager1.CloseButton", "wait 1");
 				Assert.Equal(2, Found(run));
