@@ -14,11 +14,21 @@ namespace Tests
 			return (int)GameRun.Member(_run.Get("GeneralStats.coins"), "content");
 		}
 
-		// the player's cloud save: users/<id>/sailorcats, <id> as the Play Games reference gives it
+		// the player's id, as the Play Games reference gives it
+		static string UserId(JObject _database)
+		{
+			return (string)((JProperty)_database["references"].First).Value;
+		}
+
+		// the player's cloud save: users/<id>/sailorcats
+		static JObject Save(JObject _database)
+		{
+			return (JObject)_database["users"][UserId(_database)]["sailorcats"];
+		}
+
 		static JObject Cloud(GameRun _run)
 		{
-			JObject database = JObject.Parse(File.ReadAllText(Path.Combine(_run.dir, "database.json")));
-			return (JObject)database["users"][(string)((JProperty)database["references"].First).Value]["sailorcats"];
+			return Save(JObject.Parse(File.ReadAllText(Path.Combine(_run.dir, "database.json"))));
 		}
 
 		// J28: what a run earned is there in the next run on the same device
@@ -61,12 +71,10 @@ namespace Tests
 				dir = run.dir;
 			}
 			JObject database = Database(dir, _db => {
-				JObject save = (JObject)_db["users"][(string)((JProperty)_db["references"].First).Value]["sailorcats"];
-				save["coins"] = 900;
-				save["saveCountServer"] = 9;
+				Save(_db)["coins"] = 900;
+				Save(_db)["saveCountServer"] = 9;
 			});
-			string id = (string)((JProperty)database["references"].First).Value;
-			Assert.Equal(id, (string)database["references_devices"][File.ReadAllText(Path.Combine(dir, "android_id.txt"))]);
+			Assert.Equal(UserId(database), (string)database["references_devices"][File.ReadAllText(Path.Combine(dir, "android_id.txt"))]);
 			using (GameRun run = new GameRun(dir))
 			{
 				Assert.Contains("coinsText: 900", run.Do("wait 14", "screen"));
@@ -84,9 +92,8 @@ namespace Tests
 				dir = run.dir;
 			}
 			Database(dir, _db => {
-				JObject save = (JObject)_db["users"][(string)((JProperty)_db["references"].First).Value]["sailorcats"];
-				save["?"] = true;
-				save["saveCountServer"] = 9;
+				Save(_db)["?"] = true;
+				Save(_db)["saveCountServer"] = 9;
 			});
 			using (GameRun run = new GameRun(dir))
 			{
