@@ -1,5 +1,6 @@
 // J15-J17: the map and travel, zone unlocks (by relics, for shells) and relics (crew relics, album, a zone's full set).
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -124,9 +125,11 @@ namespace Tests
 				string album = run.Do("RelicPopup.Close", "wait 1", "UIController.ShowMenu", "wait 1", "MenuController.ShowRelicMenu", "wait 1", "screen");
 				Assert.Contains("relicQuantityText: 2/24", album);
 				Assert.Contains("titleText: Quiet Lake", album);
-				// a tap on a cell (rows of 4 from the top left) opens its relic: relic 1 is found, relic 24 (the last cell) is not
+				// a tap on a cell (rows of 4 from the top left) opens its relic: relic 1 is found, relic 24 (the last cell) is not,
+				// unless it was the crew cat's (a random one): then relic 23 is not
 				Assert.Contains("titleText: Old Coin", run.Do("RelicsPager1.OnPointerClick 136.8,1632", "wait 1", "screen"));
-				Assert.Contains("titleText: ????", run.Do("RelicPopup.Close", "wait 1", "RelicsPager1.OnPointerClick 943.2,480", "wait 1", "screen"));
+				bool lastFound = (int)GameRun.Member(GameRun.Member(((IDictionary)run.Get("GeneralStats.idRelics"))[24], "state"), "content") > 0;
+				Assert.Contains("titleText: ????", run.Do("RelicPopup.Close", "wait 1", "RelicsPager1.OnPointerClick " + (lastFound ? "674.4,480" : "943.2,480"), "wait 1", "screen"));
 				run.Do("RelicPopup.Close", "wait 1");
 				Assert.Contains("titleText: Open Sea", run.Do("RelicsPager1.LerpToNextPage", "wait 1", "screen"));
 				run.Do("RelicsPager1.CloseButton", "wait 1");
