@@ -37,7 +37,7 @@ namespace Player
 		// The "get more" video of the reward popups: x2, x3 or x4, as likely each
 		static void VideoRewards()
 		{
-			foreach (Component popup in popups.Select(p => (Component)p.prefab.GetComponent<FishingPopup>() ?? p.prefab.GetComponent<ResourcesPopup>()).Where(p => p != null))
+			foreach (Component popup in popups.Select(p => p.prefab.GetComponent<FishingPopup>() ? (Component)p.prefab.GetComponent<FishingPopup>() : p.prefab.GetComponent<ResourcesPopup>()).Where(p => p != null))
 			{
 				popup.GetType().GetField("rewardFactors", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(popup, new[] { 2, 3, 4 });
 				popup.GetType().GetField("rewardProbs", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(popup, new[] { 1f, 1f, 1f });
