@@ -170,7 +170,7 @@ public class PopupInstance
             popup = popupGO.GetComponent<Popup>();
         }
 
-        popup.active = false;
+        if(hasPopupComponent) popup.active = false;
     }
 
     public void Reuse(){
@@ -178,7 +178,7 @@ public class PopupInstance
 
         popupGO.SetActive(true);
 
-        popup.active = true;
+        if(hasPopupComponent) popup.active = true;
     }
 
     public void SetParent(Transform parentTransform){
