@@ -138,6 +138,20 @@ namespace Tests
 			}
 		}
 
+		// J17: the server may hold fewer relics at a time than three (relicQtyGiven): two crew cats each get one, a day apart
+		[Fact]
+		public void ServerHoldsTwoRelicsAtATime()
+		{
+			string crew = "\"cats9\": 1, \"cats10\": 1, \"worldlakelake_boatstate\": 2, \"worldlakelake_boatequipedState\": 2, \"worldlakelake_boatslot_1catID\": 9, "
+				+ "\"worldlakelake_boatslot_1state\": 1, \"worldlakelake_boatslot_2catID\": 10, \"worldlakelake_boatslot_2state\": 1, \"randomSecond\": 0";
+			using (GameRun run = GameRun.Main(crew, "\"initialPoint\": \"" + (GameRun.now - 30 * 3600) + "\"", "\"relicQtyGiven\": 2"))
+			{
+				Array given = (Array)run.Get("RelicSystem.givenRelics");
+				Assert.Equal(new[] { 1, 2 }, given.Cast<object>().Select(p => (int)GameRun.Member(p, "content")).OrderBy(r => r));
+				Assert.DoesNotContain("Exception", run.Log);
+			}
+		}
+
 		// Before the delay the crew cat has no relic: a tap only focuses it. The last relic of a zone grants the zone's skin.
 		[Fact]
 		public void NoRelicBeforeTheDelayAndAFullZoneGrantsItsSkin()

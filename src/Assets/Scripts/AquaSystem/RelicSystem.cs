@@ -133,7 +133,13 @@ public static class RelicSystem
 
     private static int GetNextSlot()
     {
-        if(givenRelics[0].content > -1 && givenRelics[1].content > -1 && givenRelics[2].content > -1)
+        bool full = true;
+        for(int g = 0; g < givenRelics.Length; g++)
+        {
+            if(givenRelics[g].content <= -1)
+                full = false;
+        }
+        if(full)
             return -1;
 
         if(possibleZones == null)
