@@ -156,8 +156,8 @@ internal class MinihappyAnimExpression : CatExpression {
 
 		_cat.armLRend.transform.localRotation = Quaternion.Euler( 0f, 0f, -60f );
 		_cat.armRRend.transform.localRotation = Quaternion.Euler( 0f, 0f,  60f );
-		_cat.armLRend.transform.localScale = _cat.originalLArm + new Vector3( -1f, 1f, 1f );
-		_cat.armRRend.transform.localScale = _cat.originalRArm + new Vector3( 1f, 1f, 1f );
+		_cat.armLRend.transform.localScale = new Vector3( -1f, 1f, 1f );
+		_cat.armRRend.transform.localScale = new Vector3( 1f, 1f, 1f );
 		_cat.armLRend.transform.localPosition += new Vector3( -0.2f, 0.15f, 0f );
 		_cat.armRRend.transform.localPosition += new Vector3( 0.2f, 0.15f, 0f );
 
@@ -207,7 +207,7 @@ internal class Minihappy2AnimExpression : CatExpression {
 		superExcited = true;
 
 		_cat.armLRend.transform.localRotation = Quaternion.Euler( 0f, 0f, -60f );
-		_cat.armLRend.transform.localScale = _cat.originalLArm + new Vector3( -1f, 1f, 1f );
+		_cat.armLRend.transform.localScale = new Vector3( -1f, 1f, 1f );
 		_cat.armLRend.transform.localPosition += new Vector3( -0.2f, 0.15f, 0f );
 
 		_cat.overrideScale = true;
