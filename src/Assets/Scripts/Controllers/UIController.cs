@@ -326,7 +326,7 @@ public class UIController : Interface
 
         if (buyedPopup) { PurchasedPopUp(true, buyedPopupQty); buyedPopup = false; }
 
-        if (!GeneralStats.firstCatCared.content && GameControl.instance.boat.meta.state.content == 1 && GameControl.instance.boat.slots.Length > 1 && GameControl.instance.boat.slots[1].cat != null)
+        if (!GeneralStats.firstCatCared.content && GameControl.instance.boat != null && GameControl.instance.boat.meta.state.content == 1 && GameControl.instance.boat.slots.Length > 1 && GameControl.instance.boat.slots[1].cat != null)
         { if (GameControl.instance.boat.slots[1].meta.getState == (int)SlotMeta.SlotState.Hungry || GameControl.instance.boat.slots[1].meta.getState == (int)SlotMeta.SlotState.Bored || GameControl.instance.boat.slots[1].meta.getState == (int)SlotMeta.SlotState.Dirty) tutorialArrow.enabled = true; }
 
         if (tutorialArrow.enabled && GameControl.instance.boat != null && GameControl.instance.boat.meta.equipedState.content == 1 && GameControl.instance.boat.slots[1].cat != null && uiState == UIState.Main)
