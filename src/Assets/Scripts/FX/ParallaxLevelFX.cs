@@ -19,7 +19,7 @@ public class ParallaxLevelFX : MonoBehaviour
     {
         for (int i = 0; i < elements.Length; i++)
         {
-            elements[i].position += Vector3.right * 1f * speed;
+            elements[i].position += Vector3.right * Time.deltaTime * speed * ParallaxFX.globalSpeed;
 
             if (elements[i].position.x > ParallaxFX.rightLimit + width)
             {
