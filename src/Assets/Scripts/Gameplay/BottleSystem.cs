@@ -85,13 +85,16 @@ public class BottleSystem : MonoBehaviour
 
     public void InitVars()
     {
-        if(r_timeBetweenBottles == null){
+        if(bottleType == null){
 
           bottleType = new PrefInt("bottleType", Pref.MergeType.Local, 0, false);
           bottleCycle = new PrefInt("bottleCycle", Pref.MergeType.Local, 0, false);
           cycleStart = new PrefLong("cycleStart", Pref.MergeType.Greater, -1L);
           bottleStart = new PrefLong("bottleStart", Pref.MergeType.Local, -1L);
           bottleFinish = new PrefLong("bottleFinish", Pref.MergeType.Local, Tools.NowSeconds());
+        }
+
+        if(r_timeBetweenBottles == null){
 
           r_timeBetweenBottles = new ServerInt[2];
           r_timeBetweenBottles[0] = new ServerInt("timeBetweenBottles0",                   120);
