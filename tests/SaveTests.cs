@@ -160,7 +160,7 @@ namespace Tests
 			{
 				Type type = run.Type(_class);
 				object merge = Enum.Parse(run.Type("Pref.MergeType"), _merge);
-				object[] args = _class == "PrefBool" ? new object[] { "rule", merge, false, false } : new object[] { "rule", merge, 0, false, "" };
+				object[] args = _class == "PrefBool" ? new object[] { "rule", merge, false, false } : new object[] { "rule", merge, _class == "PrefString" ? "" : (object)0, false, "" };
 				if (_local != null) type.GetMethod("SetValue").Invoke(Activator.CreateInstance(type, args), new[] { _local, false });
 				object pref = Activator.CreateInstance(type, args);
 				type.GetMethod("Merge").Invoke(pref, new[] { _server, Enum.Parse(run.Type("SaveCentral.SyncState"), _state), false, false });
@@ -192,6 +192,13 @@ namespace Tests
 		public void BoolPrefMerges(string _merge, bool _local, bool _server, bool _content, bool _dirty)
 		{
 			Assert.Equal(new object[] { _content, _dirty }, Merged("PrefBool", _merge, _local, _server));
+		}
+
+		// a cat's name (a Local string): a new device takes the cloud's
+		[Fact]
+		public void StringPrefMerges()
+		{
+			Assert.Equal(new object[] { "Tom", false }, Merged("PrefString", "Local", null, "Tom"));
 		}
 	}
 }

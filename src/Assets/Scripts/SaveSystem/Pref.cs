@@ -390,16 +390,26 @@ public class PrefString : Pref
 			return 2; // invalid merge
 		}
 
+		if (!loaded) { string tmp = content; } // Loading value if not yet done
+
 		if (_override || merge == Pref.MergeType.Server)
 		{
 			SetValue(valueLong, true);
 		}
-		else if(merge != Pref.MergeType.Local)
+		else if (merge == Pref.MergeType.Local)
+		{
+			if (!HasKey()) SetValue(valueLong, true);
+		}
+		else if (merge == Pref.MergeType.UploadChanges)
+		{
+			if (!GetDirty()) SetValue(valueLong, true);
+		}
+		else
 		{
 			SetValue(valueLong, true);
 		}
 
-		SetDirty(false, false);
+		SetDirty(valueLong != m_content, false);
 
 		return 2; // Valid Merge
 	}
