@@ -101,7 +101,8 @@ public class CoinsController : MonoBehaviour
         int totalValFinished = 0;
         foreach (CoinAnim ar in coinAnimations)
         {
-            totalValFinished += (int)((float)ar.coinValue * (ar.qty - ar.coinsFinished));
+            if (ar.type == _coinType)
+                totalValFinished += (int)((float)ar.coinValue * (ar.qty - ar.coinsFinished));
         }
 
         switch (_coinType)
