@@ -63,6 +63,17 @@ namespace Tests
 			}
 		}
 
+		// A worn skin dragged over a slot with no cat: there is no cat to trade skins with
+		[Fact]
+		public void WornSkinDraggedOverAnEmptySlot()
+		{
+			using (GameRun run = Start("\"skins1\": 1, \"" + slotSkin + "\": 1, \"worldlakelake_boatstate\": 1, \"worldlakelake_boatequipedState\": 1"))
+			{
+				Assert.DoesNotContain("Exception", run.Do("UIController.ShowEditSkinsMenu", "wait 1", "SkinScroller.OnInitializePotentialDrag 540,960",
+					"SkinScroller.OnBeginDrag 540,960,0,20", "SkinScroller.OnDrag 309.6,960,-230,0", "wait 1"));
+			}
+		}
+
 		// J11 <i> and J12: the editor's info button and a closet tap on an owned skin show it on a cat (arrows pick the cat,
 		// remembered); a locked skin shows how to get it; the cats' closet likewise
 		[Fact]

@@ -4,7 +4,7 @@ using DG.Tweening;
 using DG.Tweening.Plugins.Options;
 using UnityEngine.EventSystems;
 
-public class SkinScroller : ScrollRect, IPointerUpHandler
+public class SkinScroller : ScrollRect, IPointerUpHandler, IPointerDownHandler
 {
     Skin skinPressed;
     Cat itemPressedCopy;
@@ -149,6 +149,10 @@ public class SkinScroller : ScrollRect, IPointerUpHandler
         }
     }
 
+    public void OnPointerDown(PointerEventData eventData)
+    {
+    }
+
     public void OnPointerUp(PointerEventData eventData)
     {
         if (eventData.pointerId < 1)
@@ -281,7 +285,7 @@ public class SkinScroller : ScrollRect, IPointerUpHandler
                             GameControl.instance.boat.slots[catPressedInitialLocation].SetupSkin(skinPressed);
                         }
                     }
-                    else if (closestSlot != catPressedInitialLocation)
+                    else if (closestSlot != catPressedInitialLocation && GameControl.instance.boat.slots[closestSlot].cat != null)
                     {
                         Skin s = GameControl.instance.boat.slots[closestSlot].cat.UnbindSkin();
 
