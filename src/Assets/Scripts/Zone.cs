@@ -82,7 +82,7 @@ public class Zone : MonoBehaviour {
 			GameControl.instance.boat.transform.localScale = Vector3.one;
 			GameControl.instance.boat.transform.position = Vector3.zero;
 		}
-		if (sea != null && sea.Length > 2) {
+		if (sea != null && sea.Length >= 2) {
 			float nW = Mathf.Abs (sea [0].position.x - sea [1].position.x);
 			sea [0].position = new Vector3 (0, sea [0].position.y, 0);
 			sea [1].position = new Vector3 (-nW, sea [0].position.y, 0);
@@ -129,7 +129,7 @@ public class Zone : MonoBehaviour {
 
 			float cSpeed = 4 * Time.deltaTime * (1-preS);
 
-			if (sea != null && sea.Length > 2) {
+			if (sea != null && sea.Length >= 2) {
 				float nW = Mathf.Abs (sea [0].position.x - sea [1].position.x);
 
 				foreach (Transform bg in sea) {
