@@ -107,6 +107,9 @@ namespace Tests
 			{
 				run.CallStatic("Market.UnlockedZone");
 				run.Do("UIController.MarketButton", "wait 2");
+				// the pack beside the three daily products, once, also after a refresh (a spin, a quest's reward)
+				run.Do("Market.Refresh");
+				Assert.Equal(4, ((IList)GameRun.Member(run.Get("Market.instance"), "instanciatedStoreProducts")).Count);
 				string log = run.Do("StoreProduct_Daily.Buy", "StoreProduct_Pack.Buy", "Purchases.Buy sailorcats.daily1", "wait 1");
 				Assert.Contains("sailorcats.shells0 started", log);
 				Assert.Contains("sailorcats.pack1 started", log);

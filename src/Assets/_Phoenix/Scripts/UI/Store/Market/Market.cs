@@ -137,7 +137,7 @@ public class Market : Interface {
 
 		if (GeneralStats.GetZonesUnlocked () <= 2)
 			packID.SetValue(0);
-		else if (GeneralStats.GetZonesUnlocked () > 3)
+		else if (GeneralStats.GetZonesUnlocked () >= 3)
 			packID.SetValue(GeneralStats.GetZonesUnlocked () -2);
 
 		seenMarketPack.SetValue (false);
@@ -440,7 +440,7 @@ public class Market : Interface {
 			doneReset = false;
 		}
 
-		if (packID.content >= 0) {
+		if (packID.content >= 0 && instanciatedStoreProducts.Count <= dailySlots.Length) {
 				var pack = Instantiate (packProducts [packID.content].gameObject).GetComponent <StoreProduct> ();
 				pack.original = packProducts [packID.content];
 				instanciatedStoreProducts.Add (pack);
