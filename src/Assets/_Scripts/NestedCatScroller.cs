@@ -290,6 +290,23 @@ public class NestedCatScroller : UnityEngine.UI.ScrollRect
 				itemPressedImageGO.transform.localPosition = itemPressedImageGOInitialLocalPosition;
 				itemPressedImageGO.GetComponentInChildren<Cat>().SetupOrder(itemPressedImageGO.GetComponentInChildren<Cat>().currentPos);
 				itemPressedScrollerCell.itemCat.SetupCatPartsVisibility();
+				if (this.currentSlotShowingPreview != -1)
+				{
+					HideSlotPreview(this.currentSlotShowingPreview);
+					this.currentSlotShowingPreview = -1;
+				}
+				if (catPreview != null)
+				{
+					SailorPool.ReturnCat(catPreview);
+					ResetSlotsCatPreviewsIndicators();
+					catPreview = null;
+				}
+				else if (skinPreview != null)
+				{
+					SailorPool.ReturnSkin(skinPreview);
+					skinPreview = null;
+					ResetSlotsSkinsPreviewsIndicators();
+				}
 			}
 			if (canEditDrag)
 			{
@@ -380,6 +397,20 @@ public class NestedCatScroller : UnityEngine.UI.ScrollRect
 		{
 			HideCatPreview(slotIndex);
 		}
+		else if (itemPressedScrollerCell.scrollerCellType != ScrollerCellType.Cat && GameControl.instance.boat.slots[slotIndex].isShowingSkinPreview == true)
+		{
+			HideSkinPreview(slotIndex);
+		}
+	}
+
+	private void HideSkinPreview(int slotIndex)
+	{
+		GameControl.instance.CancelSkinPreview(slotIndex);
+		if (skinPreview != null)
+		{
+			MoveGameObjectOutOfSight(skinPreview.gameObject);
+		}
+		GameControl.instance.boat.slots[slotIndex].isShowingSkinPreview = false;
 	}
 
 	void HideCatPreview(int slotIndex)
