@@ -111,8 +111,8 @@ public class CameraController : MonoBehaviour
 
             Vector2 min, max;
 
-            min = new Vector2(0, _canvas.canvas.pixelRect.height - (safeArea.size.y + safeArea.position.y));
-            max = new Vector2(_canvas.canvas.pixelRect.width, _canvas.canvas.pixelRect.height - safeArea.position.y);
+            min = new Vector2(safeArea.position.x, safeArea.position.y);
+            max = new Vector2(safeArea.position.x + safeArea.size.x, safeArea.position.y + safeArea.size.y);
 
             min.x /= _canvas.canvas.pixelRect.width;
             min.y /= _canvas.canvas.pixelRect.height;
