@@ -84,6 +84,7 @@ public class Curtain : MonoBehaviour {
 		time += Time.deltaTime;
 		if (time > minMiddleTime && finished) {
 			step++;
+			time = endTime;
 			tex.color = new Color (1f, 1f, 1f, 0f);
 		}
         if (time < 0f) {
