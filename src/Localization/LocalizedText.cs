@@ -76,7 +76,7 @@ public class LocalizedText : MonoBehaviour
     		if (id >= 0)
     		{
     			string t = string.Empty;
-    			if (capitalized) t = Localization.GetCapitalized(id, capitalizedSize, capitalizedSP, string.Empty);
+    			if (capitalized) t = Localization.GetCapitalized(id, capitalizedSize, capitalizedSP, index);
 				else t = Localization.GetText(index, id);
     			
     			if (upperCase) t = t.ToUpper();
