@@ -61,6 +61,8 @@ public class MetaCategory : ScriptableObject
 				currentCategoryMeta.Insert(i, rvMeta);
 		}
 
+		currentCategoryMetaIndex = 0;
+
 		for (int i = 0; i < allMetaLists.Length; i++)
 			for (int j = 0; j < allMetaLists[i].allMetas.Length; j ++){
 
