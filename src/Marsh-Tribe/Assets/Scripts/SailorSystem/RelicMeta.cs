@@ -52,6 +52,7 @@ public class RelicMeta : Meta
             return;
 
         state.SetValue(2);
+        RelicSystem.RecountRelics();
         GeneralStats.RefreshSkinUsage();
     }
 }
