@@ -88,7 +88,7 @@ public class Cat : MonoBehaviour {
             earRRendBlock = new MaterialPropertyBlock();
             if(earRRend != null) earRRend.GetPropertyBlock(earRRendBlock);
             earLRendBlock = new MaterialPropertyBlock();
-            if(earRRend != null) earLRend.GetPropertyBlock(earLRendBlock);
+            if(earLRend != null) earLRend.GetPropertyBlock(earLRendBlock);
             eyeRRendBlock = new MaterialPropertyBlock();
             eyeRRend.GetPropertyBlock(eyeRRendBlock);
             eyeLRendBlock = new MaterialPropertyBlock();
