@@ -10,7 +10,7 @@ public class PageFiller : MonoBehaviour {
 
     public virtual void UpdatePage(){
         if(metaList.allMetas.Length > 0){
-            for(int index = 0 ; index < itemTransformList.Count ; index++){
+            for(int index = 0 ; index < itemTransformList.Count && index < metaList.allMetas.Length ; index++){
 
                 ScrollerCell itemScrollerCell = itemTransformList[index].gameObject.GetComponentInChildren<ScrollerCell>();
                 itemScrollerCell.itemImage.sprite = metaList.allMetas[index].sprite;
