@@ -57,7 +57,6 @@ public class PageFillerCostume : PageFiller
 					itemScrollerCell.itemSkin = SailorPool.GetSkin(metaList.allMetas[i] as SkinMeta);
 					itemScrollerCell.itemCat.skin = itemScrollerCell.itemSkin;
 					itemScrollerCell.itemCat.SetupSkin(itemScrollerCell.itemSkin);
-					itemScrollerCell.itemCat.transform.position += itemScrollerCell.itemSkin.meta.skinOffset;
 				}
 				else{
 					itemScrollerCell.itemCat = SailorPool.GetCat(metaList.allMetas[i] as CatMeta);
@@ -67,6 +66,8 @@ public class PageFillerCostume : PageFiller
 
 				itemScrollerCell.itemCat.transform.SetParent(itemScrollerCell.transform);
 				itemScrollerCell.itemCat.transform.localPosition = new Vector2(0, 15);
+				if (isItemSkin)
+					itemScrollerCell.itemCat.transform.position += itemScrollerCell.itemSkin.meta.skinOffset;
 
 				itemScrollerCell.itemCat.transform.localScale = Vector3.one * 130;
 				itemScrollerCell.itemCat.SetupLayer(layer);
