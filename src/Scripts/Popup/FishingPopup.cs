@@ -232,7 +232,7 @@ public class FishingPopup : Popup {
         switch (popedBy) {
             case RewardLocation.Fish:
             case RewardLocation.Video:
-                makeAnimationText = true;
+                makeAnimationText = popedBy == RewardLocation.Video;
                 if (shareButton.activeSelf)
                     shareButton.SetActive(false);
 
@@ -425,7 +425,7 @@ public class FishingPopup : Popup {
         switch (popedBy) {
             case RewardLocation.Fish:
             case RewardLocation.Video:
-                makeAnimationText = true;
+                makeAnimationText = popedBy == RewardLocation.Video;
                 if (shareButton.activeSelf)
                     shareButton.SetActive(false);
 
