@@ -201,6 +201,18 @@ public class NestedScroller : ScrollRect
 				itemPressedImageGO.transform.localPosition = itemPressedImageGOInitialLocalPosition;
 				itemPressedImageGO.GetComponentInChildren<Cat>().SetupOrder(itemPressedImageGO.GetComponentInChildren<Cat>().currentPos);
 				itemPressedScrollerCell.itemCat.SetupCatPartsVisibility();
+				if (catPreview != null)
+				{
+					SailorPool.ReturnCat(catPreview);
+					ResetSlotsCatPreviewsIndicators();
+					catPreview = null;
+				}
+				else if (skinPreview != null)
+				{
+					SailorPool.ReturnSkin(skinPreview);
+					skinPreview = null;
+					ResetSlotsSkinsPreviewsIndicators();
+				}
 			}
 			if (flag)
 			{
