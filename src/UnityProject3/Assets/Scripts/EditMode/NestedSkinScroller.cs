@@ -256,6 +256,19 @@ public class NestedSkinScroller : ScrollRect
                     itemPressedImageGO.transform.localPosition = itemPressedImageGOInitialLocalPosition;
                     itemPressedImageGO.GetComponentInChildren<Cat>().SetupOrder(itemPressedImageGO.GetComponentInChildren<Cat>().currentPos);
                     itemPressedScrollerCell.itemCat.SetupCatPartsVisibility();
+
+                    if (catPreview != null)
+                    {
+                        SailorPool.ReturnCat(catPreview);
+                        ResetSlotsCatPreviewsIndicators();
+                        catPreview = null;
+                    }
+                    else if (skinPreview != null)
+                    {
+                        SailorPool.ReturnSkin(skinPreview);
+                        skinPreview = null;
+                        ResetSlotsSkinsPreviewsIndicators();
+                    }
                 }
 
                 if (page1)
