@@ -727,9 +727,9 @@ public static class GeneralStats {
     }
 
     if (_allDisponibleSkins.Count == 0 && !forceNew && lastSkinId.content >= 0 &&
-      idSkins[lastSkinId.content].collection == collection &&
-      Mathf.Abs(idSkins[lastSkinId.content].state.content) < 4) {
-      return idSkins[lastSkinId.content];
+      (skinMetaList.allMetas[lastSkinId.content] as SkinMeta).collection == collection &&
+      Mathf.Abs((skinMetaList.allMetas[lastSkinId.content] as SkinMeta).state.content) < 4) {
+      return skinMetaList.allMetas[lastSkinId.content] as SkinMeta;
     } else if (_allDisponibleSkins.Count == 0) {
       return null;
     }
