@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Tests
 {
-	// J14 boat upgrades: taps through the start's scenes on the lake's boat
+	// Boat upgrades: taps through the start's scenes on the lake's boat
 	public class BoatTests
 	{
 		const string boat = "worldlakelake_boat";
@@ -19,7 +19,7 @@ namespace Tests
 			return ((Array)GameRun.Member(_run.Get("GameControl.boat"), "slots")).Length;
 		}
 
-		// J14: the next level is paid in wood and coins, the smoke unveils the bigger boat, a free cat takes the new seat, the quest counts
+		// The next level is paid in wood and coins, the smoke unveils the bigger boat, a free cat takes the new seat, the quest counts
 		[Fact]
 		public void UpgradeRaisesBoatAndSeatsFreeCat()
 		{
@@ -40,7 +40,7 @@ namespace Tests
 			}
 		}
 
-		// J14: the last level grants the boat's final skin (74, lake captain) with its popup, then the rate popup
+		// The last level grants the boat's final skin (74, lake captain) with its popup, then the rate popup
 		[Fact]
 		public void LastLevelGrantsFinalSkinAndRatePopup()
 		{
@@ -57,7 +57,7 @@ namespace Tests
 			}
 		}
 
-		// J14: an older level is equipped (its seats beyond go empty); a level short of resources opens the market and costs nothing
+		// An older level is equipped (its seats beyond go empty); a level short of resources opens the market and costs nothing
 		[Fact]
 		public void EquipOlderLevelAndShortResourcesOpenMarket()
 		{

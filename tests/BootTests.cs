@@ -5,7 +5,7 @@ namespace Tests
 {
 	public class BootTests
 	{
-		// J1: the scene "init" asks for consent, then the curtain loads "main", which boots to the main screen
+		// The scene "init" asks for consent, then the curtain loads "main", which boots to the main screen
 		// with the zone's boat, its crew and the HUD's counts; the menu and the quest board close
 		[Fact]
 		public void ConsentThenCurtainBootsToTheMainScreen()

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Tests
 {
-	// J5 bottles: taps through the start's scenes
+	// Bottles: taps through the start's scenes
 	public class BottleTests
 	{
 		// no waits between bottles (remote config)

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-	// J6 to J10 on the lake's boat: the crew editor, cat care, idle income, boat dirt, box cats.
+	// On the lake's boat: the crew editor, cat care, idle income, boat dirt, box cats.
 	// Screen points (192 px a world unit, the camera on the origin): slots 0, 1, 2 at (540, 960), (309.6, 960), (770.4, 960);
 	// the editor's first row of cells at y 288 (cell 1 at x 405.6), the trash at (540, 1632); dirt spots at y 768, x 252 + 192 i.
 	public class CrewTests
@@ -38,7 +38,7 @@ namespace Tests
 			_run.Do("UnityEngine.Input.SetMouseButton 0 false", "wait 1");
 		}
 
-		// J6: a new cat dragged from the editor's page onto slot 1, swapped with the lead cat, the lead cat dropped in the trash
+		// A new cat dragged from the editor's page onto slot 1, swapped with the lead cat, the lead cat dropped in the trash
 		[Fact]
 		public void CrewEditorSeatsSwapsAndRemovesCats()
 		{
@@ -57,7 +57,7 @@ namespace Tests
 			}
 		}
 
-		// J6: a cat already on the boat has no copy left to drag from the page; a cat dropped away from the seats is seated nowhere
+		// A cat already on the boat has no copy left to drag from the page; a cat dropped away from the seats is seated nowhere
 		[Fact]
 		public void EditorSeatsNeitherSeatedCatsNorDropsAwayFromSeats()
 		{
@@ -74,7 +74,7 @@ namespace Tests
 			}
 		}
 
-		// J7: a cat that fell bored (its sad time came) is tapped; feeding it does not help, petting it does, for a coin or two
+		// A cat that fell bored (its sad time came) is tapped; feeding it does not help, petting it does, for a coin or two
 		// and the CareCat quest; then it is renamed
 		[Fact]
 		public void SadCatIsCaredForAndRenamed()
@@ -119,7 +119,7 @@ namespace Tests
 			return (int)GameRun.Member(_run.Get("GeneralStats.wood"), "content");
 		}
 
-		// J8: the happy crew cat fished for the 10 hours away (2000 coins and wood a day); the next start shows the total,
+		// The happy crew cat fished for the 10 hours away (2000 coins and wood a day); the next start shows the total,
 		// a video multiplies it by 2 to 4
 		[Fact]
 		public void CrewEarnsWhileAwayAndVideoMultiplies()
@@ -138,7 +138,7 @@ namespace Tests
 			}
 		}
 
-		// J8: a crew cat that fell sad an hour after the player left earns for that hour only
+		// A crew cat that fell sad an hour after the player left earns for that hour only
 		[Fact]
 		public void SadCrewEarnsOnlyWhileHappy()
 		{
@@ -154,7 +154,7 @@ namespace Tests
 			return (int)GameRun.Member(((Array)_run.Get("DailySystem.questAmount")).GetValue(_i), "content");
 		}
 
-		// J9: dirt gathered for 2 hours on the boat's 4 spots; each spot tapped off gives a coin, the last one counts the CleanBoat quest
+		// Dirt gathered for 2 hours on the boat's 4 spots; each spot tapped off gives a coin, the last one counts the CleanBoat quest
 		[Fact]
 		public void DirtTappedOffForCoinsAndQuest()
 		{
@@ -172,7 +172,7 @@ namespace Tests
 			}
 		}
 
-		// J10: a box on an empty seat (its button on the HUD) sells a random new cat for a shell (one normal cat owned), shows it and seats it;
+		// A box on an empty seat (its button on the HUD) sells a random new cat for a shell (one normal cat owned), shows it and seats it;
 		// the next box (the box itself tapped) costs 3 shells, more than are left, so the market opens on shells
 		[Fact]
 		public void BoxCatBoughtForShellsThenMarketWhenShort()

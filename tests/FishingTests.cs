@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests
 {
-	// J2 fishing, J3 baits, J4 fish limit: taps through the start's scenes
+	// Fishing, baits, fish limit: taps through the start's scenes
 	public class FishingTests
 	{
 		// the daily quests saved: to fish, to fish coins, a perfect fish
@@ -40,7 +40,7 @@ namespace Tests
 			return GameRun.Member(GameRun.Member(fishing, "rodRender"), "sprite") == GameRun.Member(fishing, "brokenRod");
 		}
 
-		// J2: cast, strike: the catch is paid, counted, and the zone's tries drop
+		// Cast, strike: the catch is paid, counted, and the zone's tries drop
 		[Fact]
 		public void CastAndStrikeCatchesAndPays()
 		{
@@ -97,7 +97,7 @@ namespace Tests
 				Assert.Contains("bubbleText: A shoal!", run.Do("screen"));
 		}
 
-		// J3: a bait is used on the catch; with none left the market opens on baits
+		// A bait is used on the catch; with none left the market opens on baits
 		[Fact]
 		public void BaitCountsDownAndMarketOpensWhenNoneLeft()
 		{
@@ -115,7 +115,7 @@ namespace Tests
 			}
 		}
 
-		// J4: the zone's last try breaks the rod; the first shells fix is free, then a video fixes it once
+		// The zone's last try breaks the rod; the first shells fix is free, then a video fixes it once
 		[Fact]
 		public void EmptyZoneBreaksTheRodAndItIsFixed()
 		{

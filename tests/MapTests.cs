@@ -1,4 +1,4 @@
-// J15-J17: the map and travel, zone unlocks (by relics, for shells) and relics (crew relics, album, a zone's full set).
+// The map and travel, zone unlocks (by relics, for shells) and relics (crew relics, album, a zone's full set).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -56,7 +56,7 @@ namespace Tests
 			_run.Do("UnityEngine.Input.set_mousePosition 540," + _y, "UnityEngine.Input.SetMouseButton 0 true", "UnityEngine.Input.SetMouseButton 0 false", "wait 6");
 		}
 
-		// J15: the map travels to an open zone; the first visit of a newly opened zone seats its cat; a locked zone shows the veil,
+		// The map travels to an open zone; the first visit of a newly opened zone seats its cat; a locked zone shows the veil,
 		// whose button opens the market when short of shells, else the zone's unlock popup
 		[Fact]
 		public void MapTravelsSeatsTheNewZonesCatAndVeilsALockedZone()
@@ -89,7 +89,7 @@ namespace Tests
 			}
 		}
 
-		// J16: enough relics open the next zone with the level-up popup; the map sells the zone after it for shells, or opens the market when short
+		// Enough relics open the next zone with the level-up popup; the map sells the zone after it for shells, or opens the market when short
 		[Fact]
 		public void RelicsOpenTheNextZoneAndShellsBuyTheOneAfter()
 		{
@@ -113,7 +113,7 @@ namespace Tests
 			}
 		}
 
-		// J17: after the relic delay a crew cat holds a relic; tapping it adds the relic to the album, the popup shows it, the album pages by zone
+		// After the relic delay a crew cat holds a relic; tapping it adds the relic to the album, the popup shows it, the album pages by zone
 		[Fact]
 		public void CrewCatsRelicGoesIntoTheAlbum()
 		{
@@ -138,7 +138,7 @@ namespace Tests
 			}
 		}
 
-		// J17: the server may hold fewer relics at a time than three (relicQtyGiven): two crew cats each get one, a day apart
+		// The server may hold fewer relics at a time than three (relicQtyGiven): two crew cats each get one, a day apart
 		[Fact]
 		public void ServerHoldsTwoRelicsAtATime()
 		{

@@ -1,4 +1,4 @@
-// J18-J23: market, real-money purchases, daily spin, daily quests, "get more" videos and interstitials, from the main screen.
+// Market, real-money purchases, daily spin, daily quests, "get more" videos and interstitials, from the main screen.
 using System;
 using System.Collections;
 using Xunit;
@@ -30,7 +30,7 @@ namespace Tests
 			return Convert.ToInt32(GameRun.Member(GameRun.Member(Skin(_run, _id), "state"), "content")) != 0;
 		}
 
-		// J18: the market opens with three daily products; exchanges ask first and need the currency; the free gift comes once a cycle
+		// The market opens with three daily products; exchanges ask first and need the currency; the free gift comes once a cycle
 		[Fact]
 		public void MarketExchangesCurrenciesAndGivesTheFreeGiftOnce()
 		{
@@ -59,7 +59,7 @@ namespace Tests
 			}
 		}
 
-		// J18/J20: every 12 hours DailySystem resets the market (here while it is open): the free gift and the spin come back
+		// Every 12 hours DailySystem resets the market (here while it is open): the free gift and the spin come back
 		[Fact]
 		public void NewCycleResetsTheOpenMarket()
 		{
@@ -76,7 +76,7 @@ namespace Tests
 			}
 		}
 
-		// J18: a rewarded video gives a shell (once a cycle); the daily skin sells for 15 shells, not without them, and once
+		// A rewarded video gives a shell (once a cycle); the daily skin sells for 15 shells, not without them, and once
 		[Fact]
 		public void VideoGivesAShellAndTheDailySkinSellsForShells()
 		{
@@ -99,7 +99,7 @@ namespace Tests
 			}
 		}
 
-		// J19: the billing answers unpaid, so nothing is granted; a purchase the store completes grants it and removes the ads
+		// The billing answers unpaid, so nothing is granted; a purchase the store completes grants it and removes the ads
 		[Fact]
 		public void PurchaseUnpaidGrantsNothingUntilTheStoreCompletesIt()
 		{
@@ -133,7 +133,7 @@ namespace Tests
 			}
 		}
 
-		// J20: the wheel pays once a day, a second spin with a video, then no more
+		// The wheel pays once a day, a second spin with a video, then no more
 		[Fact]
 		public void SpinPaysOnceADayAndOnceMoreWithAVideo()
 		{
@@ -151,7 +151,7 @@ namespace Tests
 			}
 		}
 
-		// J21: a quest's reward is collected only when finished, and once
+		// A quest's reward is collected only when finished, and once
 		[Fact]
 		public void FinishedQuestRewardIsCollectedOnce()
 		{
@@ -169,7 +169,7 @@ namespace Tests
 			}
 		}
 
-		// J21: each quest step shows its notice with the new count; the board shows the cycle's quests, their progress, a collected one as collected
+		// Each quest step shows its notice with the new count; the board shows the cycle's quests, their progress, a collected one as collected
 		[Fact]
 		public void QuestStepsShowTheirNoticeAndTheBoardTheirProgress()
 		{
@@ -189,7 +189,7 @@ namespace Tests
 			}
 		}
 
-		// J22: the quest board's reward popup offers a video that multiplies the reward
+		// The quest board's reward popup offers a video that multiplies the reward
 		[Fact]
 		public void GetMoreVideoMultipliesTheReward()
 		{
@@ -207,7 +207,7 @@ namespace Tests
 			}
 		}
 
-		// J23: an interstitial follows a bottle's reward, but not after a purchase (no ads)
+		// An interstitial follows a bottle's reward, but not after a purchase (no ads)
 		[Fact]
 		public void InterstitialAfterBottleRewardUnlessNoAds()
 		{

@@ -32,7 +32,7 @@ namespace Tests
 			return _run.Do("UnityEngine.Input.SetKey Escape true", "UnityEngine.Input.SetKey Escape false", "wait 1", "screen");
 		}
 
-		// J24, J25, J35: the toggles flip and save their prefs, the next language relabels and translates,
+		// The toggles flip and save their prefs, the next language relabels and translates,
 		// Google Play signs out, consent is asked again, the credits open and close
 		[Fact]
 		public void OptionsFlipAndSaveTheirPrefs()
@@ -59,7 +59,7 @@ namespace Tests
 			}
 		}
 
-		// J27: the reminders are on the device from the boot; notifications off cancels them and keeps them off, on schedules them again
+		// The reminders are on the device from the boot; notifications off cancels them and keeps them off, on schedules them again
 		[Fact]
 		public void NotificationsAreCancelledWhileOff()
 		{
@@ -76,7 +76,7 @@ namespace Tests
 			}
 		}
 
-		// J24: ten taps on the debug text open the debug menu, a row each scheduled notification; its Close (top of the screen) closes it
+		// Ten taps on the debug text open the debug menu, a row each scheduled notification; its Close (top of the screen) closes it
 		[Fact]
 		public void DebugMenuListsTheNotificationsAndCloses()
 		{
@@ -91,7 +91,7 @@ namespace Tests
 			}
 		}
 
-		// J26, J13, J31, J36: Like opens the page and sets the flag; back in the game the skin is granted, its share gives the day's shell once
+		// Like opens the page and sets the flag; back in the game the skin is granted, its share gives the day's shell once
 		[Fact]
 		public void LikeGrantsItsSkinWhoseShareGivesTheDaysShell()
 		{
@@ -112,7 +112,7 @@ namespace Tests
 			}
 		}
 
-		// J30: the rate popup opens the store page and sets the rate flag; "don't show again" is kept
+		// The rate popup opens the store page and sets the rate flag; "don't show again" is kept
 		[Fact]
 		public void RatePopupRatesOrIsNotShownAgain()
 		{
@@ -134,7 +134,7 @@ namespace Tests
 			return _run.Do("Code.Continue", "wait 1", "screen");
 		}
 
-		// J32: offline, empty and wrong codes answer their error; a good one (any case, spaces) pays once and closes the menus
+		// Offline, empty and wrong codes answer their error; a good one (any case, spaces) pays once and closes the menus
 		[Fact]
 		public void GiftCodeIsRedeemedOnce()
 		{
@@ -156,7 +156,7 @@ namespace Tests
 			}
 		}
 
-		// J33: a new game's tutorial: back is held while the cat speaks; the first cast and catch, the first bottle into its slot,
+		// A new game's tutorial: back is held while the cat speaks; the first cast and catch, the first bottle into its slot,
 		// the first upgrade (time stands still on its hint), then the box cat hint
 		[Fact]
 		public void TutorialLeadsThroughFirstFishBottleAndUpgrade()
@@ -183,7 +183,7 @@ namespace Tests
 			}
 		}
 
-		// J34: back closes the top screen; at the root (the menu closed) it asks to quit; quitting ends the game with its prefs saved
+		// Back closes the top screen; at the root (the menu closed) it asks to quit; quitting ends the game with its prefs saved
 		[Fact]
 		public void BackClosesTheTopScreenThenQuits()
 		{
@@ -200,7 +200,7 @@ namespace Tests
 			}
 		}
 
-		// J29: from the second session the Happy Hop popup queues; Download opens its store page, "don't show again" keeps it away
+		// From the second session the Happy Hop popup queues; Download opens its store page, "don't show again" keeps it away
 		[Fact]
 		public void CrossPromotionFromTheSecondSession()
 		{
@@ -222,7 +222,7 @@ namespace Tests
 			}
 		}
 
-		// J37: after enough opened bottles the month's event shows once a day; collecting pays the day's prize
+		// After enough opened bottles the month's event shows once a day; collecting pays the day's prize
 		[Fact]
 		public void SpecialEventShowsOnceADayAfterEnoughBottles()
 		{

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-	// J28 save and cloud sync: the prefs on the device, the cloud save in the database stand-in (database.json)
+	// Save and cloud sync: the prefs on the device, the cloud save in the database stand-in (database.json)
 	public class SaveTests
 	{
 		static int Coins(GameRun _run)
@@ -31,7 +31,7 @@ namespace Tests
 			return Save(JObject.Parse(File.ReadAllText(Path.Combine(_run.dir, "database.json"))));
 		}
 
-		// J28: what a run earned is there in the next run on the same device
+		// What a run earned is there in the next run on the same device
 		[Fact]
 		public void ProgressStaysForNextRun()
 		{
@@ -61,7 +61,7 @@ namespace Tests
 			return _log.Split('\n').Count(l => l.Trim() == _line);
 		}
 
-		// J28: the next start on this device finds the save by the device's id, and a newer save on the server is merged once
+		// The next start on this device finds the save by the device's id, and a newer save on the server is merged once
 		[Fact]
 		public void NextStartFindsTheSaveByDeviceAndMergesOnce()
 		{
@@ -82,7 +82,7 @@ namespace Tests
 			}
 		}
 
-		// J28: a save that the server flags "?" is wiped once: the game back to a new one, the flag gone
+		// A save that the server flags "?" is wiped once: the game back to a new one, the flag gone
 		[Fact]
 		public void ServerWipeFlagWipesTheSaveOnce()
 		{
@@ -110,7 +110,7 @@ namespace Tests
 			}
 		}
 
-		// J28: dirty prefs wait for the upload interval (900 s, Octahedron.ResetTiming), then a check uploads them
+		// Dirty prefs wait for the upload interval (900 s, Octahedron.ResetTiming), then a check uploads them
 		[Fact]
 		public void DirtyPrefsUploadAfterInterval()
 		{
@@ -126,7 +126,7 @@ namespace Tests
 			}
 		}
 
-		// J28: a new device (database kept, local prefs gone) merges the newer cloud save back and refreshes the boat
+		// A new device (database kept, local prefs gone) merges the newer cloud save back and refreshes the boat
 		[Fact]
 		public void NewDeviceMergesCloudSave()
 		{
@@ -168,7 +168,7 @@ namespace Tests
 			}
 		}
 
-		// J28: each MergeType's rule; dirty = the local value differs from the cloud's and goes up on the next upload
+		// Each MergeType's rule; dirty = the local value differs from the cloud's and goes up on the next upload
 		[Theory]
 		[InlineData("Greater", 600, 520L, 600, true)]
 		[InlineData("Lower", 3, 1L, 1, false)]

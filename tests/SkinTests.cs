@@ -26,7 +26,7 @@ namespace Tests
 			return ((System.Collections.IDictionary)_run.Get("GeneralStats.idSkins"))[_id];
 		}
 
-		// J11: a skin dragged from the editor onto the crew cat dresses it; closing the editor leaves it saved on the slot
+		// A skin dragged from the editor onto the crew cat dresses it; closing the editor leaves it saved on the slot
 		[Fact]
 		public void SkinDraggedOntoTheCatIsSavedOnItsSlot()
 		{
@@ -74,7 +74,7 @@ namespace Tests
 			}
 		}
 
-		// J11 <i> and J12: the editor's info button and a closet tap on an owned skin show it on a cat (arrows pick the cat,
+		// The editor's info button and a closet tap on an owned skin show it on a cat (arrows pick the cat,
 		// remembered); a locked skin shows how to get it; the cats' closet likewise
 		[Fact]
 		public void ClosetAndInfoShowSkinsAndWhatUnlocksThem()
@@ -114,7 +114,7 @@ namespace Tests
 			}
 		}
 
-		// J13: a zone's last relic grants its crown at the next check, with a popup naming the zone
+		// A zone's last relic grants its crown at the next check, with a popup naming the zone
 		[Fact]
 		public void AllRelicsOfAZoneGrantItsCrown()
 		{
@@ -147,7 +147,7 @@ namespace Tests
 			}
 		}
 
-		// J26, J13: Instagram is not installed, so its button opens the web page; back in the game the Instagram skin comes with its popup
+		// Instagram is not installed, so its button opens the web page; back in the game the Instagram skin comes with its popup
 		[Fact]
 		public void InstagramFollowedOnTheWebGrantsItsSkinOnReturn()
 		{
