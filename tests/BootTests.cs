@@ -30,5 +30,16 @@ namespace Tests
 				Assert.DoesNotContain("Exception", run.Log);
 			}
 		}
+
+		// A launch more than five minutes after the last counts a new session and sends the length of the one before
+		[Fact]
+		public void LaunchAfterFiveMinutesCountsASession()
+		{
+			using (GameRun run = GameRun.Main("\"analytics_totalSessions\": 1", "\"analytics_timerSession\": \"" + (GameRun.now - 600) + "\", \"analytics_lengthSession\": \"120\""))
+			{
+				Assert.Contains("GameAnalytics: design session = 120", run.Log);
+				Assert.Equal(2, (int)GameRun.Member(run.Get("StaticAnalytics.totalSessions"), "content"));
+			}
+		}
 	}
 }

@@ -82,8 +82,8 @@ public static class StaticAnalytics
 
 			initialized = true;
 
-			timerSession.SetValue(Tools.NowSeconds(), false);
 			ReturnedApplication();
+			timerSession.SetValue(Tools.NowSeconds(), false);
 		}
 	}
 

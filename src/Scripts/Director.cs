@@ -151,8 +151,8 @@ public class Director : MonoBehaviour {
         }
         if ( BottleSlots.instance != null ) {
             BottleSlots.instance.Initialize();
+            BottleSlots.instance.CheckOldBottles();
         }
-        BottleSlots.instance.CheckOldBottles();
         if ( GameControl.instance != null ) {
             GameControl.instance.CheckMohinos();
         }
